@@ -1,0 +1,17 @@
+using DG.Tweening;
+using UnityEngine;
+
+public class Basics : MonoBehaviour {
+    public Transform cubeA;
+    public Transform cubeB;
+
+    void Start() {
+        DOTween.Init(false, true, LogBehaviour.ErrorsOnly);
+
+        // SetRelative makes the end an offset, so the cube yoyos forever between its start and
+        // start plus (-2, 2, 0).
+        cubeA.DOMove(new Vector3(-2, 2, 0), 1).SetRelative().SetLoops(-1, LoopType.Yoyo);
+
+        DOTween.To(() => cubeB.position, x => cubeB.position = x, new Vector3(-2, 2, 0), 1).SetRelative().SetLoops(-1, LoopType.Yoyo);
+    }
+}
