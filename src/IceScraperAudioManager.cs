@@ -82,7 +82,7 @@ public class IceScraperAudioManager : MonoBehaviour
     {
         if (instance != null)
         {
-            // The loop runs through the shared SFX player, so StopLoopingSFX stops it.
+            // The loop is kept under the default loop index 0, which StopBackgroundLoop stops.
             AudioManager.Instance.PlaySFX(instance.backgroundLoop, true);
         }
     }
@@ -91,7 +91,7 @@ public class IceScraperAudioManager : MonoBehaviour
     {
         if(instance != null)
         {
-            AudioManager.Instance.StopLoopingSFX();
+            AudioManager.Instance.StopLoopingSFX(0);
         }
     }
 

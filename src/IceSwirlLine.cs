@@ -123,7 +123,7 @@ public class IceSwirlLine : MonoBehaviour, IPoolable
             if(m_iceSwirlNodes.Count != 0)
                 m_iceSwirlNodes.RemoveRange(0,removeCount);
             else
-                Debug.Log("oh dear");
+                UnityEngine.Debug.Log("oh dear");
         }
     }
 

@@ -93,7 +93,7 @@ public class Peel : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
         if (!MiniGameController.Current.GameIsRunning()) 
             return;
 
-        if( banana.bananaState == Banana.State.idle || banana.bananaState == Banana.State.goingToPlayArea)
+        if( banana.bananaState == Banana.State.empty || banana.bananaState == Banana.State.goingToPlayArea)
         {
             if (eventData.position.x >= startPointerPosition.x + throwAwayDistance)
             {

@@ -786,4 +786,473 @@ public class Player : NetworkBehaviour {
     }
     #endregion //Other-Functions
 
+    #region UNET
+
+    /// <summary>
+    /// What UNet's code generator adds for the SyncVars, commands and RPCs above. The setters run the
+    /// hook on a host (the server does not deserialize its own changes) under syncVarHookGuard, then
+    /// mark the field's dirty bit, in declaration order. On a host, where the server and the local
+    /// client are one process, a command runs at once on the server's object and an RPC on the
+    /// client side of the same object.
+    /// </summary>
+    public NetworkInstanceId NetworkavatarNetId {
+        get { return avatarNetId; }
+        set {
+            ref NetworkInstanceId avatarNetIdRef = ref avatarNetId;
+            base.SetSyncVar(value, ref avatarNetIdRef, 0x1u);
+        }
+    }
+
+    public NetworkInstanceId NetworkavatarFaceNetId {
+        get { return avatarFaceNetId; }
+        set {
+            ref NetworkInstanceId avatarFaceNetIdRef = ref avatarFaceNetId;
+            base.SetSyncVar(value, ref avatarFaceNetIdRef, 0x2u);
+        }
+    }
+
+    public int NetworktotalScore {
+        get { return totalScore; }
+        set {
+            ref int totalScoreRef = ref totalScore;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnTotalScoreChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref totalScoreRef, 0x4u);
+        }
+    }
+
+    public int NetworkgameScore {
+        get { return gameScore; }
+        set {
+            ref int gameScoreRef = ref gameScore;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnGameScoreChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref gameScoreRef, 0x8u);
+        }
+    }
+
+    public string NetworkplayerName {
+        get { return playerName; }
+        set {
+            ref string playerNameRef = ref playerName;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnPlayerNameChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref playerNameRef, 0x10u);
+        }
+    }
+
+    public int NetworkplayerLevel {
+        get { return playerLevel; }
+        set {
+            ref int playerLevelRef = ref playerLevel;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnPlayerLevelChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref playerLevelRef, 0x20u);
+        }
+    }
+
+    public int NetworkplayerXP {
+        get { return playerXP; }
+        set {
+            ref int playerXPRef = ref playerXP;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnPlayerExperienceChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref playerXPRef, 0x40u);
+        }
+    }
+
+    public long NetworktauntStoreEntryId {
+        get { return tauntStoreEntryId; }
+        set {
+            ref long tauntStoreEntryIdRef = ref tauntStoreEntryId;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnInitiatedTaunt(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref tauntStoreEntryIdRef, 0x80u);
+        }
+    }
+
+    public bool NetworkisReadyToPlay {
+        get { return isReadyToPlay; }
+        set {
+            ref bool isReadyToPlayRef = ref isReadyToPlay;
+            base.SetSyncVar(value, ref isReadyToPlayRef, 0x100u);
+        }
+    }
+
+    public long NetworkfaceItemLower {
+        get { return faceItemLower; }
+        set {
+            ref long faceItemLowerRef = ref faceItemLower;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnFaceItemLowerChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref faceItemLowerRef, 0x200u);
+        }
+    }
+
+    public long NetworkfaceItemUpper {
+        get { return faceItemUpper; }
+        set {
+            ref long faceItemUpperRef = ref faceItemUpper;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnFaceItemUpperChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref faceItemUpperRef, 0x400u);
+        }
+    }
+
+    public long NetworkfacePaint {
+        get { return facePaint; }
+        set {
+            ref long facePaintRef = ref facePaint;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnFacePaintChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref facePaintRef, 0x800u);
+        }
+    }
+
+    public long Networkhair {
+        get { return hair; }
+        set {
+            ref long hairRef = ref hair;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnHairChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref hairRef, 0x1000u);
+        }
+    }
+
+    public long NetworkhandItem {
+        get { return handItem; }
+        set {
+            ref long handItemRef = ref handItem;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnHandItemChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref handItemRef, 0x2000u);
+        }
+    }
+
+    public long Networkhat {
+        get { return hat; }
+        set {
+            ref long hatRef = ref hat;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnHatChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref hatRef, 0x4000u);
+        }
+    }
+
+    public long Networklegs {
+        get { return legs; }
+        set {
+            ref long legsRef = ref legs;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnLegsChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref legsRef, 0x8000u);
+        }
+    }
+
+    public long NetworkneckItem {
+        get { return neckItem; }
+        set {
+            ref long neckItemRef = ref neckItem;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnNeckItemChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref neckItemRef, 0x10000u);
+        }
+    }
+
+    public long Networkshoes {
+        get { return shoes; }
+        set {
+            ref long shoesRef = ref shoes;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnShoesChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref shoesRef, 0x20000u);
+        }
+    }
+
+    public long Networkskin {
+        get { return skin; }
+        set {
+            ref long skinRef = ref skin;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnSkinChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref skinRef, 0x40000u);
+        }
+    }
+
+    public long NetworkupperBody {
+        get { return upperBody; }
+        set {
+            ref long upperBodyRef = ref upperBody;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnUpperBodyChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref upperBodyRef, 0x80000u);
+        }
+    }
+
+    public Countdown Networkcountdown {
+        get { return countdown; }
+        set {
+            ref Countdown countdownRef = ref countdown;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnCountdownChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref countdownRef, 0x100000u);
+        }
+    }
+
+    public IAPPackage NetworkownedIAPPackages {
+        get { return ownedIAPPackages; }
+        set {
+            ref IAPPackage ownedIAPPackagesRef = ref ownedIAPPackages;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnOwnedIAPPackagesChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref ownedIAPPackagesRef, 0x200000u);
+        }
+    }
+
+    public GameSelector NetworkgameSelector {
+        get { return gameSelector; }
+        set {
+            ref GameSelector gameSelectorRef = ref gameSelector;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
+                base.syncVarHookGuard = true;
+                OnGameSelectorChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar(value, ref gameSelectorRef, 0x400000u);
+        }
+    }
+
+    public void CallCmdPlayerLogin(NetworkInstanceId playerId, string loginName, Appearance appearance, IAPPackage ownedPackages, int playerXp, int playerLevel) {
+        if (isServer) {
+            CmdPlayerLogin(playerId, loginName, appearance, ownedPackages, playerXp, playerLevel);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdPlayerLogin");
+    }
+
+    public void CallCmdEquipAvatarItem(long storeEntryId, AvatarItem.AvatarItemType type) {
+        if (isServer) {
+            CmdEquipAvatarItem(storeEntryId, type);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdEquipAvatarItem");
+    }
+
+    public void CallCmdUnequipAvatarItem(AvatarItem.AvatarItemType type) {
+        if (isServer) {
+            CmdUnequipAvatarItem(type);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdUnequipAvatarItem");
+    }
+
+    public void CallCmdSetGameScore(int value) {
+        if (isServer) {
+            CmdSetGameScore(value);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdSetGameScore");
+    }
+
+    public void CallCmdLoadScene(string sceneName, short selectedGameButtonIndex) {
+        if (isServer) {
+            CmdLoadScene(sceneName, selectedGameButtonIndex);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdLoadScene");
+    }
+
+    public void CallCmdPlayTaunt(long tauntStoreEntryId) {
+        if (isServer) {
+            CmdPlayTaunt(tauntStoreEntryId);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdPlayTaunt");
+    }
+
+    public void CallCmdSetPlayerReady() {
+        if (isServer) {
+            CmdSetPlayerReady();
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdSetPlayerReady");
+    }
+
+    public void CallCmdUpdatePlayerExperience(int expAmount) {
+        if (isServer) {
+            CmdUpdatePlayerExperience(expAmount);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdUpdatePlayerExperience");
+    }
+
+    public void CallCmdUpdatePlayerLevel(int nextLevel) {
+        if (isServer) {
+            CmdUpdatePlayerLevel(nextLevel);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdUpdatePlayerLevel");
+    }
+
+    public void CallCmdUpdatePlayerOwnedPackages(IAPPackage newPackage) {
+        if (isServer) {
+            CmdUpdatePlayerOwnedPackages(newPackage);
+            return;
+        }
+        base.SendCommandInternal(new NetworkWriter(), 0, "CmdUpdatePlayerOwnedPackages");
+    }
+
+    public void CallRpcOnAutoSelectMiniGameStarted(String randomMiniGame) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcOnAutoSelectMiniGameStarted called on client.");
+            return;
+        }
+        RpcOnAutoSelectMiniGameStarted(randomMiniGame);
+    }
+
+    public void CallRpcShowReadyBubble(bool show) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcShowReadyBubble called on client.");
+            return;
+        }
+        RpcShowReadyBubble(show);
+    }
+
+    public void CallRpcSetNextMiniGame(short nextGameButtonIndex) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcSetNextMiniGame called on client.");
+            return;
+        }
+        RpcSetNextMiniGame(nextGameButtonIndex);
+    }
+
+    public void CallRpcShowReadyToPlayButton() {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcShowReadyToPlayButton called on client.");
+            return;
+        }
+        RpcShowReadyToPlayButton();
+    }
+
+    public void CallRpcCreateMiniGameEndScore(string pName, byte pRank, int pScore, byte pReward, byte nrPlayers) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcCreateMiniGameEndScore called on client.");
+            return;
+        }
+        RpcCreateMiniGameEndScore(pName, pRank, pScore, pReward, nrPlayers);
+    }
+
+    public void CallRpcUpdateIntruction(short instruction) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcUpdateIntruction called on client.");
+            return;
+        }
+        RpcUpdateIntruction(instruction);
+    }
+
+    public void CallRpcAllClientsReadyForMiniGame() {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcAllClientsReadyForMiniGame called on client.");
+            return;
+        }
+        RpcAllClientsReadyForMiniGame();
+    }
+
+    public void CallRpcClientsStartTheMiniGame(int gameSessionSeed, int nrofPlayers) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcClientsStartTheMiniGame called on client.");
+            return;
+        }
+        RpcClientsStartTheMiniGame(gameSessionSeed, nrofPlayers);
+    }
+
+    public void CallRpcClientsEndTheMiniGame() {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcClientsEndTheMiniGame called on client.");
+            return;
+        }
+        RpcClientsEndTheMiniGame();
+    }
+
+    public void CallRpcShowMiniGameScoreWindow(int pRank) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcShowMiniGameScoreWindow called on client.");
+            return;
+        }
+        RpcShowMiniGameScoreWindow(pRank);
+    }
+
+    public void CallRpcShowTicketMachine(short ticketsRecieved) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcShowTicketMachine called on client.");
+            return;
+        }
+        RpcShowTicketMachine(ticketsRecieved);
+    }
+
+    public void CallRpcOnGameInProgress(string playerName) {
+        if (!NetworkServer.active) {
+            Debug.LogError("RPC Function RpcOnGameInProgress called on client.");
+            return;
+        }
+        RpcOnGameInProgress(playerName);
+    }
+    #endregion
 }

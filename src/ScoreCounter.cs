@@ -91,7 +91,7 @@ public class ScoreCounter : MonoBehaviour {
 		}
 	}
 
-	public static void SetMultiplier (ScoreMultiplier newMultiplier, bool showNotification, MessagePosition position = MessagePosition.Mid, float customPosition = 0) {
+	public static void SetMultiplier (ScoreMultiplier newMultiplier, bool showNotification = false, MessagePosition position = MessagePosition.Mid, float customPosition = 0) {
 		if (instance != null) {
 			// Setting the same multiplier again neither notifies nor retriggers the animator.
 			if (newMultiplier != instance.multiplier) {

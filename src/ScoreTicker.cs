@@ -10,7 +10,7 @@ public enum ScoreMultiplier { x1 = 1, x2 = 2, x3 = 3 }
 /// <summary>
 /// Values are font sizes in points.
 /// </summary>
-public enum ScoreTextSize { Small = 11, Medium = 14, Large = 17 }
+public enum ScoreTextSize { Small = 11, Medium = 14, Large = 17, ExtraLarge = 20, Huge = 24, XXL = 30 }
 
 public class ScoreTicker : MonoBehaviour {
 

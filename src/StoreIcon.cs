@@ -208,7 +208,7 @@ public class StoreIcon : MonoBehaviour
         if (!isOwned && !isFree)
         {
             Store.instance.buyPopup.Pop(storeEntry, this);
-            AnimalAnalytics.OnClickedStoreItem(storeEntry.item.name, usedTickets: true);
+            AnimalAnalytics.OnClickedStoreItem(storeEntry.item.name, isLocked: true);
         }
         else
         {
@@ -273,7 +273,7 @@ public class StoreIcon : MonoBehaviour
             Equip(entry);
         }
 
-        AnimalAnalytics.OnClickedStoreItem(entry.item.name, usedTickets: false);
+        AnimalAnalytics.OnClickedStoreItem(entry.item.name, isLocked: false);
     }
 
     /// <summary>

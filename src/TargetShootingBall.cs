@@ -132,7 +132,7 @@ public class TargetShootingBall : MonoBehaviour, IPoolable
 			else if (otherBall == null && firstCollision) // Disregard if ball bumps into another ball, or if ball hit target before
 			{
 				TargetShootingGameController.OnMissedTarget();
-				ScoreCounter.ShowMessageAtPosition(collisionPoint, "Miss!");
+				ScoreCounter.ShowMessageAtPosition(collisionPoint, "Miss!", true);
 
 				hasMissed = true;
 				reportMissOnDeactivate = false;

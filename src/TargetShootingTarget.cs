@@ -155,7 +155,7 @@ public class TargetShootingTarget : MonoBehaviour, IPoolable
 		float waitTime = totalWaitTime;
 
 		// Moving targets travel along the curve from parameter 1 down to 0 as the time runs out.
-		while (!hasBeenHit && waitTime > 0f && Current.GameIsRunning())
+		while (!hasBeenHit && waitTime > 0f && MiniGameController.Current.GameIsRunning())
 		{
 			waitTime -= Time.deltaTime;
 
@@ -167,7 +167,7 @@ public class TargetShootingTarget : MonoBehaviour, IPoolable
 
 		// A timeout during a hit or after the game ends skips the escape, so no escape message or
 		// sound plays.
-		if (!hasBeenHit && Current.GameIsRunning())
+		if (!hasBeenHit && MiniGameController.Current.GameIsRunning())
 		{
 			isMovingOut = true;
 
@@ -216,7 +216,7 @@ public class TargetShootingTarget : MonoBehaviour, IPoolable
 				animator.SetTrigger(hitTrigger);
 			}
 
-			if (Current.GameIsRunning())
+			if (MiniGameController.Current.GameIsRunning())
 			{
 				// Bomb and ring scores go through without the multiplier flag set.
 				ScoreCounter.UpdateCounter(score, isBomb || isSkillshot);
@@ -248,7 +248,7 @@ public class TargetShootingTarget : MonoBehaviour, IPoolable
 
 	public void OnTargetMovedOut()
 	{
-		if (Current.GameIsRunning() && targetType == ShootingTargetType.Bomb && !hasBeenHit)
+		if (MiniGameController.Current.GameIsRunning() && targetType == ShootingTargetType.Bomb && !hasBeenHit)
 		{
 			// The absolute value makes a bomb that is left alone add points even when its score
 			// field is negative.

@@ -67,6 +67,9 @@ namespace UnityEngine
 
         protected virtual void EnabledChanged() { }
 
+        // Hook for engine components that are not scripts (an AudioSource's playOnAwake): their object became live or stopped being live.
+        internal virtual void LiveChanged(bool live) { }
+
         public bool isActiveAndEnabled { get { return enabledValue && gameObjectValue != null && gameObjectValue.IsLive; } }
     }
 }

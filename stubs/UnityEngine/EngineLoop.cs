@@ -104,7 +104,29 @@ namespace UnityEngine
             SceneManager.Reset();
             PlayerPrefs.Reload();
             Application.Reset();
+            ResetGameStatics();
             Errors.Clear();
+        }
+
+        // A fresh launch starts the scripts' static state anew, as the engine's domain reload does:
+        // every static field of the game's types back to its initial value.
+        static void ResetGameStatics()
+        {
+            Assembly self = typeof(EngineLoop).Assembly;
+            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm == self || asm == Assembly.GetEntryAssembly() || asm.IsDynamic) continue;
+                AssemblyName[] refs = asm.GetReferencedAssemblies();
+                if (!refs.Any(a => a.Name == self.GetName().Name) || refs.Any(a => a.Name.StartsWith("xunit"))) continue;
+                foreach (Type type in asm.GetTypes())
+                {
+                    if (type.ContainsGenericParameters) continue;
+                    FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray();
+                    if (fields.Length == 0) continue;
+                    foreach (FieldInfo f in fields) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                    type.TypeInitializer?.Invoke(null, null);
+                }
+            }
         }
 
         static void Frame()

@@ -82,12 +82,14 @@ namespace UnityEngine
                 foreach (GameObject go in objects)
                     foreach (Component c in go.components.ToList())
                         if (c is MonoBehaviour mb && !mb.destroyed) mb.OnActivated();
+                        else if (c is Behaviour b && !b.destroyed) b.LiveChanged(true);
             }
             else
             {
                 foreach (GameObject go in objects)
                     foreach (Component c in go.components.ToList())
                         if (c is MonoBehaviour mb && !mb.destroyed) mb.OnDeactivated();
+                        else if (c is Behaviour b && !b.destroyed) b.LiveChanged(false);
             }
         }
 
@@ -139,8 +141,10 @@ namespace UnityEngine
                     if (needed != null && GetComponent(needed) == null) AddComponent(needed);
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            InitSerializedFields(c);
             Attach(c);
             if (c is MonoBehaviour mb && IsLive) mb.OnActivated();
+            else if (c is Behaviour b && IsLive) b.LiveChanged(true);
             return c;
         }
 

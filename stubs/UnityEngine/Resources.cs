@@ -92,6 +92,7 @@ namespace UnityEngine
         internal static ScriptableObject CreateInstance(Type type, bool enable)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            InitSerializedFields(so);
             if (enable) Enable(so);
             return so;
         }

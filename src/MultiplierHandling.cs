@@ -1,0 +1,9 @@
+/// <summary>
+/// How an EndlessScoreTicker applies the score multiplier to what it ticks.
+/// </summary>
+public enum MultiplierHandling
+{
+    Ignore,
+    UseMultiplierActiveAtCreation,
+    UpdateWhenMultiplierChanges
+}

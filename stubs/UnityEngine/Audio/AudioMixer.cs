@@ -1,0 +1,109 @@
+// Stand-in for the Unity engine's audio mixer assets (UnityEngine.Audio): exposed parameter values kept, groups and snapshots by name, nothing mixed.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
+        readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
+        readonly List<AudioMixerSnapshot> snapshots = new List<AudioMixerSnapshot>();
+        bool groupsDeclared;
+
+        // Stand-in only: the snapshot last transitioned to, and that transition's time in seconds.
+        public AudioMixerSnapshot CurrentSnapshot { get; internal set; }
+        public float LastTransitionTime { get; internal set; }
+
+        public bool SetFloat(string name, float value)
+        {
+            parameters[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
+
+        // Groups whose path ("Master/SFX/...") holds the asked path as whole segments. The mixer's
+        // content is engine content: a mixer whose groups were never declared (AddGroup) makes the
+        // groups that are asked for, as the real asset holds them.
+        public AudioMixerGroup[] FindMatchingGroups(string subPath)
+        {
+            string key = "/" + (subPath ?? "").Trim('/') + "/";
+            AudioMixerGroup[] found = groups.Where(g => ("/" + g.path + "/").Contains(key)).ToArray();
+            if (found.Length == 0 && !groupsDeclared && !string.IsNullOrEmpty(subPath))
+            {
+                MakeGroup(subPath.Trim('/'));
+                found = groups.Where(g => ("/" + g.path + "/").Contains(key)).ToArray();
+            }
+            return found;
+        }
+
+        public AudioMixerSnapshot FindSnapshot(string name) { return snapshots.FirstOrDefault(s => s.name == name); }
+
+        // Stand-in only: declares a group by its path (e.g. "Master/SFX"), with its parent groups.
+        public AudioMixerGroup AddGroup(string path)
+        {
+            groupsDeclared = true;
+            return MakeGroup(path.Trim('/'));
+        }
+
+        AudioMixerGroup MakeGroup(string path)
+        {
+            AudioMixerGroup group = null;
+            string[] parts = path.Split('/');
+            for (int i = 1; i <= parts.Length; i++)
+            {
+                string p = string.Join("/", parts, 0, i);
+                group = groups.FirstOrDefault(g => g.path == p);
+                if (group == null) groups.Add(group = new AudioMixerGroup(this, p));
+            }
+            return group;
+        }
+
+        // Stand-in only: a snapshot of this mixer by name (made once).
+        public AudioMixerSnapshot AddSnapshot(string name)
+        {
+            AudioMixerSnapshot s = FindSnapshot(name);
+            if (s == null) snapshots.Add(s = new AudioMixerSnapshot(this, name));
+            return s;
+        }
+    }
+
+    public class AudioMixerGroup : Object
+    {
+        internal string path;
+        readonly AudioMixer mixer;
+
+        AudioMixerGroup() { path = ""; }
+        internal AudioMixerGroup(AudioMixer mixer, string path)
+        {
+            this.mixer = mixer;
+            this.path = path;
+            name = path.Substring(path.LastIndexOf('/') + 1);
+        }
+
+        public AudioMixer audioMixer { get { return mixer; } }
+    }
+
+    public class AudioMixerSnapshot : Object
+    {
+        readonly AudioMixer mixer;
+
+        AudioMixerSnapshot() { }
+        internal AudioMixerSnapshot(AudioMixer mixer, string name)
+        {
+            this.mixer = mixer;
+            this.name = name;
+        }
+
+        public AudioMixer audioMixer { get { return mixer; } }
+
+        // Stand-in: records this snapshot as the mixer's current one (the blend itself is not heard).
+        public void TransitionTo(float timeToReach)
+        {
+            if (mixer == null) return;
+            mixer.CurrentSnapshot = this;
+            mixer.LastTransitionTime = timeToReach;
+        }
+    }
+}

@@ -1,0 +1,151 @@
+// Stand-in for the Unity engine's AudioSource (UnityEngine): values kept, plays timed on the audio clock, one-shots recorded, nothing heard.
+using System.Collections.Generic;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        [SerializeField] AudioClip clipValue;
+        [SerializeField] float volumeValue = 1f;
+        [SerializeField] float pitchValue = 1f;
+        [SerializeField] bool loopValue;
+        [SerializeField] bool muteValue;
+        [SerializeField] bool playOnAwakeValue = true;
+        [SerializeField] AudioMixerGroup outputGroup;
+
+        bool playing, paused;
+        float startClock, pausedPosition;
+        readonly List<float> oneShotEnds = new List<float>();
+
+        // Stand-in only: the clip of each Play/PlayDelayed, in order.
+        public readonly List<AudioClip> PlayedClips = new List<AudioClip>();
+        // Stand-in only: each PlayOneShot's clip, and its volume scale at the same index of OneShotVolumes.
+        public readonly List<AudioClip> OneShots = new List<AudioClip>();
+        public readonly List<float> OneShotVolumes = new List<float>();
+
+        public AudioClip clip { get { return clipValue; } set { clipValue = value; } }
+        public float volume { get { return volumeValue; } set { volumeValue = Mathf.Clamp01(value); } }
+        public float pitch
+        {
+            get { return pitchValue; }
+            set { float t = Position(); pitchValue = value; if (playing && !paused) Rebase(t); }
+        }
+        public bool loop { get { return loopValue; } set { loopValue = value; } }
+        public bool mute { get { return muteValue; } set { muteValue = value; } }
+        public bool playOnAwake { get { return playOnAwakeValue; } set { playOnAwakeValue = value; } }
+        public AudioMixerGroup outputAudioMixerGroup { get { return outputGroup; } set { outputGroup = value; } }
+
+        float Clock { get { return AudioListener.Clock(); } }
+        float Rate { get { return Mathf.Abs(pitchValue); } }
+
+        // Seconds played since the start (negative while a PlayDelayed waits).
+        float Elapsed { get { return (Clock - startClock) * Rate; } }
+
+        float Position()
+        {
+            if (!playing || clipValue == null) return 0f;
+            if (paused) return pausedPosition;
+            float e = Elapsed;
+            if (e <= 0f) return 0f;
+            float len = clipValue.length;
+            if (loopValue) return len > 0f ? e % len : 0f;
+            return Mathf.Min(e, len);
+        }
+
+        void Rebase(float position) { startClock = Rate > 0f ? Clock - position / Rate : Clock; }
+
+        public bool isPlaying
+        {
+            get
+            {
+                if (paused && playing) return false;
+                if (playing && clipValue != null && (loopValue || Rate == 0f || Elapsed < clipValue.length)) return true;
+                float now = Clock;
+                foreach (float end in oneShotEnds) if (end > now) return true;
+                return false;
+            }
+        }
+
+        public float time
+        {
+            get { return Position(); }
+            set
+            {
+                if (!playing) return;
+                if (paused) pausedPosition = value; else Rebase(value);
+            }
+        }
+
+        bool CanPlay()
+        {
+            if (isActiveAndEnabled) return true;
+            Debug.LogWarning("Can not play a disabled audio source");
+            return false;
+        }
+
+        public void Play()
+        {
+            if (!CanPlay()) return;
+            PlayedClips.Add(clipValue);
+            playing = true;
+            paused = false;
+            startClock = Clock;
+        }
+
+        public void PlayDelayed(float delay)
+        {
+            if (!CanPlay()) return;
+            PlayedClips.Add(clipValue);
+            playing = true;
+            paused = false;
+            startClock = Clock + Mathf.Max(0f, delay);
+        }
+
+        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
+            if (!CanPlay()) return;
+            OneShots.Add(clip);
+            OneShotVolumes.Add(volumeScale);
+            oneShotEnds.RemoveAll(e => e <= Clock);
+            oneShotEnds.Add(Rate > 0f ? Clock + clip.length / Rate : float.MaxValue);
+        }
+
+        public void Stop()
+        {
+            playing = false;
+            paused = false;
+            oneShotEnds.Clear();
+        }
+
+        public void Pause()
+        {
+            if (!playing || paused) return;
+            pausedPosition = Position();
+            paused = true;
+        }
+
+        public void UnPause()
+        {
+            if (!playing || !paused) return;
+            paused = false;
+            Rebase(pausedPosition);
+        }
+
+        protected override void EnabledChanged()
+        {
+            if (!enabledValue) Stop();
+            else if (isActiveAndEnabled) PlayOnEnable();
+        }
+
+        internal override void LiveChanged(bool live)
+        {
+            if (!live) Stop();
+            else if (enabledValue) PlayOnEnable();
+        }
+
+        void PlayOnEnable() { if (playOnAwakeValue && clipValue != null) Play(); }
+    }
+}

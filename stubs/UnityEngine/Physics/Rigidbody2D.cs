@@ -1,0 +1,119 @@
+// Stand-in for the Unity engine's Rigidbody2D (UnityEngine): values kept, position/rotation read and write the
+// transform, forces change velocity by their formulas; nothing is simulated.
+using System;
+
+namespace UnityEngine
+{
+    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+    public enum ForceMode2D { Force = 0, Impulse = 1 }
+    [Flags]
+    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
+
+    public sealed class Rigidbody2D : Component
+    {
+        [SerializeField] RigidbodyType2D bodyTypeValue = RigidbodyType2D.Dynamic;
+        [SerializeField] float massValue = 1f;
+        [SerializeField] float dragValue;
+        [SerializeField] float angularDragValue = 0.05f;
+        [SerializeField] float gravityScaleValue = 1f;
+        [SerializeField] bool simulatedValue = true;
+        [SerializeField] RigidbodyConstraints2D constraintsValue;
+        [SerializeField] Vector2 centerOfMassValue;
+        [SerializeField] float inertiaValue = -1f;
+
+        Vector2 velocityValue;
+        float angularVelocityValue;
+        bool sleeping;
+
+        public Vector2 velocity { get { return velocityValue; } set { velocityValue = value; } }
+        public float angularVelocity { get { return angularVelocityValue; } set { angularVelocityValue = value; } }
+        public RigidbodyType2D bodyType { get { return bodyTypeValue; } set { bodyTypeValue = value; } }
+        public bool isKinematic
+        {
+            get { return bodyTypeValue == RigidbodyType2D.Kinematic; }
+            set { bodyTypeValue = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+        }
+        public float mass { get { return massValue; } set { massValue = Mathf.Max(value, 0.0001f); } }
+        public float drag { get { return dragValue; } set { dragValue = value; } }
+        public float angularDrag { get { return angularDragValue; } set { angularDragValue = value; } }
+        public float gravityScale { get { return gravityScaleValue; } set { gravityScaleValue = value; } }
+        public bool simulated { get { return simulatedValue; } set { simulatedValue = value; } }
+        public RigidbodyConstraints2D constraints { get { return constraintsValue; } set { constraintsValue = value; } }
+        public bool freezeRotation
+        {
+            get { return (constraintsValue & RigidbodyConstraints2D.FreezeRotation) != 0; }
+            set { constraintsValue = value ? constraintsValue | RigidbodyConstraints2D.FreezeRotation : constraintsValue & ~RigidbodyConstraints2D.FreezeRotation; }
+        }
+        public Vector2 centerOfMass { get { return centerOfMassValue; } set { centerOfMassValue = value; } }
+        public Vector2 worldCenterOfMass { get { return transform.TransformPoint(new Vector3(centerOfMassValue.x, centerOfMassValue.y, 0f)); } }
+
+        // The rotational inertia: set, or from the attached colliders' shapes (a solid disc or box of this mass).
+        public float inertia
+        {
+            get
+            {
+                if (inertiaValue >= 0f) return inertiaValue;
+                foreach (Collider2D c in GetComponentsInChildren<Collider2D>())
+                {
+                    if (c.attachedRigidbody != this) continue;
+                    if (c is CircleCollider2D circle) { float r = circle.radius * circle.ScaleForRadius; return 0.5f * massValue * r * r; }
+                    Bounds b = c.bounds;
+                    return massValue * (b.size.x * b.size.x + b.size.y * b.size.y) / 12f;
+                }
+                return massValue;
+            }
+            set { inertiaValue = value; }
+        }
+
+        public Vector2 position
+        {
+            get { return transform.position; }
+            set { Vector3 p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); }
+        }
+        public float rotation
+        {
+            get { return transform.eulerAngles.z; }
+            set { Vector3 e = transform.eulerAngles; transform.rotation = Quaternion.Euler(e.x, e.y, value); }
+        }
+
+        public void MovePosition(Vector2 position) { this.position = position; }
+        public void MoveRotation(float angle) { rotation = angle; }
+
+        public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
+        public void AddForce(Vector2 force, ForceMode2D mode)
+        {
+            if (bodyTypeValue != RigidbodyType2D.Dynamic || !simulatedValue) return;
+            Vector2 dv = force / massValue;
+            if (mode == ForceMode2D.Force) dv *= Time.fixedDeltaTime;
+            if ((constraintsValue & RigidbodyConstraints2D.FreezePositionX) != 0) dv.x = 0f;
+            if ((constraintsValue & RigidbodyConstraints2D.FreezePositionY) != 0) dv.y = 0f;
+            velocityValue += dv;
+            sleeping = false;
+        }
+
+        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
+        {
+            if (bodyTypeValue != RigidbodyType2D.Dynamic || !simulatedValue) return;
+            AddForce(force, mode);
+            Vector2 r = position - worldCenterOfMass;
+            AddTorque(r.x * force.y - r.y * force.x, mode);
+        }
+
+        // Torque in N·m; angular velocity in degrees per second.
+        public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
+        {
+            if (bodyTypeValue != RigidbodyType2D.Dynamic || !simulatedValue) return;
+            if ((constraintsValue & RigidbodyConstraints2D.FreezeRotation) != 0) return;
+            float i = inertia;
+            if (i <= 0f) return;
+            float dw = torque / i;
+            if (mode == ForceMode2D.Force) dw *= Time.fixedDeltaTime;
+            angularVelocityValue += dw * Mathf.Rad2Deg;
+            sleeping = false;
+        }
+
+        public void Sleep() { sleeping = true; }
+        public void WakeUp() { sleeping = false; }
+        public bool IsSleeping() { return sleeping; }
+    }
+}
