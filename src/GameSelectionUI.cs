@@ -124,9 +124,8 @@ public class GameSelectionUI : MonoBehaviour
             }
             else if(miniGameWindow == selectedMiniGameWindow)
             {
-                // A second tap on a locked game shows the wagon splash once; with the splash
-                // already open, the tap goes on to start the game.
-                if (miniGameWindow.IsLocked && !wagonSplashOverlay.activeSelf)
+                // A second tap on a locked game shows the wagon splash, however often it is tapped.
+                if (miniGameWindow.IsLocked)
                 {
                     ShowWagonSplash(miniGameWindow.wagon.name);
                 }

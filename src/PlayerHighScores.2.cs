@@ -45,6 +45,7 @@ public class PlayerHighScores
                     if (score > entrys[i].highScore)
                     {
                         entrys[i].highScore = score;
+                        FirebaseConnection.Instance.SetMiniGameHighScore(miniGameName, score);
                         isNewHighScore = true;
                     }
 
@@ -59,8 +60,6 @@ public class PlayerHighScores
                 //First time playing this game
                 entrys.Add(new MiniGameHighScore(miniGameName, score));
 
-				// Only a first-time entry is sent online here; beating an existing score updates
-				// the list and returns true without this call.
 				FirebaseConnection.Instance.SetMiniGameHighScore(miniGameName, score);
 
                 isNewHighScore = true;

@@ -85,13 +85,19 @@ public class StoreBuyPopup : MonoBehaviour
 
             storeMenuManager.SetTicketText();
 
-            // Assumes buyable entries are avatar items; a taunt entry casts to null and throws on
-            // the next line.
             AvatarItem avatarItem = storeEntry.item as AvatarItem;
-            // Clears the old equipped icon of this type before Equip adds the new one to
-            // equippedIcons.
-            storeIcon.UpdateAnyEquippedIconsOfSameAvatarItemType(avatarItem.type, storeEntry.id);
-            storeIcon.Equip(storeEntry);
+            if (avatarItem != null)
+            {
+                // Clears the old equipped icon of this type before Equip adds the new one to
+                // equippedIcons.
+                storeIcon.UpdateAnyEquippedIconsOfSameAvatarItemType(avatarItem.type, storeEntry.id);
+                storeIcon.Equip(storeEntry);
+            }
+            else
+            {
+                storeIcon.ownedUI.SetActive(true);
+                storeIcon.notOwnedUI.SetActive(false);
+            }
 
             AnimalAnalytics.OnPurchadedStoreItem(storeEntry.item.name, storeEntry.price);
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Application: the data path (a folder a test can set), the app's
-// identity, opened URLs recorded, Quit recorded and the prefs flushed as the engine does.
+// identity, opened URLs recorded, Quit recorded and the prefs flushed as the engine does; the device's
+// focus and pause messages sent when a test says so.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,11 +15,12 @@ namespace UnityEngine
     {
         static string dataPath;
 
-        /// <summary>Settable in the stand-in, so a test keeps its save data in a folder of its own.</summary>
+        /// <summary>Settable in the stand-in, so a test keeps its save data in a folder of its own. A new folder is a
+        /// new device: the prefs and the game's lazily made singletons start anew from it.</summary>
         public static string persistentDataPath
         {
             get { return dataPath ?? (dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PartyGameStandIn")); }
-            set { dataPath = value; PlayerPrefs.Reload(); }
+            set { dataPath = value; PlayerPrefs.Reload(); EngineLoop.RestartGameSingletons(); }
         }
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
@@ -46,6 +48,16 @@ namespace UnityEngine
             HasQuit = true;
             foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>()) EngineLoop.CallMessage(mb, "OnApplicationQuit");
             PlayerPrefs.Save();
+        }
+
+        /// <summary>Stand-in only: the app loses or regains focus, or is paused or resumed, as the device does it:
+        /// OnApplicationFocus / OnApplicationPause on every script.</summary>
+        public static void SendFocus(bool hasFocus) { Send("OnApplicationFocus", hasFocus); }
+        public static void SendPause(bool paused) { Send("OnApplicationPause", paused); }
+
+        static void Send(string message, bool value)
+        {
+            foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>()) EngineLoop.CallMessage(mb, message, value);
         }
 
         internal static void Reset()

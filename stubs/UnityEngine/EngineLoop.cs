@@ -110,7 +110,13 @@ namespace UnityEngine
 
         // A fresh launch starts the scripts' static state anew, as the engine's domain reload does:
         // every static field of the game's types back to its initial value.
-        static void ResetGameStatics()
+        static void ResetGameStatics() { ResetGameStatics(false); }
+
+        // Only the holders of lazily made singletons (types whose static fields are all readonly): a new data folder
+        // is a new device, so they start anew from it (Application.persistentDataPath).
+        internal static void RestartGameSingletons() { ResetGameStatics(true); }
+
+        static void ResetGameStatics(bool singletonHoldersOnly)
         {
             Assembly self = typeof(EngineLoop).Assembly;
             foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
@@ -121,12 +127,27 @@ namespace UnityEngine
                 foreach (Type type in asm.GetTypes())
                 {
                     if (type.ContainsGenericParameters) continue;
-                    FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray();
-                    if (fields.Length == 0) continue;
-                    foreach (FieldInfo f in fields) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                    type.TypeInitializer?.Invoke(null, null);
+                    FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral).ToArray();
+                    if (fields.Length == 0 || (singletonHoldersOnly && !fields.All(f => f.IsInitOnly))) continue;
+                    foreach (FieldInfo f in fields) if (!f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                    RerunTypeInitializer(type);
                 }
             }
+        }
+
+        // Runs a type's static initializer again (its field initializers; a lazy singleton's holder makes a new
+        // instance). ConstructorInfo.Invoke on a type initializer only makes sure it ran once, so it is called directly.
+        internal static void RerunTypeInitializer(Type type)
+        {
+            ConstructorInfo cctor = type.TypeInitializer;
+            if (cctor == null) return;
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            var rerun = new System.Reflection.Emit.DynamicMethod("rerun_cctor", null, Type.EmptyTypes, type.Module, true);
+            System.Reflection.Emit.ILGenerator il = rerun.GetILGenerator();
+            il.Emit(System.Reflection.Emit.OpCodes.Call, cctor);
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            try { ((Action)rerun.CreateDelegate(typeof(Action)))(); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
         static void Frame()

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's JsonUtility: public and [SerializeField] fields of the object and
 // of nested [Serializable] types, arrays and List<T>; enums as numbers; object references by name
-// are not serialized (null).
+// are not serialized (null). While Resources reads a data asset, an object field given inline as an
+// object naming its class ("m_Script", and "m_Name") is read as a sub-asset of that data asset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +14,8 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
+        [ThreadStatic] internal static bool readingAsset;
+
         public static string ToJson(object obj) { return ToJson(obj, false); }
         public static string ToJson(object obj, bool prettyPrint)
         {
@@ -77,7 +80,7 @@ namespace UnityEngine
 
         static object Read(JsonNode node, Type type, object existing)
         {
-            if (typeof(Object).IsAssignableFrom(type)) return existing;
+            if (typeof(Object).IsAssignableFrom(type)) return readingAsset && node is JsonObject sub && sub["m_Script"] != null ? ReadSubAsset(sub, type) : existing;
             if (node == null) return type.IsValueType ? Activator.CreateInstance(type) : (type == typeof(string) ? null : existing);
             if (type == typeof(string)) return node.GetValue<JsonElement>().ValueKind == JsonValueKind.String ? node.GetValue<string>() : node.ToJsonString();
             if (type.IsEnum) return Enum.ToObject(type, node.GetValue<JsonElement>().ValueKind == JsonValueKind.String ? Enum.Parse(type, node.GetValue<string>()) : node.GetValue<long>());
@@ -104,6 +107,17 @@ namespace UnityEngine
             }
             object obj = existing ?? Activator.CreateInstance(type, true);
             return Fill(obj, node);
+        }
+
+        static Object ReadSubAsset(JsonObject o, Type type)
+        {
+            Type t = Resources.FindType(o["m_Script"].GetValue<string>());
+            if (t == null || !type.IsAssignableFrom(t) || !typeof(ScriptableObject).IsAssignableFrom(t)) return null;
+            var asset = ScriptableObject.CreateInstance(t, false);
+            Fill(asset, o);
+            if (o["m_Name"] != null) asset.name = o["m_Name"].GetValue<string>();
+            ScriptableObject.Enable(asset);
+            return asset;
         }
     }
 }

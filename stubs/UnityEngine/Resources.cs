@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine's Resources: what the host registered for a path (prefabs), else a
-// data asset from the game's Resources folder (JSON whose "m_Script" names its ScriptableObject
-// class), else a blank placeholder of the asked type named after the path (missing art, sounds).
+// Stand-in for the Unity engine's Resources: what the host registered for a path (prefabs; a
+// component type asked of a prefab gives its root's component), else a data asset from the game's
+// Resources folder (JSON whose "m_Script" names its ScriptableObject class; the objects it holds
+// inline with their own "m_Script" are its sub-assets), else a blank placeholder of the asked type
+// named after the path (missing art, sounds).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +22,7 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             if (EngineLoop.resources.TryGetValue(path, out Object registered))
-                return type.IsInstanceOfType(registered) ? registered : null;
+                return type.IsInstanceOfType(registered) ? registered : (registered as GameObject)?.GetComponent(type);
             string key = type.FullName + ":" + path;
             if (loaded.TryGetValue(key, out Object cached) && cached) return cached;
             Object result = LoadAsset(path, type) ?? Placeholder(path, type);
@@ -53,7 +55,9 @@ namespace UnityEngine
             Type assetType = className == null ? type : FindType(className);
             if (assetType == null || !type.IsAssignableFrom(assetType)) return null;
             var asset = ScriptableObject.CreateInstance(assetType, false);
-            JsonUtility.FromJsonOverwrite(json, asset);
+            JsonUtility.readingAsset = true;
+            try { JsonUtility.FromJsonOverwrite(json, asset); }
+            finally { JsonUtility.readingAsset = false; }
             asset.name = Path.GetFileName(path);
             ScriptableObject.Enable(asset);
             return asset;
