@@ -127,9 +127,9 @@ public class BettingBoard : MonoBehaviour
     {
         if(toggleGroup != null)
         {
-            // ActiveToggles returns only toggles that are on, so unselected colours are not
-            // locked.
-            IEnumerable<Toggle> toggles = toggleGroup.ActiveToggles();
+            // Every colour toggle under the group, not only the one that is on, so the colour bet
+            // cannot change while locked.
+            IEnumerable<Toggle> toggles = toggleGroup.GetComponentsInChildren<Toggle>();
             foreach (Toggle tog in toggles)
             {
                 tog.interactable = !lockToggles;

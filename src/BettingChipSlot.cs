@@ -67,13 +67,13 @@ public class BettingChipSlot : MonoBehaviour
     public void RemoveChipFromSlot(bool report = true)
     {
         // Silent removal skips both the bet report and the wheel sync.
+        slotIsEmpty = true;
         if (report)
         {
             bettingBoard.ReportPlayerBet();
             if (bettingBoard.IsPlayersBettingBoard())
                 FortuneWheel.Instance.OnPlayerDeselectedSymbol(chip.Symbol);
         }
-        slotIsEmpty = true;
         chip.Enable(false);
     }
 

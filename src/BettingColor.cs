@@ -70,7 +70,7 @@ public class BettingColor : MonoBehaviour
         Vector3 msgPos = rectTfm.position + Vector3.up * 0.5f;
         var seq = DOTween.Sequence()
             .Append(rectTfm.DOPunchPosition(Vector3.up * -15f, duration: 0.75f))
-            .InsertCallback(0.25f, () => ScoreCounter.ShowMessageAtPosition(msgPos, msg, movingText: false, shouldFadeOut: true, size: ScoreTextSize.ExtraLarge))
+            .InsertCallback(0.25f, () => ScoreCounter.ShowMessageAtPosition(msgPos, msg, isNegativeMessage: false, longDuration: true, textSize: ScoreTextSize.ExtraLarge))
             .AppendCallback(() => onComplete());
 
         seq.Play();

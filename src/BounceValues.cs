@@ -27,7 +27,7 @@ public class BounceValues {
 	public static string ManyElephantsBonusName = "The 5th Elephant!";
 	public static int ManyElephantsBonusRequirement = 5;
 	/// <summary>
-	/// This static flag keeps its value across rounds unless something clears it.
+	/// Set once the bonus is paid; ElephantSpawner.Initialize clears it for each round.
 	/// </summary>
 	public static bool ManyElephantsBonusClaimed;
 	public static int ManyElephantsBonusValue = 150;

@@ -101,8 +101,7 @@ public class CatchUpTable : MonoBehaviour
         }
         else 
         {
-            // Paused rather than stopped, so particles already emitted freeze in place.
-            spillParticles[(int)topping].Pause();
+            spillParticles[(int)topping].Stop();
         }
     }
 

@@ -257,12 +257,12 @@ public class CrossPromo : MonoBehaviour{
     }
 
     /// <summary>
-    /// True whenever the ID differs from the last one opened. For example, stored "" and current
-    /// "spring" give true, and equal IDs give false.
+    /// True when the ID is set and differs from the last one opened. For example, stored "" and
+    /// current "spring" give true, and equal IDs or an empty ID give false.
     /// </summary>
     bool IsNewNotification(string notificationID)
     {
-        if (!string.IsNullOrEmpty(notificationPPKey))
+        if (!string.IsNullOrEmpty(notificationID))
         {
             string lastStoredNotification = PlayerPrefs.GetString(notificationPPKey, string.Empty);
             return notificationID != lastStoredNotification;
@@ -272,7 +272,7 @@ public class CrossPromo : MonoBehaviour{
     }
 
     /// <summary>
-    /// Downloads only when the URL differs from the stored one and no cached file exists. Otherwise
+    /// Downloads when the URL differs from the stored one or no cached file exists. Otherwise
     /// it loads the cached file, and a null load keeps the default image.
     /// </summary>
     IEnumerator LoadOverrideIcon(string iconUrl)
@@ -281,7 +281,7 @@ public class CrossPromo : MonoBehaviour{
         
         bool alreadyHaveIcon = (!string.IsNullOrEmpty(overrideIconUrl) && overrideIconUrl.Equals(iconUrl));
         
-        if (!alreadyHaveIcon && !WonderIO.FileExists(overrideIconFileName))
+        if (!alreadyHaveIcon || !WonderIO.FileExists(overrideIconFileName))
         {
             Debug.Log("Downloading XP icon from: " + iconUrl);
             WWW www = new WWW(iconUrl);
@@ -310,6 +310,7 @@ public class CrossPromo : MonoBehaviour{
             Texture2D cachedIcon = WonderIO.LoadImage(overrideIconFileName);
             if (cachedIcon != null)
             {
+                ShowButtonIfSceneIsInStartState();
                 OverrideButtonImage(cachedIcon);
             }
         }

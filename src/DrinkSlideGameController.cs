@@ -38,8 +38,7 @@ public class DrinkSlideGameController : MiniGameController {
             instance = this;
         }
 
-        // Friction is always reset to zero afterwards, not to the material's starting value.
-        initialFrictionAmount = 0f;                
+        initialFrictionAmount = tablePhysicalMat.dynamicFriction;
 
         drinks = new ObjectPool();
 

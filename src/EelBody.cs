@@ -215,9 +215,9 @@ public class EelBody : MonoBehaviour
         // The step can cross zero up to the far bound; for example at X = 1.5 it is at most 3.5,
         // reaching -2.
         float maxStepPosible = Mathf.Abs(turnTowardsX) + maxX;
-        // previousStep is never assigned here, so it stays 0 and the minimum step is always 0.5.
         float min = previousStep > .5f ? 0f : .5f; //Ensure possibility for eel to step on its own tracks
         float rndStep = Random.Range(min, maxStepPosible);
+        previousStep = rndStep;
 
         float targetTryOne = turnTowardsX + rndStep;
         float targetTryTwo = turnTowardsX - rndStep;

@@ -40,6 +40,7 @@ public class ElephantSpawner : MonoBehaviour
 	{
 		if(hasInitialized == false)
 		{
+			BounceValues.ManyElephantsBonusClaimed = false;
 			Spawn();
 			// A second elephant follows four seconds after the first.
 			Invoke("Spawn", 4);

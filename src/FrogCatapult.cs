@@ -87,9 +87,9 @@ public class FrogCatapult : MonoBehaviour
                 .SetEase(Ease.OutBack));
             // Reset runs only after the button press and the arm swing have both finished.
             throwSequence.AppendCallback(Reset);
-            // The frog is released a third of the way into the swing, counted from the sequence
-            // start, so it overlaps the button press; for force 1 that is 0.05 s.
-            throwSequence.InsertCallback(throwDuration / 3f, delegate
+            // The frog is released a third of the way into the swing, after the 0.1 s button
+            // press; for force 1 that is at 0.15 s.
+            throwSequence.InsertCallback(0.1f + throwDuration / 3f, delegate
             { 
                 AudioCollection.PlayRandomSoundFromCollection( "Wooshes", 1f );
                 loadedFrog.AddForce(force);

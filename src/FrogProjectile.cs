@@ -51,9 +51,8 @@ public class FrogProjectile : MonoBehaviour {
 		float minForce = 500;
 		float maxForce = 800;
 
-		// The input is a 0..1 charge: 0 gives 500 and 1 gives 1300, so the range runs up to min
-		// plus max, not up to 800.
-		force = minForce + (maxForce * force);
+		// The input is a 0..1 charge: 0 gives 500 and 1 gives 800.
+		force = minForce + ((maxForce - minForce) * force);
 
 		Vector3 forceVector = new Vector3(0, 1.0f, 0.5f) * force;
 

@@ -147,9 +147,8 @@ public class GameManager : NetworkManager
 		if (go != null) 
 		{
 			int index = _gameSelectors.IndexOf (go);
-			if (index == indexOfCurrentGameSelector && index != 0) {
-				indexOfCurrentGameSelector--;			
-			}
+			//UpdateGameSelector below moves on one: step back so the selector keeps the turn, or the next takes it if the selector left
+			indexOfCurrentGameSelector -= index < indexOfCurrentGameSelector ? 2 : 1;
 			Destroy (go);
 			
 			_players.Remove (go);
@@ -816,7 +815,7 @@ public class GameManager : NetworkManager
 		{
 			if(_players[i] != null)
 			{
-				if(i != indexOfCurrentGameSelector)
+				if(!_players[i].IsGameSelector())
 				{
 					_players[i].CallRpcSetNextMiniGame(_selectedGameButtonIndex);
 				}

@@ -46,11 +46,12 @@ public class GooglyEyes : MonoBehaviour {
     }
 
 	/// <summary>
-	/// Switches to Manual so Update does not override the direction on the next frame. Any specific
-	/// target set earlier is still applied in Manual mode and will win over this direction.
+	/// Switches to Manual and clears any specific target, so Update does not override the
+	/// direction on the next frame.
 	/// </summary>
 	public void LookAtDirection(Vector2 direction) {
 		SetEyeBehaviour(EyeBehaviour.Manual);
+		specificEyeTarget = null;
 		for (int i = 0; i < pupils.Length; i++) {
 			pupils [i].LookAtDirection(direction);
 		}

@@ -105,6 +105,7 @@ public class HotdogWagon : MonoBehaviour, IPoolable
             else if (zPosition >= 3.0f && !hasScoredHotdog)
             {
                 hasScoredHotdog = true;
+                HandleTimeOutEvent();
                 EvaluateHotDog();
                 order.MoveOut();
             }

@@ -239,7 +239,7 @@ public class IceBlockSpawner : MonoBehaviour
                 }
             }
 
-            ScoreCounter.UpdateCounter(builtBlocks.Count - 1, false, false);
+            ScoreCounter.UpdateCounter(1, false, false);
             ScoreCounter.ShowScoreNotificationAtPosition(new Vector3(builtBlocks[builtBlocks.Count-1].transform.position.x, builtBlocks[builtBlocks.Count - 1].transform.position.y + 1.0f, builtBlocks[builtBlocks.Count - 1].transform.position.z), ScoreTextSize.Medium);
         }
     }

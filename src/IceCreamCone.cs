@@ -223,7 +223,7 @@ public class IceCreamCone : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 			if (count == 0)
 				break;
 
-			for (int j = 0; j < _overlapHits.Length; j++)
+			for (int j = 0; j < count; j++)
 			{
 				if (_overlapHits[j] != null)
 				{

@@ -289,10 +289,10 @@ public class IceSwirlManager : MiniGameController
 
         if (iceSwirlHeight >= 5)
         {
-            Debug.Log("iceSwirlHeight: " + iceSwirlHeight + " iceSwirlHeight-5:" + (iceSwirlHeight -5) + " heightScore: " + heightScores[iceSwirlHeight - 5]);
+            Debug.Log("iceSwirlHeight: " + iceSwirlHeight + " iceSwirlHeight-5:" + (iceSwirlHeight -5));
             int heightBonus;
             // Heights above the table's reach use the top entry, 250.
-            if (iceSwirlHeight <= heightScores.Length)
+            if (iceSwirlHeight - 5 < heightScores.Length)
             {
                 heightBonus = heightScores[iceSwirlHeight - 5];
             }
@@ -315,8 +315,8 @@ public class IceSwirlManager : MiniGameController
 
         int maxLevel = levelDatas.levels.Count - 1;
         currentLevel++;
-        // The level at maxLevel is never played; reaching it ends the cycle.
-        if (currentLevel != maxLevel)
+        // Going past maxLevel ends the cycle.
+        if (currentLevel <= maxLevel)
         {
             level = levelDatas.levels[currentLevel];
             levelSwirlNodes = levelDatas.levels[currentLevel].nrSwirlNodes;

@@ -138,13 +138,13 @@ public class Jaw : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
         {
             eater.state = Eater.State.Wait;
             waitingToSwallow = true;
-            dragged = false;
             timer = 0;
         }
         else
         {
             eater.state = Eater.State.Burp;
         }
+        dragged = false;
     }
 
     void OnDestroy(){

@@ -362,7 +362,7 @@ public class Player : NetworkBehaviour {
             AttachToMiniGameUI();
         }
 
-        if (nrPlayers > 0 && nrPlayers >= Network.maxConnections) {
+        if (nrPlayers > 0 && nrPlayers < NetworkManager.singleton.maxConnections) {
             for (int i = nrPlayers; i < NetworkManager.singleton.maxConnections; i++) {
                 _miniGameUI.endGameScoreEntrys[i].gameObject.SetActive(false);
             }

@@ -20,6 +20,7 @@ public class ScreenSlobber : MonoBehaviour {
     private void Awake() {
         instance = this;
         salivaSplatPool = new ObjectPool();
+        salivaSeaOrgPos = salivaSeaTargetPos = salivaSea.localPosition;
         // The spawn area is in viewport space and covers the full width and the lower 80 percent
         // of the height.
         salivaSpawnRect = new Rect(Vector2.zero, new Vector3(1.0f, 0.8f));

@@ -14,7 +14,7 @@ public class TargetSpawningLayer : MonoBehaviour {
 
 	/// <summary>
 	/// Static, so every spawning layer in the scene shares one pool per target type and recycled
-	/// targets can be reused by any layer.
+	/// targets can be reused by any layer; cleared when the layers are destroyed with their scene.
 	/// </summary>
 	static Dictionary<ShootingTargetType,ObjectPool> objectPools = null;
 
@@ -252,6 +252,10 @@ public class TargetSpawningLayer : MonoBehaviour {
 		if( returnToPool ) {
 			objectPools[target.targetType].AddObjectToPool(target);
 		}
+	}
+
+	void OnDestroy() {
+		objectPools = null;
 	}
 
 }

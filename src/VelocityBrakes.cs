@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// maximumMagnitude is unused; the speed cap is 6 units per second.
+/// Caps each axis of the speed at maximumMagnitude's x and y, in units per second.
 /// </summary>
 public class VelocityBrakes : MonoBehaviour
 {
@@ -16,6 +16,6 @@ public class VelocityBrakes : MonoBehaviour
 
 	void Update()
 	{
-		mRigidbody.velocity = Vector2.ClampMagnitude(mRigidbody.velocity, 6);
+		mRigidbody.velocity = Vector2.Max(-maximumMagnitude, Vector2.Min(mRigidbody.velocity, maximumMagnitude));
 	}
 }

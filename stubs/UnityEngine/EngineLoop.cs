@@ -130,10 +130,14 @@ namespace UnityEngine
                     FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral).ToArray();
                     if (fields.Length == 0 || (singletonHoldersOnly && !fields.All(f => f.IsInitOnly))) continue;
                     foreach (FieldInfo f in fields) if (!f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                    RerunTypeInitializer(type);
+                    // A holder met for the first time has its initializer run now, once.
+                    if (initialized.Add(type) && fields.All(f => f.IsInitOnly)) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    else RerunTypeInitializer(type);
                 }
             }
         }
+
+        static readonly HashSet<Type> initialized = new HashSet<Type>();
 
         // Runs a type's static initializer again (its field initializers; a lazy singleton's holder makes a new
         // instance). ConstructorInfo.Invoke on a type initializer only makes sure it ran once, so it is called directly.
