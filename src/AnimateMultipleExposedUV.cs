@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Exposes the tiling and offset of several textures of its renderer's material (the "_ST"
-/// vectors: tiling in xy, offset in zw), read and written through the renderer's property block.
-/// Each starts from the material's own tiling and offset.
+/// Exposes the tiling and offset vectors of several textures of its renderer's material (the
+/// "_ST" properties the callers name: tiling in xy, offset in zw), read and written through the
+/// renderer's property block. Each starts from the material's own tiling and offset.
 /// </summary>
 public class AnimateMultipleExposedUV : MonoBehaviour {
 
@@ -14,14 +14,14 @@ public class AnimateMultipleExposedUV : MonoBehaviour {
     private MaterialPropertyBlock propertyBlock;
     private HashSet<string> seededProperties = new HashSet<string>();
 
-    public Vector4 GetTexturePropertyBlock (string textureName) {
-        ReadPropertyBlock(textureName);
-        return propertyBlock.GetVector(textureName + "_ST");
+    public Vector4 GetTexturePropertyBlock (string propertyName) {
+        ReadPropertyBlock(propertyName);
+        return propertyBlock.GetVector(propertyName);
     }
 
-    public void SetTexturePropertyBlock (string textureName, Vector4 tilingAndOffset) {
-        ReadPropertyBlock(textureName);
-        propertyBlock.SetVector(textureName + "_ST", tilingAndOffset);
+    public void SetTexturePropertyBlock (string propertyName, Vector4 tilingAndOffset) {
+        ReadPropertyBlock(propertyName);
+        propertyBlock.SetVector(propertyName, tilingAndOffset);
         mRenderer.SetPropertyBlock(propertyBlock);
     }
 
@@ -29,7 +29,7 @@ public class AnimateMultipleExposedUV : MonoBehaviour {
     /// Reads the renderer's block into propertyBlock, giving a texture the material's values the
     /// first time it is asked for.
     /// </summary>
-    private void ReadPropertyBlock (string textureName) {
+    private void ReadPropertyBlock (string propertyName) {
         if (mRenderer == null) {
             mRenderer = GetComponent<Renderer>();
             propertyBlock = new MaterialPropertyBlock();
@@ -37,11 +37,12 @@ public class AnimateMultipleExposedUV : MonoBehaviour {
 
         mRenderer.GetPropertyBlock(propertyBlock);
 
-        if (seededProperties.Add(textureName)) {
+        if (seededProperties.Add(propertyName)) {
+            string textureName = propertyName.Substring(0, propertyName.Length - "_ST".Length);
             Material material = mRenderer.sharedMaterial;
             Vector2 tiling = material != null ? material.GetTextureScale(textureName) : Vector2.one;
             Vector2 offset = material != null ? material.GetTextureOffset(textureName) : Vector2.zero;
-            propertyBlock.SetVector(textureName + "_ST", new Vector4(tiling.x, tiling.y, offset.x, offset.y));
+            propertyBlock.SetVector(propertyName, new Vector4(tiling.x, tiling.y, offset.x, offset.y));
             mRenderer.SetPropertyBlock(propertyBlock);
         }
     }

@@ -267,13 +267,13 @@ public class TurtleTroubleRabbit : MonoBehaviour
         // sequence.
         if (state.Equals(State.JUMPING) || state.Equals(State.READY) || state.Equals(State.SLIDINGOFF))
         {
-            state = State.RECOVERING;
             Unparent();
             if (state.Equals(State.JUMPING))
             {
                 if (!!lastParent)
                     gameObject.transform.SetParent(lastParent);
             }
+            state = State.RECOVERING;
             // Dive: sink in z, jump to the respawn point below the screen, then return to z 0
             // before the respawn delay.
             Sequence dive = DOTween.Sequence();
