@@ -147,7 +147,8 @@ public class GameManager : NetworkManager
 		if (go != null) 
 		{
 			int index = _gameSelectors.IndexOf (go);
-			//UpdateGameSelector below moves on one: step back so the selector keeps the turn, or the next takes it if the selector left
+			// UpdateGameSelector below moves the turn on by one: step back so the selector keeps it,
+			// or the next player takes it when the selector left.
 			indexOfCurrentGameSelector -= index < indexOfCurrentGameSelector ? 2 : 1;
 			Destroy (go);
 			

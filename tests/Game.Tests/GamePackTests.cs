@@ -48,15 +48,7 @@ public class GamePackTests
 
     static int AskedCount { get { lock (Asked) return Asked.Count; } }
 
-    static GameObject Go(GameObject parent, string name, bool active = true)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        go.SetActive(active);
-        return go;
-    }
-
-    static T Add<T>(GameObject parent, string name) where T : Component { return Go(parent, name).AddComponent<T>(); }
+    static T Add<T>(GameObject parent, string name) where T : Component { return MiniGameFrame.Child(parent, name).AddComponent<T>(); }
     static Button Btn(GameObject parent, string name) { return Add<Button>(parent, name); }
     static void Tap(string name) { PointerEvents.Click(GameObject.Find(name)); EngineLoop.Step(); }
 
@@ -107,32 +99,32 @@ public class GamePackTests
     {
         Launch();
         new GameObject("IAPManagerInitializer").AddComponent<IAPManagerInitializer>();
-        window = Go(null, "BuyWindow", false);
-        GameObject p = Go(Go(window, "Panel"), "Popup");
+        window = MiniGameFrame.Child(null, "BuyWindow", false);
+        GameObject p = MiniGameFrame.Child(MiniGameFrame.Child(window, "Panel"), "Popup");
         var popup = p.AddComponent<IAPPopup>();
         popup.packageToBuy = IAPPackage.Package1;
-        popup.noStoreConnectionPopup = Go(p, "NoStoreConnection", false);
+        popup.noStoreConnectionPopup = MiniGameFrame.Child(p, "NoStoreConnection", false);
         popup.buyButton = Btn(p, "Buy").gameObject.AddComponent<BuyGamePackButton>();
         Add<Text>(popup.buyButton.gameObject, "Label");
         popup.buyButton.restoreButton = Btn(p, "Restore");
-        GameObject wagon = Go(p, "Package1");
+        GameObject wagon = MiniGameFrame.Child(p, "Package1");
         wagon.AddComponent<MiniGameWagon>().gamePack = IAPPackage.Package1;
         games = MiniGameData.Instance.GetAllMiniGamesInPackage(IAPPackage.Package1).Select(e =>
         {
-            GameObject g = Go(wagon, e.sceneName);
+            GameObject g = MiniGameFrame.Child(wagon, e.sceneName);
             Btn(g, "Button");
             var w = g.AddComponent<MiniGameWagonWindow>();
-            w.lockedGraphics = Go(g, "Locked");
+            w.lockedGraphics = MiniGameFrame.Child(g, "Locked");
             return w;
         }).ToArray();
-        GameObject open = Go(null, "OpenBuyWindow", false);
+        GameObject open = MiniGameFrame.Child(null, "OpenBuyWindow", false);
         open.AddComponent<OpenBuyWindowButton>();
         ParentalGate gate = Gate();
         open.AddComponent<Button>().onClick.AddPersistentListener(gate, "DoAgeVerification");
         gate._onUnlockedGate.AddPersistentListener(window, "SetActive", true);
         open.SetActive(true);
-        GameObject own = Go(null, "MyWagon", false);
-        Go(own, "Pack");
+        GameObject own = MiniGameFrame.Child(null, "MyWagon", false);
+        MiniGameFrame.Child(own, "Pack");
         var packWagon = own.AddComponent<PackageWagon>();
         packWagon.gamePackage = IAPPackage.Package1;
         own.SetActive(true);
@@ -185,20 +177,20 @@ public class GamePackTests
         a.avatarNameUITransform = Add<RectTransform>(a.gameObject, "NameUI");
         a.playerNameText = Add<Text>(a.gameObject, "Name");
         a.playerLevelText = Add<Text>(a.gameObject, "Level");
-        GameObject rig = Go(a.gameObject, "Rig");
+        GameObject rig = MiniGameFrame.Child(a.gameObject, "Rig");
         rig.AddComponent<AvatarMapper>().avatarShaderBuddy = rig.AddComponent<AvatarShaderBuddyRecolorRGB>();
         rig.AddComponent<AvatarAnimator>();
         EngineLoop.RegisterScene(Scenes.GameSelection, () =>
         {
-            GameObject menu = Go(null, "CircleMenu", false);
-            Transform content = menu.AddComponent<CircleMenu>().content = Go(menu, "Content").transform;
-            Go(Go(content.gameObject, "Slot"), "Holder");
+            GameObject menu = MiniGameFrame.Child(null, "CircleMenu", false);
+            Transform content = menu.AddComponent<CircleMenu>().content = MiniGameFrame.Child(menu, "Content").transform;
+            MiniGameFrame.Child(MiniGameFrame.Child(content.gameObject, "Slot"), "Holder");
             menu.SetActive(true);
             var ui = new GameObject("GameSelectionUI").AddComponent<GameSelectionUI>();
-            ui.youSelectingGame = ui.someoneElseSelectingGame = ui.gamesOverlay = Go(ui.gameObject, "Selecting");
+            ui.youSelectingGame = ui.someoneElseSelectingGame = ui.gamesOverlay = MiniGameFrame.Child(ui.gameObject, "Selecting");
             ui.enabled = false;
             var timer = new GameObject("CircleTimer").AddComponent<CircleTimer>();
-            timer.circle = (timer.circleGameObject = Go(timer.gameObject, "Circle")).AddComponent<Image>();
+            timer.circle = (timer.circleGameObject = MiniGameFrame.Child(timer.gameObject, "Circle")).AddComponent<Image>();
             timer.countdownUI = Add<Text>(timer.gameObject, "Countdown");
         });
         var gm = new GameObject("GameManager").AddComponent<GameManager>();
@@ -291,7 +283,7 @@ public class GamePackTests
         SettingsWindow w = null;
         EngineLoop.RegisterScene(Scenes.Start, () =>
         {
-            GameObject go = Go(null, "Settings", false);
+            GameObject go = MiniGameFrame.Child(null, "Settings", false);
             w = go.AddComponent<SettingsWindow>();
             w.masterMixer = new AudioMixer();
             w.sfxSlider = Add<Slider>(go, "Sfx");
@@ -332,10 +324,10 @@ public class GamePackTests
     {
         if (button != null) UnityEngine.Object.Destroy(button.transform.parent.gameObject);
         int before = AskedCount;
-        GameObject root = Go(null, "CrossPromo", false);
+        GameObject root = MiniGameFrame.Child(null, "CrossPromo", false);
         var promo = root.AddComponent<CrossPromo>();
-        promo.lobby = Go(null, "Lobby", false).AddComponent<Lobby>();
-        button = promo.buttonObject = Go(root, "MoreApps");
+        promo.lobby = MiniGameFrame.Child(null, "Lobby", false).AddComponent<Lobby>();
+        button = promo.buttonObject = MiniGameFrame.Child(root, "MoreApps");
         button.AddComponent<Animator>();
         (promo.buttonGraphics = button.AddComponent<Image>()).sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
         button.AddComponent<Button>().onClick.AddPersistentListener(promo, "GoToMoreAppsPage");

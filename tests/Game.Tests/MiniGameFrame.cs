@@ -142,7 +142,7 @@ public static class MiniGameFrame
     public static GameObject Child(GameObject parent, string name, bool active = true)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
         go.SetActive(active);
         return go;
     }

@@ -24,15 +24,7 @@ public class StoreTests
         Application.persistentDataPath = dataPath;
     }
 
-    static GameObject Go(GameObject parent, string name, bool active = true)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        go.SetActive(active);
-        return go;
-    }
-
-    static T Add<T>(GameObject parent, string name) where T : Component { return Go(parent, name).AddComponent<T>(); }
+    static T Add<T>(GameObject parent, string name) where T : Component { return MiniGameFrame.Child(parent, name).AddComponent<T>(); }
     static T[] Adds<T>(GameObject parent, int n) where T : Component { return Enumerable.Range(0, n).Select(i => Add<T>(parent, "" + i)).ToArray(); }
     static void Click(Component c) { PointerEvents.Click(c.gameObject); }
 
@@ -43,36 +35,36 @@ public class StoreTests
             GameObject go = EngineLoop.NewPrefab("ShopItemTemplates/" + t);
             var icon = go.AddComponent<StoreIcon>();
             icon.myTransform = go.transform;
-            (icon.ownedUI, icon.notOwnedUI, icon.equippedUI) = (Go(go, "Owned"), Go(go, "NotOwned"), Go(go, "Equipped"));
+            (icon.ownedUI, icon.notOwnedUI, icon.equippedUI) = (MiniGameFrame.Child(go, "Owned"), MiniGameFrame.Child(go, "NotOwned"), MiniGameFrame.Child(go, "Equipped"));
             icon.price = Add<Text>(go, "Price");
             icon.avatarShaderBuddy = go.AddComponent<AvatarShaderBuddyRecolorRGB>();
-            icon.spriteRenderers = new[] { Add<SpriteRenderer>(icon.spriteObject = Go(go, "Sprite"), "R") };
+            icon.spriteRenderers = new[] { Add<SpriteRenderer>(icon.spriteObject = MiniGameFrame.Child(go, "Sprite"), "R") };
             go.AddComponent<Button>().onClick.AddPersistentListener(icon, "PressedButton");
         }
         var root = new GameObject("Store");
         store = root.AddComponent<Store>();
-        store.topBar = Go(root, "TopBar", false);
-        store.closePanel = Go(root, "ClosePanel");
-        GameObject window = store.storeObj = Go(root, "ShopWindow");
+        store.topBar = MiniGameFrame.Child(root, "TopBar", false);
+        store.closePanel = MiniGameFrame.Child(root, "ClosePanel");
+        GameObject window = store.storeObj = MiniGameFrame.Child(root, "ShopWindow");
         store.storeAnim = window.AddComponent<Animator>();
         window.AddComponent<StoreAnimCloseTrigger>();
-        (store.avatarClickNotification = root.AddComponent<AvatarClickNotification>()).notificationRing = Go(root, "Ring");
-        window.AddComponent<StoreTabManager>().tabButtonsActive = Enumerable.Range(0, 4).Select(i => Go(window, "Tab" + i)).ToArray();
+        (store.avatarClickNotification = root.AddComponent<AvatarClickNotification>()).notificationRing = MiniGameFrame.Child(root, "Ring");
+        window.AddComponent<StoreTabManager>().tabButtonsActive = Enumerable.Range(0, 4).Select(i => MiniGameFrame.Child(window, "Tab" + i)).ToArray();
         menu = store.storeMenuManager = window.AddComponent<StoreMenuManager>();
-        menu.tauntsContentParent = (menu.tauntsMenu = Go(window, "Taunts")).transform;
-        menu.headContentParent = (menu.headMenu = Go(window, "Head")).transform;
-        menu.bodyContentParent = (menu.bodyMenu = Go(window, "Body")).transform;
-        menu.accessoryContentParent = (menu.accessoryMenu = Go(window, "Accessories")).transform;
-        menu.tauntsTabs = new[] { Go(window, "TauntsTab") };
+        menu.tauntsContentParent = (menu.tauntsMenu = MiniGameFrame.Child(window, "Taunts")).transform;
+        menu.headContentParent = (menu.headMenu = MiniGameFrame.Child(window, "Head")).transform;
+        menu.bodyContentParent = (menu.bodyMenu = MiniGameFrame.Child(window, "Body")).transform;
+        menu.accessoryContentParent = (menu.accessoryMenu = MiniGameFrame.Child(window, "Accessories")).transform;
+        menu.tauntsTabs = new[] { MiniGameFrame.Child(window, "TauntsTab") };
         menu.shopCanvasTransform = window.transform;
         menu.ticketTexts.Add(Add<Text>(window, "Tickets"));
-        GameObject p = Go(null, "BuyPopup", false);
+        GameObject p = MiniGameFrame.Child(null, "BuyPopup", false);
         popup = store.buyPopup = p.AddComponent<StoreBuyPopup>();
         popup.priceText = Add<Text>(p, "Price");
-        popup.spriteTransform = Go(p, "Preview").transform;
+        popup.spriteTransform = MiniGameFrame.Child(p, "Preview").transform;
         Add<Button>(p, "Buy").onClick.AddPersistentListener(popup, "Purchase");
         popup.buttonActive = p.transform.Find("Buy").gameObject;
-        popup.buttonInactive = Go(p, "BuyInactive");
+        popup.buttonInactive = MiniGameFrame.Child(p, "BuyInactive");
         popup.storeMenuManager = menu;
     }
 
@@ -126,7 +118,7 @@ public class StoreTests
     {
         AvatarMapper mapper = StartMenu();
         var lobby = new GameObject("Lobby").AddComponent<Lobby>();
-        lobby.serverListLoaderUI = lobby.createGameLoaderUI = lobby.muteCanvas = Go(lobby.gameObject, "UI");
+        lobby.serverListLoaderUI = lobby.createGameLoaderUI = lobby.muteCanvas = MiniGameFrame.Child(lobby.gameObject, "UI");
         lobby.avatarCustomizationStateShow.AddPersistentListener(store, "ShowAvatarCreation");
         FirstFrame();
 
@@ -201,7 +193,7 @@ public class StoreTests
         avatar.avatarNameUITransform = Add<RectTransform>(a, "Name");
         avatar.playerNameText = Add<Text>(a, "NameText");
         avatar.playerLevelText = Add<Text>(a, "Level");
-        GameObject rig = Go(a, "Rig");
+        GameObject rig = MiniGameFrame.Child(a, "Rig");
         AvatarRig(rig).gameObject.AddComponent<BoxCollider2D>();
         rig.AddComponent<AvatarOnClickHandler>();
         var bubble = Add<AvatarSpeechBubbleAnimator>(a, "Bubble");
@@ -211,15 +203,15 @@ public class StoreTests
         EngineLoop.RegisterScene(Scenes.GameSelection, () =>
         {
             new GameObject("InputRaycastColliderManager").AddComponent<InputRaycastColliderManager>();
-            GameObject circle = Go(null, "CircleMenu", false);
-            circle.AddComponent<CircleMenu>().content = Go(circle, "Content").transform;
-            for (int i = 0; i < 6; i++) Go(Go(circle.transform.GetChild(0).gameObject, "Slot"), "Holder");
+            GameObject circle = MiniGameFrame.Child(null, "CircleMenu", false);
+            circle.AddComponent<CircleMenu>().content = MiniGameFrame.Child(circle, "Content").transform;
+            for (int i = 0; i < 6; i++) MiniGameFrame.Child(MiniGameFrame.Child(circle.transform.GetChild(0).gameObject, "Slot"), "Holder");
             circle.SetActive(true);
             var ui = new GameObject("GameSelectionUI").AddComponent<GameSelectionUI>();
-            ui.youSelectingGame = ui.someoneElseSelectingGame = ui.gamesOverlay = Go(ui.gameObject, "Selecting");
+            ui.youSelectingGame = ui.someoneElseSelectingGame = ui.gamesOverlay = MiniGameFrame.Child(ui.gameObject, "Selecting");
             ui.enabled = false; // its mini-game menu is not built here: only its instance is looked up
             var timer = new GameObject("CircleTimer").AddComponent<CircleTimer>();
-            timer.circle = (timer.circleGameObject = Go(timer.gameObject, "Circle")).AddComponent<Image>();
+            timer.circle = (timer.circleGameObject = MiniGameFrame.Child(timer.gameObject, "Circle")).AddComponent<Image>();
             timer.countdownUI = Add<Text>(timer.gameObject, "Countdown");
             BuildStore();
             new GameObject("TauntButton").AddComponent<Button>().gameObject.AddComponent<TauntQuickButton>();
