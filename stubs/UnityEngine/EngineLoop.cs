@@ -244,6 +244,16 @@ namespace UnityEngine
             return null;
         }
 
+        // A physics message: every script on the collider's object, then on its body's object if that
+        // is another one (disabled scripts hear it too, as in the engine).
+        internal static void SendToScripts(string message, object value, GameObject colliderObject, GameObject bodyObject)
+        {
+            List<Component> receivers = colliderObject.components.ToList();
+            if (bodyObject != null && bodyObject != colliderObject) receivers.AddRange(bodyObject.components);
+            foreach (Component c in receivers)
+                if (c is MonoBehaviour mb && !mb.destroyed) CallMessage(mb, message, value);
+        }
+
         internal static object Call(MonoBehaviour mb, string name, object value)
         {
             MethodInfo m = FindMethod(mb.GetType(), name, value == null ? 0 : 1) ?? FindMethod(mb.GetType(), name, 0);

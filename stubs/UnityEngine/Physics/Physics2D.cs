@@ -123,22 +123,12 @@ namespace UnityEngine
         }
 
         // ---- stand-in only: the engine's messages, raised by the host or a test ----
-        // The objects that hear a collider's messages: its own, and its body's if that is another object.
-        static IEnumerable<MonoBehaviour> Receivers(Collider2D c)
-        {
-            if (c == null || c.gameObject == null) yield break;
-            var objects = new List<GameObject> { c.gameObject };
-            Rigidbody2D rb = c.attachedRigidbody;
-            if (rb != null && rb.gameObject != c.gameObject) objects.Add(rb.gameObject);
-            foreach (GameObject go in objects)
-                foreach (Component comp in go.components.ToList())
-                    if (comp is MonoBehaviour mb && !mb.destroyed) yield return mb;
-        }
-
+        // The collider's object hears its messages, and its body's object if that is another one.
         static void Send(Collider2D to, string message, object value)
         {
-            foreach (MonoBehaviour mb in Receivers(to).ToList())
-                if (!mb.destroyed) EngineLoop.CallMessage(mb, message, value);
+            if (to == null || to.gameObject == null) return;
+            Rigidbody2D rb = to.attachedRigidbody;
+            EngineLoop.SendToScripts(message, value, to.gameObject, rb != null ? rb.gameObject : null);
         }
 
         // OnTriggerEnter2D(b) on a's scripts, then OnTriggerEnter2D(a) on b's (disabled scripts hear it too, as in the engine).
