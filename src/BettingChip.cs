@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Tapping moves the chip between the chip panel and the player's board; dragging moves a copy.
 /// </summary>
-public class BettingChip : MonoBehaviour, IPointerClickHandler
+public class BettingChip : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     Text text;
     Image image;

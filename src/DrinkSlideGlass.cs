@@ -7,7 +7,9 @@ using UnityEngine.EventSystems;
 /// drinks pool at Start and one at a time is served at the spot where the scene placed it; the
 /// player pulls it back and lets go (the slingshot sounds) and it slides up the table. Reaching the
 /// walrus it stops and joins drinksToDrink; once drunk the controller returns it to the pool, which
-/// scores it. A glass that falls off the table breaks and goes back to the pool unscored.
+/// scores it. A glass that falls off the table breaks, and one that comes to rest short of the
+/// walrus stops; either goes back to the pool unscored. A glass at the walrus makes the crabs
+/// harder, a lost one easier.
 /// </summary>
 public class DrinkSlideGlass : MonoBehaviour, IPoolable, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
@@ -43,10 +45,16 @@ public class DrinkSlideGlass : MonoBehaviour, IPoolable, IBeginDragHandler, IDra
 
     void Update()
     {
-        if (isSliding && transform.position.y < fallHeight)
+        // The engine puts a body to sleep once it has come to rest; the slide's force woke it.
+        bool fell = transform.position.y < fallHeight;
+        if (isSliding && (fell || rb.IsSleeping()))
         {
-            DrinkSlideAudioManager.instance.PlayGlassBreak();
+            if (fell)
+            {
+                DrinkSlideAudioManager.instance.PlayGlassBreak();
+            }
             DrinkSlideGameController.instance.drinks.AddObjectToPool(this);
+            DrinkSlideGameController.instance.DecreaseDifficulty();
         }
     }
 
@@ -109,6 +117,7 @@ public class DrinkSlideGlass : MonoBehaviour, IPoolable, IBeginDragHandler, IDra
             rb.angularVelocity = Vector3.zero;
             DrinkSlideAudioManager.instance.PlayGlassGoal();
             DrinkSlideWalrus.instance.drinksToDrink.Add(this);
+            DrinkSlideGameController.instance.IncreaseDifficulty();
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -56,7 +57,7 @@ public class DrinkSlideTests
             DrinkSlideGameController game = root.AddComponent<DrinkSlideGameController>();
             game.tablePhysicalMat = table = new PhysicMaterial("Table") { dynamicFriction = 0.4f };
             game.frictionAmount = 0.05f;
-            game.crabMoveIntervalNormal = game.crabMoveIntervalHarder = game.crabMoveIntervalHardest = 1f;
+            game.crabMoveIntervalNormal = 1f; game.crabMoveIntervalHarder = 0.6f; game.crabMoveIntervalHardest = 0.3f;
             game.crabMoveTime = 0.5f;
             game.particleSideWallColliders = new[] { Obj(root, "WallL", -3).gameObject.AddComponent<BoxCollider>(), Obj(root, "WallR", 3).gameObject.AddComponent<BoxCollider>() };
             Obj(root, "Table").gameObject.AddComponent<BoxCollider>().sharedMaterial = table;
@@ -159,6 +160,30 @@ public class DrinkSlideTests
         Slide();
         EngineLoop.Step(2);
         Assert.Equal(1f, Served().GetLiquid().localScale.y);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    static float CrabInterval() { return (float)typeof(DrinkSlideCrab).GetField("moveInterval", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(crab); }
+
+    [Fact]
+    public void AGlassAtRestShortOfTheWalrusIsServedAgainAndTheCrabsFollowEachGlass()
+    {
+        NewLaunch();
+        MiniGameFrame.StartRound(Scene, Build());
+        Assert.Equal(1f, CrabInterval());
+        Slide();
+        Assert.Equal(0.6f, CrabInterval());
+        Slide();
+        Assert.Equal(0.3f, CrabInterval());
+        DrinkSlideGlass weak = Slide(toWalrus: false);
+        Assert.True(DrinkSlideGameController.instance.drinks.IsEmpty);
+        // The table's friction brings it to rest short of the walrus: the engine puts its body to sleep.
+        weak.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        weak.GetComponent<Rigidbody>().Sleep();
+        EngineLoop.Step(2);
+        Assert.Same(weak, Served());
+        Assert.Equal(0, ScoreCounter.GetCount());
+        Assert.Equal(0.6f, CrabInterval());
         Assert.Empty(EngineLoop.Errors);
     }
 

@@ -29,12 +29,16 @@ public class SnakeWheelTests
 
     static BettingBoard Board(string name, bool empty)
     {
+        // The player's board above the chip panel, each a row of 1-unit slots whose image takes the drops.
         BettingBoard board = Obj(name, null).AddComponent<BettingBoard>();
-        foreach (string s in Symbols)
+        board.transform.position = new Vector3(0, empty ? -5 : -8, 0);
+        for (int i = 0; i < Symbols.Length; i++)
         {
-            GameObject slot = Obj("Slot" + s, board.gameObject);
+            GameObject slot = Obj("Slot" + Symbols[i], board.gameObject, typeof(Image));
             GameObject chip = Obj("Chip", slot, typeof(Image));
-            Obj("Text", chip, typeof(Text)).GetComponent<Text>().text = s;
+            slot.transform.localPosition = new Vector3(1.5f * i, 0, 0);
+            ((RectTransform)slot.transform).sizeDelta = ((RectTransform)chip.transform).sizeDelta = Vector2.one;
+            Obj("Text", chip, typeof(Text)).GetComponent<Text>().text = Symbols[i];
             chip.AddComponent<BettingChip>();
             slot.AddComponent<BettingChipSlot>().emptyOnStart = empty;
         }
@@ -66,6 +70,7 @@ public class SnakeWheelTests
             foreach (BetColor c in Colors) Obj(c.ToString(), lights);
             slice.AddComponent<FortuneWheelSlice>();
         }
+        foreach (Graphic g in wheel.GetComponentsInChildren<Graphic>()) g.raycastTarget = false; // the wheel takes no drops
         FortuneWheel w = wheel.AddComponent<FortuneWheel>();
         w.arrowTip = Obj("ArrowTip", null).transform;
         w.arrowTip.position = new Vector3(0, 2, 0);
@@ -107,6 +112,7 @@ public class SnakeWheelTests
             BettingColor indicator = Obj("Indicator" + col, c.playerBettingBoard.gameObject).AddComponent<BettingColor>();
             indicator.color = col;
             Toggle t = Obj(col.ToString(), toggles, typeof(Image)).AddComponent<Toggle>();
+            ((RectTransform)t.transform).sizeDelta = Vector2.one;
             t.group = c.chipPanel.toggleGroup;
             t.onValueChanged.AddPersistentListener(indicator, "Toggle");
             return indicator;
@@ -186,6 +192,25 @@ public class SnakeWheelTests
         ToBetting();
         Click("ChipPanel/ColorToggles/Red");
         Assert.True(GameObject.Find("ChipPanel/ColorToggles/Red").GetComponent<Toggle>().isOn);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void AChipDraggedOntoAnEmptySlotIsBetOneDroppedElsewhereGoesBack()
+    {
+        NewLaunch();
+        StartRound(Scene, Build);
+        ToBetting();
+        Func<string, Vector2> screen = path => Camera.main.WorldToScreenPoint(GameObject.Find(path).transform.position);
+        PointerEvents.Swipe(GameObject.Find("ChipPanel/SlotD/Chip"), screen("ChipPanel/SlotD"), Camera.main.WorldToScreenPoint(new Vector3(-3, -6.5f)));
+        EngineLoop.Step(1);
+        Assert.NotNull(GameObject.Find("ChipPanel/SlotD/Chip"));
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<BettingChip>(), c => c.transform.parent.GetComponent<BettingChipSlot>() == null);
+        PointerEvents.Swipe(GameObject.Find("ChipPanel/SlotB/Chip"), screen("ChipPanel/SlotB"), screen("PlayerBoard/SlotC"));
+        Assert.Equal("B", GameObject.Find("PlayerBoard/SlotC/Chip").GetComponent<BettingChip>().Symbol);
+        Assert.True(GameObject.Find("ChipPanel/SlotB/Chip") == null);
+        ToSpin();
+        Assert.True(GameObject.Find("PlayerBoard").GetComponent<Animator>().GetTriggerSet("Lit"));
         Assert.Empty(EngineLoop.Errors);
     }
 }

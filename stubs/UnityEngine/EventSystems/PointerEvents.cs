@@ -83,10 +83,32 @@ namespace UnityEngine.EventSystems
             return data;
         }
 
-        /// <summary>Release over the object (null: over nothing): OnPointerUp on the pressed object, OnPointerClick if
-        /// released over the pressed object and still eligible, then OnEndDrag if dragging.</summary>
+        /// <summary>The topmost raycast-target UI graphic under a screen position, as the GraphicRaycaster finds it
+        /// through the main camera: the last one in hierarchy order whose rect holds the point; null if none.</summary>
+        static GameObject GraphicUnder(Vector2 position)
+        {
+            Camera cam = Camera.main;
+            if (cam == null) return null;
+            Ray ray = cam.ScreenPointToRay(position);
+            GameObject top = null;
+            foreach (GameObject root in GameObject.AllRoots())
+                foreach (Transform t in root.IsAsset ? Enumerable.Empty<Transform>() : root.transform.SelfAndDescendants(false))
+                {
+                    UI.Graphic g = t.GetComponent<UI.Graphic>();
+                    float enter;
+                    if (g != null && g.isActiveAndEnabled && g.raycastTarget && new Plane(t.forward, t.position).Raycast(ray, out enter)
+                        && g.rectTransform.rect.Contains(t.InverseTransformPoint(ray.GetPoint(enter))))
+                        top = t.gameObject;
+                }
+            return top;
+        }
+
+        /// <summary>Release over the object (null: over the UI graphic under the pointer, if any): OnPointerUp on the
+        /// pressed object, OnPointerClick if released over the pressed object and still eligible, then OnEndDrag if
+        /// dragging.</summary>
         public static void PointerUp(GameObject over, PointerEventData data)
         {
+            if (over == null) over = GraphicUnder(data.position);
             data.pointerCurrentRaycast = Hit(over, data.position);
             Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
             GameObject clickHandler = GetEventHandler<IPointerClickHandler>(over);
