@@ -61,7 +61,7 @@ static class Program
         GameManager manager = new GameObject("GameManager").AddComponent<GameManager>();
         manager.onlineScene = Scenes.GameSelection;
         manager.offlineScene = Scenes.Start;
-        new GameObject("GameManagerSinglePlayer").AddComponent<GameManagerSinglePlayer>();
+        new GameObject("GameManagerSinglePlayer").AddComponent<GameManagerSinglePlayer>().enabled = false;
 
         Lobby lobby = new GameObject("Lobby").AddComponent<Lobby>();
         Panel(lobby.startStateShow, lobby.startStateHide, "StartScreen").SetActive(true);

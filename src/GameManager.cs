@@ -498,6 +498,7 @@ public class GameManager : NetworkManager
 
 	private void TerminateMatchAsHost()
 	{
+		FirebaseConnection.Instance.RemoveGameGroup(matchName);
 		if(matchMaker != null && matchInfo != null)
 		{
 			matchMaker.DestroyMatch(matchInfo.networkId, 0, (bool success, string info) =>

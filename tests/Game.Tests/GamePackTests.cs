@@ -234,7 +234,6 @@ public class GamePackTests
     public void AnAdultsYearOnTheKeypadUnlocksTheGate()
     {
         Launch();
-        TouchScreenKeyboard.isSupported = true;
         Gate().DoAgeVerification();
         EngineLoop.Step();
         Assert.False(UnityEngine.Object.FindObjectOfType<ParentalGatePopup>().okButton.gameObject.activeSelf);
@@ -253,7 +252,7 @@ public class GamePackTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J10: a child's year (12), an empty entry (OK on the keyboard) or closing the popup raise the closed event.
+    // J10: a child's year (12), an empty entry (OK on the keypad) or closing the popup raise the closed event.
     [Theory]
     [InlineData(12)]
     [InlineData(-1)]
@@ -265,7 +264,7 @@ public class GamePackTests
         EngineLoop.Step();
         Animator anim = UnityEngine.Object.FindObjectOfType<ParentalGatePopup>().windowAnimator;
         TypeYear(age > 0 ? (DateTime.Today.Year - age).ToString() : "");
-        Tap(age == 0 ? "Close" : "OK");
+        Tap(age == 0 ? "Close" : "KeyOK");
         Assert.Equal(age != 0, anim.GetTriggerSet("Fail"));
         EngineLoop.Run(1.5f);
         Assert.Equal((0, 1), (unlocked, closed));
@@ -300,9 +299,10 @@ public class GamePackTests
         w.masterMixer.GetFloat("musicLevel", out float music);
         Assert.Equal((-6.02f, -144f), ((float)Math.Round(sfx, 2), music));
         foreach (string page in pages) PointerEvents.Click(GameObject.Find(page));
-        Assert.Equal(3, Application.OpenedUrls.Count);
-        Assert.EndsWith("/support?app=partygame_party_game_LinuxPlayer&lang=English&scene=Start", Application.OpenedUrls[1]);
-        Assert.Equal(pages.Take(3), Analytics.SentEvents.Where(e => e.Key == "OpenedWebPageFromSettings").Select(e => (string)e.Value["Page"]));
+        Assert.Equal(4, Application.OpenedUrls.Count);
+        Assert.EndsWith("/support?app=partygame_party_game_Android&lang=English&scene=Start", Application.OpenedUrls[1]);
+        Assert.Equal("https://play.google.com/store/apps/details?id=" + Application.identifier, Application.OpenedUrls[3]);
+        Assert.Equal(pages, Analytics.SentEvents.Where(e => e.Key == "OpenedWebPageFromSettings").Select(e => (string)e.Value["Page"]));
 
         Input.SetKeyDown(KeyCode.Escape);
         EngineLoop.Step();
@@ -345,13 +345,13 @@ public class GamePackTests
         Launch();
         answer = url => ("200 OK", "", Encoding.UTF8.GetBytes("spring"));
         Promo();
-        Assert.EndsWith("/fbutton?app=partygame_party_game_English", Asked.Single());
+        Assert.EndsWith("/fbutton?app=partygame_party_game_android_English", Asked.Single());
         Assert.True(button.activeSelf && Notified);
 
         PointerEvents.Click(button);
         Assert.False(Notified);
         Assert.Equal("spring", PlayerPrefs.GetString("XP_Notification"));
-        Assert.EndsWith("/?app=partygame_party_game_English&campaign=spring", InAppBrowser.OpenedURLs.Single());
+        Assert.EndsWith("/?app=partygame_party_game_android_English&campaign=spring", InAppBrowser.OpenedURLs.Single());
 
         Promo();
         Assert.True(button.activeSelf && !Notified);

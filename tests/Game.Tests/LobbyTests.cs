@@ -64,7 +64,7 @@ public class LobbyTests
         var gm = new GameObject("GameManager").AddComponent<GameManager>();
         gm.onlineScene = Scenes.GameSelection;
         gm.offlineScene = Scenes.Start;
-        new GameObject("GameManagerSinglePlayer").AddComponent<GameManagerSinglePlayer>();
+        new GameObject("GameManagerSinglePlayer").AddComponent<GameManagerSinglePlayer>().enabled = false;
         Lobby l = lobby = new GameObject("Lobby").AddComponent<Lobby>();
         Panel(l.startStateShow, l.startStateHide, "Start", true);
         Panel(l.avatarNameStateShow, l.avatarNameStateHide, "Name");
@@ -117,7 +117,7 @@ public class LobbyTests
         Button listed = Ui<Button>("MatchListButton");
         new GameObject("Label").AddComponent<Text>().transform.SetParent(listed.transform);
         EngineLoop.RegisterResource("MatchListButton", listed.gameObject);
-        if (dbVersion != null) Db.Child("version/ios").SetValueAsync(dbVersion);
+        if (dbVersion != null) Db.Child("version/google").SetValueAsync(dbVersion);
         EngineLoop.RegisterScene(Scenes.Start, BuildStartMenu);
         EngineLoop.RegisterScene(Scenes.GameSelection, BuildGameSelection);
         EngineLoop.StartScene(Scenes.Start);
@@ -240,7 +240,7 @@ public class LobbyTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J16, then leaving as the host.
+    // J16, then leaving as the host, which frees the group's name.
     [Fact]
     public void CreatingAGroupChecksItsNameThenHostsItsMatch()
     {
@@ -268,6 +268,12 @@ public class LobbyTests
         Assert.False(NetworkServer.active);
         Assert.Equal(Scenes.Start, Scene);
         Assert.True(On("Modes"));
+
+        groupField.TypeText("Zoo");
+        EngineLoop.Step(3);
+        Assert.False(On("NotUnique"));
+        PointerEvents.Click(GameObject.Find("Create"));
+        Assert.True(EngineLoop.RunUntil(() => NetworkServer.active, 1f));
         Assert.Empty(EngineLoop.Errors);
     }
 
