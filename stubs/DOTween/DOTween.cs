@@ -22,8 +22,6 @@ namespace DG.Tweening
         { return Add(new TweenerCore<Vector2>(getter, setter, endValue, duration, Vector2.LerpUnclamped, Plug.Vector2Add)); }
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         { return Add(new TweenerCore<Vector3>(getter, setter, endValue, duration, Vector3.LerpUnclamped, Plug.Vector3Add)); }
-        public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-        { return Add(new TweenerCore<Color>(getter, setter, endValue, duration, Plug.ColorLerp, Plug.ColorAdd)); }
 
         // Kills the playing tweens whose target or id is the given object; returns how many.
         public static int Kill(object targetOrId, bool complete = false)
@@ -36,13 +34,6 @@ namespace DG.Tweening
                 t.DoKill(complete);
                 n++;
             }
-            return n;
-        }
-
-        public static int KillAll(bool complete = false)
-        {
-            int n = 0;
-            foreach (Tween t in tweens.ToArray()) if (t.active) { t.DoKill(complete); n++; }
             return n;
         }
 

@@ -47,15 +47,6 @@ namespace DG.Tweening
         internal void DoJoin(Tween t) { if (t == null || !CanAdd("add to")) return; DoInsert(lastInsertTime, t); }
         internal void DoInsertAt(float at, Tween t) { if (t == null || !CanAdd("add to")) return; lastInsertTime = at; DoInsert(at, t); }
 
-        internal void DoPrepend(Tween t)
-        {
-            if (t == null || !CanAdd("add to")) return;
-            double shift = t.delay + t.FullDuration;
-            Shift(shift);
-            lastInsertTime = 0;
-            DoInsert(0, t);
-        }
-
         internal void DoInsertCallback(double at, TweenCallback callback)
         {
             if (callback == null || !CanAdd("add to")) return;
@@ -63,21 +54,7 @@ namespace DG.Tweening
             if (at > duration) duration = (float)at;
         }
 
-        internal void DoPrependCallback(TweenCallback callback)
-        {
-            if (callback == null || !CanAdd("add to")) return;
-            items.Insert(0, new Item { at = 0, callback = callback });
-        }
-
         internal void DoAppendInterval(float interval) { if (CanAdd("add to")) duration += Math.Max(0f, interval); }
-        internal void DoPrependInterval(float interval) { if (CanAdd("add to")) Shift(Math.Max(0f, interval)); }
-
-        void Shift(double by)
-        {
-            foreach (Item i in items) i.at += by;
-            lastInsertTime += by;
-            duration += (float)by;
-        }
 
         internal override bool Startup()
         {

@@ -18,12 +18,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween
-        {
-            if (t != null && !t.isSequenced) { t.easeType = ease; t.easeOvershoot = amplitude; t.easePeriod = period; }
-            return t;
-        }
-
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
             if (t == null || t.Locked) return t;
@@ -55,19 +49,7 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetId<T>(this T t, object id) where T : Tween { if (t != null) t.id = id; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { if (t != null) t.target = target; return t; }
-        public static T SetAutoKill<T>(this T t) where T : Tween { return SetAutoKill(t, true); }
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween
-        {
-            if (t != null && !t.Locked) t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (t != null && !t.isSequenced) t.independentUpdate = isIndependentUpdate;
-            return t;
-        }
 
         // From(): the target jumps to the given value now and the tween brings it back to the current one.
         public static T From<T>(this T t) where T : Tweener { return From(t, false); }
@@ -77,22 +59,14 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onPlay = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onKill = action; return t; }
 
         // ---- Sequence builders ----
         public static Sequence Append(this Sequence s, Tween t) { s?.DoAppend(t); return s; }
-        public static Sequence Prepend(this Sequence s, Tween t) { s?.DoPrepend(t); return s; }
         public static Sequence Join(this Sequence s, Tween t) { s?.DoJoin(t); return s; }
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) { s?.DoInsertAt(atPosition, t); return s; }
-        public static Sequence AppendInterval(this Sequence s, float interval) { s?.DoAppendInterval(interval); return s; }
-        public static Sequence PrependInterval(this Sequence s, float interval) { s?.DoPrependInterval(interval); return s; }
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback) { s?.DoInsertCallback(s.duration, callback); return s; }
-        public static Sequence PrependCallback(this Sequence s, TweenCallback callback) { s?.DoPrependCallback(callback); return s; }
         public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) { s?.DoInsertCallback(atPosition < 0f ? 0f : atPosition, callback); return s; }
     }
 
@@ -103,12 +77,9 @@ namespace DG.Tweening
         public static void Restart(this Tween t, bool includeDelay = true) { if (t == null || !t.active || t.isSequenced) return; t.DoRewind(includeDelay); t.isPlaying = true; }
         public static void Rewind(this Tween t, bool includeDelay = true) { t?.DoRewind(includeDelay); }
         public static void Goto(this Tween t, float to, bool andPlay = false) { t?.DoGoto(to, andPlay); }
-        public static void Complete(this Tween t) { t?.DoComplete(); }
         public static void Kill(this Tween t, bool complete = false) { t?.DoKill(complete); }
 
-        public static bool IsActive(this Tween t) { return t != null && t.active; }
         public static bool IsPlaying(this Tween t) { return t != null && t.active && t.isPlaying; }
-        public static bool IsComplete(this Tween t) { return t != null && t.active && t.isComplete; }
         public static float Duration(this Tween t, bool includeLoops = true)
         {
             if (t == null || !t.active) return 0f;

@@ -31,23 +31,6 @@ namespace Firebase.Database
             DbStore.Apply(DbStore.root, false);
         }
 
-        public void GoOnline()
-        {
-            if (DbStore.online) return;
-            DbStore.Apply(DbStore.root, true);
-        }
-
-        // Stand-in only: the connection drops and comes back at once: the on-disconnect writes are
-        // performed and ".info/connected" listeners see false, then true.
-        public static void SimulateDisconnect()
-        {
-            FirebaseLoop.Ensure();
-            DbStore.RunOnDisconnect();
-            if (!DbStore.online) return;
-            DbStore.Apply(DbStore.root, false);
-            DbStore.Apply(DbStore.root, true);
-        }
-
         // Stand-in only: the value at a path now, as DataSnapshot.Value would give it (null if absent).
         public static object PeekValue(string path)
         {
@@ -156,23 +139,11 @@ namespace Firebase.Database
         public string Key { get { return path.Length == 0 ? null : path[path.Length - 1]; } }
         public object Value { get { return DbStore.ToPublic(node); } }
         public object GetValue(bool useExportFormat) { return Value; }
-        public bool Exists { get { return node != null; } }
-        public long ChildrenCount { get { return node is Dictionary<string, object> m ? m.Count : 0; } }
-        public bool HasChild(string path) { return DbStore.At(node, DbStore.Split(path), 0) != null; }
 
         public DataSnapshot Child(string path)
         {
             string[] sub = DbStore.Split(path);
             return new DataSnapshot(this.path.Concat(sub).ToArray(), DbStore.At(node, sub, 0));
-        }
-
-        public IEnumerable<DataSnapshot> Children
-        {
-            get
-            {
-                if (!(node is Dictionary<string, object> m)) return new DataSnapshot[0];
-                return DbStore.OrderedKeys(m).Select(k => new DataSnapshot(path.Concat(new[] { k }).ToArray(), m[k])).ToList();
-            }
         }
 
         public string GetRawJsonValue() { return node == null ? null : DbStore.ToJson(Value); }

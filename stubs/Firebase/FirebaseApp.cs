@@ -13,7 +13,6 @@ namespace Firebase
         FirebaseApp() { }
 
         public static FirebaseApp DefaultInstance { get { FirebaseLoop.Ensure(); return defaultInstance; } }
-        public string Name { get { return "__FIRAPP_DEFAULT"; } }
 
         public static DependencyStatus CheckDependencies() { return DependencyStatus.Available; }
         public static FrameTask FixDependenciesAsync() { return FrameTask.Later(); }

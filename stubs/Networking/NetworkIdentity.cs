@@ -20,11 +20,8 @@ namespace UnityEngine.Networking
         public bool isClient { get { return m_IsClient; } }
         public bool isLocalPlayer { get { return m_IsLocalPlayer; } }
         public bool hasAuthority { get { return m_HasAuthority; } }
-        public bool localPlayerAuthority { get { return m_LocalPlayerAuthority; } set { m_LocalPlayerAuthority = value; } }
-        public short playerControllerId { get { return m_PlayerId; } }
         public NetworkConnection connectionToServer { get { return m_ConnectionToServer; } }
         public NetworkConnection connectionToClient { get { return m_ConnectionToClient; } }
-        public NetworkConnection clientAuthorityOwner { get { return m_ClientAuthorityOwner; } }
 
         internal NetworkBehaviour[] Behaviours { get { return GetComponents<NetworkBehaviour>(); } }
 
@@ -159,7 +156,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public bool localPlayerAuthority { get { return myView != null && myView.localPlayerAuthority; } }
         public bool isServer { get { return myView != null && myView.isServer; } }
         public bool isClient { get { return myView != null && myView.isClient; } }
         public bool isLocalPlayer { get { return myView != null && myView.isLocalPlayer; } }
@@ -167,7 +163,6 @@ namespace UnityEngine.Networking
         public NetworkInstanceId netId { get { return myView != null ? myView.netId : default(NetworkInstanceId); } }
         public NetworkConnection connectionToServer { get { return myView?.connectionToServer; } }
         public NetworkConnection connectionToClient { get { return myView?.connectionToClient; } }
-        public short playerControllerId { get { return myView != null ? myView.playerControllerId : (short)-1; } }
 
         protected uint syncVarDirtyBits { get { return m_SyncVarDirtyBits; } }
         protected bool syncVarHookGuard { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for UNet's NetworkManager (UnityEngine.Networking) and the legacy UnityEngine.Network: starts and stops
+// Stand-in for UNet's NetworkManager (UnityEngine.Networking): starts and stops
 // the host (server plus local client) or a client in this process, changes networked scenes through SceneManager,
 // and raises the same virtual callbacks, in UNet's order, whose base implementations do what UNet's do.
 using System.Collections.Generic;
@@ -38,9 +38,6 @@ namespace UnityEngine.Networking
 
         public int maxConnections { get { return m_MaxConnections; } set { m_MaxConnections = value; } }
         public GameObject playerPrefab { get { return m_PlayerPrefab; } set { m_PlayerPrefab = value; } }
-        public bool autoCreatePlayer { get { return m_AutoCreatePlayer; } set { m_AutoCreatePlayer = value; } }
-        public bool dontDestroyOnLoad { get { return m_DontDestroyOnLoad; } set { m_DontDestroyOnLoad = value; } }
-        public bool runInBackground { get { return m_RunInBackground; } set { m_RunInBackground = value; } }
         public string onlineScene { get { return m_OnlineScene; } set { m_OnlineScene = value; } }
         public string offlineScene { get { return m_OfflineScene; } set { m_OfflineScene = value; } }
 
@@ -107,8 +104,6 @@ namespace UnityEngine.Networking
             NetSystem.Post(() => OnClientConnectInternal(c));
             return c;
         }
-
-        public NetworkClient StartClient() { return StartClient(null); }
 
         // A client-only start. Joining a match made by another device (NetworkMatch.AddRemoteMatch) connects to that
         // remote host on the next frame; with no match, or the match this process hosts, it connects to the server
@@ -288,11 +283,6 @@ namespace UnityEngine.Networking
         // ---- server callbacks ----
         public virtual void OnServerConnect(NetworkConnection conn) { }
 
-        public virtual void OnServerDisconnect(NetworkConnection conn)
-        {
-            NetworkServer.DestroyPlayersForConnection(conn);
-        }
-
         public virtual void OnServerReady(NetworkConnection conn)
         {
             NetworkServer.SetClientReady(conn);
@@ -372,15 +362,5 @@ namespace UnityEngine.Networking
             s_ClientReadyConnection = null;
             s_LoadingScene = null;
         }
-    }
-}
-
-namespace UnityEngine
-{
-    // The legacy networking API: its server is never initialised here, so the connection limit reads 0.
-    public static class Network
-    {
-        static Network() { UnityEngine.Networking.NetSystem.Ensure(); }
-        public static int maxConnections { get; set; }
     }
 }

@@ -205,11 +205,6 @@ namespace UnityEngine.Networking.Match
             return true;
         }
 
-        internal static void LeaveHosted(NetworkID id, NodeID node)
-        {
-            if (s_Matches.TryGetValue(id, out MatchRecord m)) m.nodes.Remove(node);
-        }
-
         internal static void LeaveRemote(MatchRecord m, NodeID node) { m.nodes.Remove(node); }
 
         // The host stopped: the relay closes its match.

@@ -157,18 +157,6 @@ namespace UnityEngine.Networking
             if (destroyServerObject && id.gameObject != null) Object.Destroy(id.gameObject);
         }
 
-        public static void DestroyPlayersForConnection(NetworkConnection conn)
-        {
-            foreach (NetworkIdentity owned in conn.ownedObjects.ToList())
-                if (owned != null && owned.onServer) DestroyObject(owned, true);
-            foreach (PlayerController pc in conn.playerControllers)
-            {
-                if (pc.IsValid && pc.unetView != null) DestroyObject(pc.unetView, true);
-                pc.gameObject = null;
-            }
-            conn.playerControllers.Clear();
-        }
-
         public static void SetClientReady(NetworkConnection conn)
         {
             if (conn != null) conn.isReady = true;
@@ -248,22 +236,6 @@ namespace UnityEngine.Networking
             if (m != null) NetSystem.Guard(() => m.OnServerRemovePlayer(conn, pc));
             conn.RemovePlayerController(playerControllerId);
             return true;
-        }
-
-        /// <summary>Stand-in only: the remote client drops (OnServerDisconnect, whose base destroys its players);
-        /// the objects it owned are destroyed and it leaves the hosted match.</summary>
-        public static void RemoveExternalConnection(NetworkConnection conn)
-        {
-            if (!IsExternal(conn)) return;
-            conn.connected = false;
-            NetworkManager m = Manager;
-            if (m != null) NetSystem.Guard(() => m.OnServerDisconnect(conn));
-            foreach (NetworkIdentity owned in conn.ownedObjects.ToList())
-                if (owned != null && owned.onServer && owned.clientAuthorityOwner == conn) DestroyObject(owned, true);
-            conn.isReady = false;
-            int i = s_Connections.IndexOf(conn);
-            if (i >= 0) s_Connections[i] = null;
-            NetworkMatch.LeaveHosted(hostedMatch, conn.matchNode);
         }
 
         static bool IsExternal(NetworkConnection conn)
@@ -352,22 +324,6 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        public static bool RemovePlayer(short playerControllerId)
-        {
-            NetworkConnection conn = s_ReadyConnection;
-            if (conn == null || !conn.GetPlayerController(playerControllerId, out PlayerController pc))
-            {
-                Debug.LogError("Failed to find player ID " + playerControllerId);
-                return false;
-            }
-            NetworkManager m = Manager;
-            if (conn.isLocal && NetworkServer.active && m != null) NetSystem.Guard(() => m.OnServerRemovePlayer(conn, pc));
-            conn.RemovePlayerController(playerControllerId);
-            s_LocalPlayers[playerControllerId] = new PlayerController();
-            if (pc.gameObject != null) Object.Destroy(pc.gameObject);
-            return true;
-        }
-
         public static void RegisterPrefab(GameObject prefab)
         {
             if (prefab == null) { Debug.LogError("Could not register prefab because it was null"); return; }
@@ -448,7 +404,6 @@ namespace UnityEngine.Networking
         static bool s_Active;
         internal bool connectedFlag;
 
-        public static bool active { get { return s_Active; } }
         public NetworkConnection connection { get; internal set; }
         public bool isConnected { get { return connectedFlag; } }
 
@@ -517,7 +472,6 @@ namespace UnityEngine.Networking
             NetworkClient.ResetState();
             NetworkManager.ResetState();
             NetworkMatch.ResetState();
-            Network.maxConnections = 0;
         }
     }
 }

@@ -12,13 +12,6 @@ namespace UnityEngine.Networking
         byte[] m_Buffer = new byte[64];
         int m_Pos;
 
-        public byte[] ToArray()
-        {
-            var copy = new byte[m_Pos];
-            Array.Copy(m_Buffer, copy, m_Pos);
-            return copy;
-        }
-
         void Put(byte value)
         {
             if (m_Pos == m_Buffer.Length) Array.Resize(ref m_Buffer, m_Buffer.Length * 2);
@@ -40,27 +33,8 @@ namespace UnityEngine.Networking
             PutLittleEndian(value, 4);
         }
 
-        public void WritePackedUInt64(ulong value)
-        {
-            if (value <= 16777215UL) { WritePackedUInt32((uint)value); return; }
-            if (value <= 4294967295UL) { Put(251); PutLittleEndian(value, 4); return; }
-            if (value <= 1099511627775UL) { Put(252); PutLittleEndian(value, 5); return; }
-            if (value <= 281474976710655UL) { Put(253); PutLittleEndian(value, 6); return; }
-            if (value <= 72057594037927935UL) { Put(254); PutLittleEndian(value, 7); return; }
-            Put(255);
-            PutLittleEndian(value, 8);
-        }
-
         public void Write(NetworkInstanceId value) { WritePackedUInt32(value.Value); }
-        public void Write(byte value) { Put(value); }
-        public void Write(short value) { PutLittleEndian((ushort)value, 2); }
         public void Write(ushort value) { PutLittleEndian(value, 2); }
-        public void Write(int value) { PutLittleEndian((uint)value, 4); }
-        public void Write(uint value) { PutLittleEndian(value, 4); }
-        public void Write(long value) { PutLittleEndian((ulong)value, 8); }
-        public void Write(ulong value) { PutLittleEndian(value, 8); }
-        public void Write(float value) { PutLittleEndian(BitConverter.SingleToUInt32Bits(value), 4); }
-        public void Write(bool value) { Put(value ? (byte)1 : (byte)0); }
 
         public void Write(string value)
         {
@@ -78,9 +52,6 @@ namespace UnityEngine.Networking
         static readonly UTF8Encoding Encoding = new UTF8Encoding();
         readonly byte[] m_Buffer;
         int m_Pos;
-
-        public NetworkReader(byte[] buffer) { m_Buffer = buffer ?? new byte[0]; }
-        public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
 
         public byte ReadByte()
         {
@@ -110,23 +81,8 @@ namespace UnityEngine.Networking
             throw new IndexOutOfRangeException("ReadPackedUInt32() failure: " + a0);
         }
 
-        public ulong ReadPackedUInt64()
-        {
-            byte a0 = m_Pos < m_Buffer.Length ? m_Buffer[m_Pos] : (byte)0;
-            if (a0 <= 250) return ReadPackedUInt32();
-            ReadByte();
-            return ReadLittleEndian(a0 - 247);
-        }
-
         public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
-        public short ReadInt16() { return (short)ReadLittleEndian(2); }
         public ushort ReadUInt16() { return (ushort)ReadLittleEndian(2); }
-        public int ReadInt32() { return (int)ReadLittleEndian(4); }
-        public uint ReadUInt32() { return (uint)ReadLittleEndian(4); }
-        public long ReadInt64() { return (long)ReadLittleEndian(8); }
-        public ulong ReadUInt64() { return ReadLittleEndian(8); }
-        public float ReadSingle() { return BitConverter.UInt32BitsToSingle((uint)ReadLittleEndian(4)); }
-        public bool ReadBoolean() { return ReadByte() == 1; }
 
         public string ReadString()
         {

@@ -116,9 +116,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
         public bool availableToPurchase { get { return true; } }
-        public string receipt { get { return receiptGeneration == UnityPurchasing.generation ? receiptValue : null; } }
-        public string transactionID { get { return receiptGeneration == UnityPurchasing.generation ? transactionValue : null; } }
-        public bool hasReceipt { get { return receipt != null; } }
 
         internal void SetReceipt(string transactionId)
         {
@@ -134,7 +131,6 @@ namespace UnityEngine.Purchasing
 
         internal ProductCollection(Product[] products) { this.products = products; }
 
-        public Product[] all { get { return products.ToArray(); } }
         public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id) ?? products.FirstOrDefault(p => p.definition.storeSpecificId == id); }
         internal bool Contains(Product p) { return products.Contains(p); }
     }

@@ -22,15 +22,12 @@ namespace UnityEngine
             get { return dataPath ?? (dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PartyGameStandIn")); }
             set { dataPath = value; PlayerPrefs.Reload(); EngineLoop.RestartGameSingletons(); }
         }
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static string identifier { get; set; } = "com.example.partygame";
         public static string version { get; set; } = "1.0";
         public static string productName { get; set; } = "PartyGame";
         public static string companyName { get; set; } = "Example";
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }

@@ -254,14 +254,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !mb.destroyed) CallMessage(mb, message, value);
         }
 
-        internal static object Call(MonoBehaviour mb, string name, object value)
-        {
-            MethodInfo m = FindMethod(mb.GetType(), name, value == null ? 0 : 1) ?? FindMethod(mb.GetType(), name, 0);
-            if (m == null) throw new MissingMethodException(mb.GetType().Name, name);
-            try { return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { value }); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
-        }
-
         public static void Report(Exception e)
         {
             Errors.Add(e);
@@ -277,11 +269,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour mb, string method)
         {
             invokes.RemoveAll(i => i.owner == (object)mb && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return invokes.Any(i => i.owner == (object)mb && (method == null || i.method == method));
         }
 
         static void RunInvokes()

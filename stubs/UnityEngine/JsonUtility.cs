@@ -16,21 +16,6 @@ namespace UnityEngine
     {
         [ThreadStatic] internal static bool readingAsset;
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            return Write(obj).ToJsonString(new JsonSerializerOptions { WriteIndented = prettyPrint });
-        }
-
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            object obj = Activator.CreateInstance(type, true);
-            return Fill(obj, JsonNode.Parse(json));
-        }
-
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (string.IsNullOrEmpty(json)) return;
@@ -44,27 +29,6 @@ namespace UnityEngine
             foreach (Type t in chain)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (Object.IsSerialized(f) || (t.IsValueType && !f.IsStatic && !f.IsInitOnly && t.Namespace == "UnityEngine")) yield return f;
-        }
-
-        static JsonNode Write(object value)
-        {
-            if (value == null || value is Object) return null;
-            Type type = value.GetType();
-            if (value is string s) return JsonValue.Create(s);
-            if (value is bool b) return JsonValue.Create(b);
-            if (type.IsEnum) return JsonValue.Create(Convert.ToInt64(value));
-            if (value is float fl) return JsonValue.Create(fl);
-            if (value is double db) return JsonValue.Create(db);
-            if (type.IsPrimitive) return JsonValue.Create(Convert.ToDecimal(value, CultureInfo.InvariantCulture));
-            if (value is IList list)
-            {
-                var array = new JsonArray();
-                foreach (object item in list) array.Add(Write(item));
-                return array;
-            }
-            var o = new JsonObject();
-            foreach (FieldInfo f in Fields(type)) o[f.Name] = Write(f.GetValue(value));
-            return o;
         }
 
         static object Fill(object target, JsonNode node)

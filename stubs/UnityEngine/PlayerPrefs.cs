@@ -31,9 +31,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Set("i:", key, value.ToString(CultureInfo.InvariantCulture)); }
         public static void SetFloat(string key, float value) { Set("f:", key, value.ToString("R", CultureInfo.InvariantCulture)); }
         public static void SetString(string key, string value) { Set("s:", key, value); }
-        public static bool HasKey(string key) { return Values.ContainsKey("i:" + key) || Values.ContainsKey("f:" + key) || Values.ContainsKey("s:" + key); }
         public static void DeleteKey(string key) { Values.Remove("i:" + key); Values.Remove("f:" + key); Values.Remove("s:" + key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         static void Set(string kind, string key, string value)
         {

@@ -8,9 +8,7 @@ namespace UnityEngine
     {
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
         public static BlendWeights blendWeights { get; set; } = BlendWeights.FourBones;
-        public static int vSyncCount { get; set; }
         static int level;
-        public static int GetQualityLevel() { return level; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { level = index; }
     }
 }

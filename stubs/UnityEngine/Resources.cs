@@ -83,7 +83,6 @@ namespace UnityEngine
             return o;
         }
 
-        public static void UnloadUnusedAssets() { }
         internal static void ClearCache() { loaded.Clear(); }
     }
 
@@ -91,7 +90,6 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type type) { return CreateInstance(type, true); }
-        public static ScriptableObject CreateInstance(string className) { return CreateInstance(Resources.FindType(className)); }
 
         internal static ScriptableObject CreateInstance(Type type, bool enable)
         {

@@ -15,14 +15,7 @@ namespace UnityEngine.SceneManagement
         internal string nameValue;
         public string name { get { return nameValue; } }
         public int handle { get { return handleValue; } }
-        public int buildIndex { get { return handleValue == 0 ? -1 : SceneManager.BuildIndex(nameValue); } }
-        public bool isLoaded { get { return handleValue != 0 && SceneManager.GetActiveScene().handleValue == handleValue; } }
         public bool IsValid() { return handleValue != 0; }
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handleValue;
-            return GameObject.AllRoots().Where(g => !g.isAsset && g.scene.handleValue == h).ToArray();
-        }
         public static bool operator ==(Scene a, Scene b) { return a.handleValue == b.handleValue; }
         public static bool operator !=(Scene a, Scene b) { return a.handleValue != b.handleValue; }
         public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -43,13 +36,10 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount { get { return active.IsValid() ? 1 : 0; } }
-
         public static Scene GetActiveScene() { return active; }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { pending = sceneName; }
-        public static void LoadScene(int buildIndex) { LoadScene(buildOrder[buildIndex]); }
 
         internal static int BuildIndex(string sceneName)
         {

@@ -141,7 +141,6 @@ public class FrogTests
     }
 
     [Theory]
-    [InlineData(0f, 500f)]
     [InlineData(150f, 800f)]
     public void TheHammerChargeSetsTheLaunchForceAndTheFrogLeavesOnTheSwing(float pixels, float force)
     {

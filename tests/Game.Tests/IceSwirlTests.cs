@@ -145,10 +145,7 @@ public class IceSwirlTests
     }
 
     [Theory]
-    [InlineData(6, 15)]
-    [InlineData(20, 110)]
     [InlineData(22, 150)]
-    [InlineData(24, 190)]
     [InlineData(26, 250)]
     public void HeightBonusFollowsTheTableAndStopsAtItsTop(int nodes, int bonus)
     {

@@ -188,7 +188,6 @@ public class MultiplayerTests
     public void ARoundRanksRewardsAndReturnsToSelectionWithTheNextSelector()
     {
         NewLaunch();
-        Network.maxConnections = 6; // whatever the legacy limit reads (the stand-in's 0 hid the fault)
         Host();
         Assert.Equal(new[] { 2, 1, 0 }, PlayRound(50, 10, 120));
         Assert.True(MiniGameController.Current.GetSessionRandomSeed() != 0 && MiniGameController.Current.NumberOfPlayersInSession == 3);

@@ -36,7 +36,7 @@ namespace UnityEngine
         readonly Dictionary<int, Param> parameters = new Dictionary<int, Param>();
         readonly Dictionary<int, LayerState> layers = new Dictionary<int, LayerState>();
 
-        // Stand-in only: each state entered by Play/CrossFade, by name ("#hash" when played by an unknown hash), in order.
+        // Stand-in only: each state entered by Play, by name ("#hash" when played by an unknown hash), in order.
         public readonly List<string> PlayedStates = new List<string>();
         // Stand-in only: each trigger set (SetTrigger), by name, in order.
         public readonly List<string> TriggersSet = new List<string>();
@@ -76,14 +76,8 @@ namespace UnityEngine
             return p;
         }
 
-        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-        public void SetFloat(int id, float value) { Get(id, ParamKind.Float).value = value; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { return parameters.TryGetValue(id, out Param p) ? p.value : 0f; }
         public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
         public void SetInteger(int id, int value) { Get(id, ParamKind.Int).value = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { return parameters.TryGetValue(id, out Param p) ? (int)p.value : 0; }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { Get(id, ParamKind.Bool).value = value ? 1f : 0f; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
@@ -111,26 +105,6 @@ namespace UnityEngine
         public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
         public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
         public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(stateNameHash, layer, normalizedTime); }
-
-        // Cross-fades are not blended: the state is entered at once (IsInTransition stays false).
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
-        {
-            Enter(StringToHash(stateName), layer, normalizedTimeOffset);
-        }
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
-        {
-            Enter(stateHashName, layer, normalizedTimeOffset);
-        }
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
-        {
-            Enter(StringToHash(stateName), layer, fixedTimeOffset / LengthOf(stateName));
-        }
-        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
-        {
-            Enter(stateHashName, layer, fixedTimeOffset / LengthOf(NameOf(stateHashName)));
-        }
-
-        float LengthOf(string state) { float l = Config(state).length; return l > 0f ? l : 1f; }
 
         StateConfig Config(string state)
         {
@@ -186,15 +160,6 @@ namespace UnityEngine
             layers.TryGetValue(layerIndex, out LayerState s);
             return Info(s, layerIndex);
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return Info(null, layerIndex); }
-        public bool IsInTransition(int layerIndex) { return false; }
-
-        // Back to no state and no parameter values set.
-        public void Rebind()
-        {
-            layers.Clear();
-            parameters.Clear();
-        }
 
         // Advances the states by that many seconds (scaled by speed), as the engine's update does.
         internal void Update(float deltaTime)
@@ -237,7 +202,6 @@ namespace UnityEngine
         }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return Behaviours().OfType<T>().FirstOrDefault(); }
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return Behaviours().OfType<T>().ToArray(); }
 
         // Stand-in only: attaches a behaviour to a state by name, or to every state of the layers
         // (the state machine) when stateName is null. This Animator uses that very instance.
@@ -246,17 +210,6 @@ namespace UnityEngine
             Behaviours().Add(behaviour);
             behaviourTemplates.Add(behaviour);
             behaviourStates.Add(stateName);
-        }
-
-        // Stand-in only: a state's length in seconds (1 s unless set), whether it loops, and its tag.
-        public void SetStateInfo(string stateName, float length = 1f, bool loop = false, string tag = null)
-        {
-            StateConfig c = stateConfigs.FirstOrDefault(x => x.state == stateName);
-            if (c == null) stateConfigs.Add(c = new StateConfig { state = stateName });
-            c.length = length;
-            c.loop = loop;
-            c.tag = tag;
-            foreach (LayerState s in layers.Values) if (s.name == stateName) s.config = c;
         }
     }
 }

@@ -7,13 +7,6 @@ namespace UnityEngine
         internal float m_NormalizedTime, m_Length;
         internal bool m_Loop;
 
-        public int fullPathHash { get { return m_FullPath; } }
-        public int shortNameHash { get { return m_Name; } }
-        public int nameHash { get { return m_FullPath; } }
-        public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return m_Length; } }
-        public bool loop { get { return m_Loop; } }
-
         public bool IsName(string name)
         {
             int h = Animator.StringToHash(name);

@@ -9,8 +9,5 @@ namespace UnityEngine
 
         // Stand-in only: a clip of that name and length in seconds (the host or a test makes the sounds).
         public static AudioClip Make(string name, float seconds = 1f) { return new AudioClip { name = name, lengthValue = seconds }; }
-
-        // Stand-in only: sets the clip's length in seconds.
-        public void SetLength(float seconds) { lengthValue = seconds; }
     }
 }

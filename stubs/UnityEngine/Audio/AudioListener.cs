@@ -9,21 +9,6 @@ namespace UnityEngine
 
         static AudioListener() { EngineLoop.RegisterSystem("audio", reset: ResetAll); }
 
-        public static float volume { get { return volumeValue; } set { volumeValue = value; } }
-
-        // While paused, the sources keep their position.
-        public static bool pause
-        {
-            get { return paused; }
-            set
-            {
-                if (paused == value) return;
-                paused = value;
-                if (paused) pausedAt = Time.unscaledTime;
-                else pausedTotal += Time.unscaledTime - pausedAt;
-            }
-        }
-
         // Audio plays in real time (not scaled by Time.timeScale); this clock stops while the listener is paused.
         internal static float Clock()
         {

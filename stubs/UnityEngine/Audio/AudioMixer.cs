@@ -24,7 +24,7 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
 
         // Groups whose path ("Master/SFX/...") holds the asked path as whole segments. The mixer's
-        // content is engine content: a mixer whose groups were never declared (AddGroup) makes the
+        // content is engine content: a mixer whose groups were never declared makes the
         // groups that are asked for, as the real asset holds them.
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
@@ -38,15 +38,6 @@ namespace UnityEngine.Audio
             return found;
         }
 
-        public AudioMixerSnapshot FindSnapshot(string name) { return snapshots.FirstOrDefault(s => s.name == name); }
-
-        // Stand-in only: declares a group by its path (e.g. "Master/SFX"), with its parent groups.
-        public AudioMixerGroup AddGroup(string path)
-        {
-            groupsDeclared = true;
-            return MakeGroup(path.Trim('/'));
-        }
-
         AudioMixerGroup MakeGroup(string path)
         {
             AudioMixerGroup group = null;
@@ -58,14 +49,6 @@ namespace UnityEngine.Audio
                 if (group == null) groups.Add(group = new AudioMixerGroup(this, p));
             }
             return group;
-        }
-
-        // Stand-in only: a snapshot of this mixer by name (made once).
-        public AudioMixerSnapshot AddSnapshot(string name)
-        {
-            AudioMixerSnapshot s = FindSnapshot(name);
-            if (s == null) snapshots.Add(s = new AudioMixerSnapshot(this, name));
-            return s;
         }
     }
 
@@ -81,8 +64,6 @@ namespace UnityEngine.Audio
             this.path = path;
             name = path.Substring(path.LastIndexOf('/') + 1);
         }
-
-        public AudioMixer audioMixer { get { return mixer; } }
     }
 
     public class AudioMixerSnapshot : Object
@@ -90,13 +71,6 @@ namespace UnityEngine.Audio
         readonly AudioMixer mixer;
 
         AudioMixerSnapshot() { }
-        internal AudioMixerSnapshot(AudioMixer mixer, string name)
-        {
-            this.mixer = mixer;
-            this.name = name;
-        }
-
-        public AudioMixer audioMixer { get { return mixer; } }
 
         // Stand-in: records this snapshot as the mixer's current one (the blend itself is not heard).
         public void TransitionTo(float timeToReach)

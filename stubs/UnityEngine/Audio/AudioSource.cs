@@ -10,7 +10,6 @@ namespace UnityEngine
         [SerializeField] float volumeValue = 1f;
         [SerializeField] float pitchValue = 1f;
         [SerializeField] bool loopValue;
-        [SerializeField] bool muteValue;
         [SerializeField] bool playOnAwakeValue = true;
         [SerializeField] AudioMixerGroup outputGroup;
 
@@ -18,7 +17,7 @@ namespace UnityEngine
         float startClock, pausedPosition;
         readonly List<float> oneShotEnds = new List<float>();
 
-        // Stand-in only: the clip of each Play/PlayDelayed, in order.
+        // Stand-in only: the clip of each Play, in order.
         public readonly List<AudioClip> PlayedClips = new List<AudioClip>();
         // Stand-in only: each PlayOneShot's clip, and its volume scale at the same index of OneShotVolumes.
         public readonly List<AudioClip> OneShots = new List<AudioClip>();
@@ -32,14 +31,12 @@ namespace UnityEngine
             set { float t = Position(); pitchValue = value; if (playing && !paused) Rebase(t); }
         }
         public bool loop { get { return loopValue; } set { loopValue = value; } }
-        public bool mute { get { return muteValue; } set { muteValue = value; } }
-        public bool playOnAwake { get { return playOnAwakeValue; } set { playOnAwakeValue = value; } }
         public AudioMixerGroup outputAudioMixerGroup { get { return outputGroup; } set { outputGroup = value; } }
 
         float Clock { get { return AudioListener.Clock(); } }
         float Rate { get { return Mathf.Abs(pitchValue); } }
 
-        // Seconds played since the start (negative while a PlayDelayed waits).
+        // Seconds played since the start.
         float Elapsed { get { return (Clock - startClock) * Rate; } }
 
         float Position()
@@ -67,16 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public float time
-        {
-            get { return Position(); }
-            set
-            {
-                if (!playing) return;
-                if (paused) pausedPosition = value; else Rebase(value);
-            }
-        }
-
         bool CanPlay()
         {
             if (isActiveAndEnabled) return true;
@@ -91,15 +78,6 @@ namespace UnityEngine
             playing = true;
             paused = false;
             startClock = Clock;
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            if (!CanPlay()) return;
-            PlayedClips.Add(clipValue);
-            playing = true;
-            paused = false;
-            startClock = Clock + Mathf.Max(0f, delay);
         }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
@@ -118,20 +96,6 @@ namespace UnityEngine
             playing = false;
             paused = false;
             oneShotEnds.Clear();
-        }
-
-        public void Pause()
-        {
-            if (!playing || paused) return;
-            pausedPosition = Position();
-            paused = true;
-        }
-
-        public void UnPause()
-        {
-            if (!playing || !paused) return;
-            paused = false;
-            Rebase(pausedPosition);
         }
 
         protected override void EnabledChanged()

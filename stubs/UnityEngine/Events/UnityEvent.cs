@@ -40,17 +40,9 @@ namespace UnityEngine.Events
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         readonly List<Delegate> m_Calls = new List<Delegate>();
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].methodName; }
-        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].target; }
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { m_PersistentCalls[index].callState = state; }
-
         /// <summary>Stand-in only: wires a call as the inspector would (a method by name, optionally with a fixed argument).</summary>
         public void AddPersistentListener(Object target, string methodName) { m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName }); }
         public void AddPersistentListener(Object target, string methodName, object argument) { m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true }); }
-
-        /// <summary>Stand-in only: the number of runtime listeners (AddListener).</summary>
-        public int ListenerCount { get { return m_Calls.Count; } }
 
         protected void AddCall(Delegate d) { if (d != null) m_Calls.Add(d); }
         protected void RemoveCall(Delegate d) { m_Calls.RemoveAll(c => c.Equals(d)); }

@@ -14,13 +14,10 @@ namespace UnityEngine
         static Event currentEvent;
 
         public Event() { type = EventType.Layout; }
-        public Event(Event other) { type = other.type; mousePosition = other.mousePosition; button = other.button; }
 
         public static Event current { get { return currentEvent ?? (currentEvent = new Event()); } set { currentEvent = value; } }
 
         public EventType type { get; set; }
-        public Vector2 mousePosition { get; set; }
-        public int button { get; set; }
         public bool isMouse
         {
             get
@@ -29,6 +26,5 @@ namespace UnityEngine
                     || type == EventType.ContextClick || type == EventType.MouseEnterWindow || type == EventType.MouseLeaveWindow;
             }
         }
-        public void Use() { type = EventType.Used; }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's Input (UnityEngine): the state the host/test sets (keys, mouse, touches, tilt,
-// typed text), read by the scripts. "Down"/"Up" states and inputString last exactly one frame (cleared after
+// Stand-in for the Unity engine's Input (UnityEngine): the state the host/test sets (keys, mouse, tilt, typed
+// text), read by the scripts. "Down"/"Up" states and inputString last exactly one frame (cleared after
 // LateUpdate); touches that began or moved become stationary and ended ones are removed at the same point.
 // Everything is cleared by EngineLoop.Reset.
 using System.Collections.Generic;
@@ -41,34 +41,20 @@ namespace UnityEngine
         public static string inputString { get { return typed; } }
         public static Touch[] touches { get { return touchList.ToArray(); } }
         public static int touchCount { get { return touchList.Count; } }
-        public static Touch GetTouch(int index) { return touchList[index]; }
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
 
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
 
         // ---- stand-in only: the host/test sets the state ----
-        /// <summary>Presses a key: GetKeyDown true this frame, GetKey true until SetKeyUp.</summary>
+        /// <summary>Presses a key: GetKeyDown true this frame.</summary>
         public static void SetKeyDown(KeyCode key) { held.Add(key); down.Add(key); }
-        /// <summary>Releases a key: GetKeyUp true this frame.</summary>
+        /// <summary>Releases a key.</summary>
         public static void SetKeyUp(KeyCode key) { held.Remove(key); up.Add(key); }
         /// <summary>Text typed this frame (Input.inputString).</summary>
         public static void SetInputString(string text) { typed = text ?? ""; }
-        public static void SetMousePosition(Vector3 position) { mousePosition = position; }
         /// <summary>Presses a mouse button (0 left, 1 right, 2 middle), optionally moving the mouse there first.</summary>
         public static void SetMouseButtonDown(int button, Vector3? position = null) { if (position.HasValue) mousePosition = position.Value; SetKeyDown(KeyCode.Mouse0 + button); }
         public static void SetMouseButtonUp(int button, Vector3? position = null) { if (position.HasValue) mousePosition = position.Value; SetKeyUp(KeyCode.Mouse0 + button); }
-        /// <summary>The touches of this frame (replacing the previous ones).</summary>
-        public static void SetTouches(params Touch[] newTouches) { touchList.Clear(); touchList.AddRange(newTouches ?? new Touch[0]); }
-        public static Touch NewTouch(int fingerId, Vector2 position, TouchPhase phase, Vector2 deltaPosition = default(Vector2))
-        {
-            return new Touch { fingerId = fingerId, position = position, rawPosition = position, deltaPosition = deltaPosition, phase = phase, tapCount = 1, deltaTime = Time.deltaTime, pressure = 1f };
-        }
 
         static void EndFrame()
         {

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Screen, SleepTimeout, Handheld and TouchScreenKeyboard (UnityEngine): a
-// 1280x720 screen at 160 dpi (SetResolution and dpi change it), the sleep setting kept, vibrations counted.
+// 1280x720 screen at 160 dpi (dpi settable), the sleep setting kept, vibrations counted.
 namespace UnityEngine
 {
     public sealed class SleepTimeout
@@ -18,13 +18,6 @@ namespace UnityEngine
         /// <summary>Settable in the stand-in.</summary>
         public static float dpi { get; set; } = 160f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
 
         static void ResetAll()
         {

@@ -40,10 +40,8 @@ namespace UnityEngine
             }
         }
         public override bool keepWaiting { get { return !isDone; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
 
         public string error { get { return isDone ? result.error : null; } }
-        public byte[] bytes { get { return isDone ? result.bytes : new byte[0]; } }
         public string text { get { return isDone ? Encoding.UTF8.GetString(result.bytes) : ""; } }
         public Dictionary<string, string> responseHeaders { get { return isDone ? result.headers : new Dictionary<string, string>(); } }
 

@@ -20,10 +20,6 @@ namespace UnityEngine
             set { m_Keys = value == null ? new Keyframe[0] : value.OrderBy(k => k.time).ToArray(); }
         }
 
-        public int length { get { return m_Keys == null ? 0 : m_Keys.Length; } }
-
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
         // Returns the new key's index, or -1 when a key already sits at that time.
         public int AddKey(Keyframe key)
         {

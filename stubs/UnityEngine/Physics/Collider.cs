@@ -2,8 +2,6 @@
 // queries (Physics.Raycast, bounds); nothing is simulated.
 namespace UnityEngine
 {
-    public enum PhysicMaterialCombine { Average = 0, Minimum = 2, Multiply = 1, Maximum = 3 }
-
     public class PhysicMaterial : Object
     {
         public PhysicMaterial() { }
@@ -11,8 +9,6 @@ namespace UnityEngine
 
         public float dynamicFriction { get; set; } = 0.6f;
         public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
-        public PhysicMaterialCombine frictionCombine { get; set; }
     }
 
     public class Collider : Component
@@ -28,26 +24,10 @@ namespace UnityEngine
         public Bounds bounds { get { return WorldBounds(); } }
 
         public PhysicMaterial sharedMaterial { get { return sharedMaterialValue; } set { sharedMaterialValue = value; instanceMaterial = null; } }
-        // As the engine's: this collider's own copy of the shared material, made on first use.
-        public PhysicMaterial material
-        {
-            get
-            {
-                if (instanceMaterial == null)
-                {
-                    instanceMaterial = sharedMaterialValue != null ? Instantiate(sharedMaterialValue) : new PhysicMaterial("Default (Instance)");
-                    if (sharedMaterialValue != null) instanceMaterial.name = sharedMaterialValue.name + " (Instance)";
-                    sharedMaterialValue = instanceMaterial;
-                }
-                return instanceMaterial;
-            }
-            set { sharedMaterialValue = value; instanceMaterial = value; }
-        }
 
         internal bool InWorld { get { return !destroyed && enabledValue && gameObjectValue != null && gameObjectValue.IsLive; } }
 
         internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
-        internal virtual bool Contains(Vector3 point) { return false; }
         // The distance along the ray (unit direction) at which it enters the shape, with the surface normal there.
         internal virtual bool RayEnter(Ray ray, float maxDistance, out float distance, out Vector3 normal)
         {
@@ -62,7 +42,6 @@ namespace UnityEngine
         [SerializeField] Vector3 centerValue;
         [SerializeField] Vector3 sizeValue = Vector3.one;
 
-        public Vector3 center { get { return centerValue; } set { centerValue = value; } }
         public Vector3 size { get { return sizeValue; } set { sizeValue = value; } }
 
         // The oriented box: world centre, rotation and half extents (scaled by lossyScale).
@@ -83,13 +62,6 @@ namespace UnityEngine
                 Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y),
                 Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
             return new Bounds(c, ext * 2f);
-        }
-
-        internal override bool Contains(Vector3 point)
-        {
-            Box(out Vector3 c, out Quaternion rot, out Vector3 half);
-            Vector3 p = Quaternion.Inverse(rot) * (point - c);
-            return Mathf.Abs(p.x) <= half.x && Mathf.Abs(p.y) <= half.y && Mathf.Abs(p.z) <= half.z;
         }
 
         internal override bool RayEnter(Ray ray, float maxDistance, out float distance, out Vector3 normal)

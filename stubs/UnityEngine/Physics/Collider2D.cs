@@ -85,13 +85,6 @@ namespace UnityEngine
             get { return pathsValue.Count > 0 ? (Vector2[])pathsValue[0].Clone() : new Vector2[0]; }
             set { if (pathsValue.Count == 0) pathsValue.Add(null); pathsValue[0] = (Vector2[])value.Clone(); }
         }
-        public int pathCount
-        {
-            get { return pathsValue.Count; }
-            set { while (pathsValue.Count < value) pathsValue.Add(new Vector2[0]); if (pathsValue.Count > value) pathsValue.RemoveRange(value, pathsValue.Count - value); }
-        }
-        public Vector2[] GetPath(int index) { return (Vector2[])pathsValue[index].Clone(); }
-        public void SetPath(int index, Vector2[] points) { pathsValue[index] = (Vector2[])points.Clone(); }
 
         internal override Shape2D WorldShape()
         {

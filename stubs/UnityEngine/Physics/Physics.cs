@@ -39,23 +39,11 @@ namespace UnityEngine
             return hits.OrderBy(h => h.m_Distance).ToList();
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(ray, maxDistance, layerMask).Count > 0;
-        }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             List<RaycastHit> hits = Cast(ray, maxDistance, layerMask);
             hitInfo = hits.FirstOrDefault();
             return hits.Count > 0;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), maxDistance, layerMask);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -80,12 +68,6 @@ namespace UnityEngine
         // normal are a's view; b's scripts get velocity and normal reversed. Without a point: the centre of the
         // overlap of the two bounds; without a normal: from b's centre towards a's.
         public static void SendCollisionEnter(Collider a, Collider b) { SendCollision("OnCollisionEnter", a, b, Vector3.zero, null, null); }
-        public static void SendCollisionEnter(Collider a, Collider b, Vector3 relativeVelocity, Vector3 point) { SendCollision("OnCollisionEnter", a, b, relativeVelocity, point, null); }
-        public static void SendCollisionEnter(Collider a, Collider b, Vector3 relativeVelocity, Vector3 point, Vector3 normal) { SendCollision("OnCollisionEnter", a, b, relativeVelocity, point, normal); }
-        public static void SendCollisionStay(Collider a, Collider b) { SendCollision("OnCollisionStay", a, b, Vector3.zero, null, null); }
-        public static void SendCollisionStay(Collider a, Collider b, Vector3 relativeVelocity, Vector3 point) { SendCollision("OnCollisionStay", a, b, relativeVelocity, point, null); }
-        public static void SendCollisionExit(Collider a, Collider b) { SendCollision("OnCollisionExit", a, b, Vector3.zero, null, null); }
-        public static void SendCollisionExit(Collider a, Collider b, Vector3 relativeVelocity, Vector3 point) { SendCollision("OnCollisionExit", a, b, relativeVelocity, point, null); }
 
         static void SendCollision(string message, Collider a, Collider b, Vector3 relativeVelocity, Vector3? point, Vector3? normal)
         {

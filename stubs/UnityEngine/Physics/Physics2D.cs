@@ -90,19 +90,9 @@ namespace UnityEngine
             return Fill(Cast(origin, radius, direction, distance, layerMask, minDepth, maxDepth), results);
         }
 
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return Colliders(layerMask, minDepth, maxDepth).FirstOrDefault(c => c.WorldShape().Contains(point));
-        }
-
         static IEnumerable<Collider2D> InCircle(Vector2 point, float radius, int layerMask, float minDepth, float maxDepth)
         {
             return Colliders(layerMask, minDepth, maxDepth).Where(c => c.WorldShape().OverlapsCircle(point, radius));
-        }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return InCircle(point, radius, layerMask, minDepth, maxDepth).FirstOrDefault();
         }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
@@ -133,19 +123,12 @@ namespace UnityEngine
 
         // OnTriggerEnter2D(b) on a's scripts, then OnTriggerEnter2D(a) on b's (disabled scripts hear it too, as in the engine).
         public static void SendTriggerEnter(Collider2D a, Collider2D b) { Send(a, "OnTriggerEnter2D", b); Send(b, "OnTriggerEnter2D", a); }
-        public static void SendTriggerStay(Collider2D a, Collider2D b) { Send(a, "OnTriggerStay2D", b); Send(b, "OnTriggerStay2D", a); }
         public static void SendTriggerExit(Collider2D a, Collider2D b) { Send(a, "OnTriggerExit2D", b); Send(b, "OnTriggerExit2D", a); }
 
         // OnCollision*2D on both sides, each with its Collision2D (collider = the other one). relativeVelocity,
         // point and normal are a's view; b's scripts get them with velocity and normal reversed. Without a
         // point: the nearest point of b's outline to a's centre; without a normal: from that point towards a.
         public static void SendCollisionEnter2D(Collider2D a, Collider2D b) { SendCollision("OnCollisionEnter2D", a, b, Vector2.zero, null, null); }
-        public static void SendCollisionEnter2D(Collider2D a, Collider2D b, Vector2 relativeVelocity, Vector2 point) { SendCollision("OnCollisionEnter2D", a, b, relativeVelocity, point, null); }
-        public static void SendCollisionEnter2D(Collider2D a, Collider2D b, Vector2 relativeVelocity, Vector2 point, Vector2 normal) { SendCollision("OnCollisionEnter2D", a, b, relativeVelocity, point, normal); }
-        public static void SendCollisionStay2D(Collider2D a, Collider2D b) { SendCollision("OnCollisionStay2D", a, b, Vector2.zero, null, null); }
-        public static void SendCollisionStay2D(Collider2D a, Collider2D b, Vector2 relativeVelocity, Vector2 point) { SendCollision("OnCollisionStay2D", a, b, relativeVelocity, point, null); }
-        public static void SendCollisionExit2D(Collider2D a, Collider2D b) { SendCollision("OnCollisionExit2D", a, b, Vector2.zero, null, null); }
-        public static void SendCollisionExit2D(Collider2D a, Collider2D b, Vector2 relativeVelocity, Vector2 point) { SendCollision("OnCollisionExit2D", a, b, relativeVelocity, point, null); }
 
         static void SendCollision(string message, Collider2D a, Collider2D b, Vector2 relativeVelocity, Vector2? point, Vector2? normal)
         {
@@ -174,15 +157,6 @@ namespace UnityEngine
                     new ContactPoint2D { m_Point = point, m_Normal = normal, m_RelativeVelocity = relativeVelocity, m_Collider = other, m_OtherCollider = self },
                 },
             };
-        }
-
-        // The joint breaks: OnJointBreak2D(joint) on its object's scripts, then the joint is destroyed.
-        public static void BreakJoint(Joint2D joint)
-        {
-            if (joint == null) return;
-            foreach (Component comp in joint.gameObject.components.ToList())
-                if (comp is MonoBehaviour mb && !mb.destroyed) EngineLoop.CallMessage(mb, "OnJointBreak2D", joint);
-            Object.Destroy(joint);
         }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         [SerializeField] RigidbodyType2D bodyTypeValue = RigidbodyType2D.Dynamic;
         [SerializeField] float massValue = 1f;
-        [SerializeField] float dragValue;
         [SerializeField] float angularDragValue = 0.05f;
         [SerializeField] float gravityScaleValue = 1f;
         [SerializeField] bool simulatedValue = true;
@@ -33,18 +32,8 @@ namespace UnityEngine
             get { return bodyTypeValue == RigidbodyType2D.Kinematic; }
             set { bodyTypeValue = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         }
-        public float mass { get { return massValue; } set { massValue = Mathf.Max(value, 0.0001f); } }
-        public float drag { get { return dragValue; } set { dragValue = value; } }
-        public float angularDrag { get { return angularDragValue; } set { angularDragValue = value; } }
         public float gravityScale { get { return gravityScaleValue; } set { gravityScaleValue = value; } }
         public bool simulated { get { return simulatedValue; } set { simulatedValue = value; } }
-        public RigidbodyConstraints2D constraints { get { return constraintsValue; } set { constraintsValue = value; } }
-        public bool freezeRotation
-        {
-            get { return (constraintsValue & RigidbodyConstraints2D.FreezeRotation) != 0; }
-            set { constraintsValue = value ? constraintsValue | RigidbodyConstraints2D.FreezeRotation : constraintsValue & ~RigidbodyConstraints2D.FreezeRotation; }
-        }
-        public Vector2 centerOfMass { get { return centerOfMassValue; } set { centerOfMassValue = value; } }
         public Vector2 worldCenterOfMass { get { return transform.TransformPoint(new Vector3(centerOfMassValue.x, centerOfMassValue.y, 0f)); } }
 
         // The rotational inertia: set, or from the attached colliders' shapes (a solid disc or box of this mass).
@@ -70,14 +59,8 @@ namespace UnityEngine
             get { return transform.position; }
             set { Vector3 p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); }
         }
-        public float rotation
-        {
-            get { return transform.eulerAngles.z; }
-            set { Vector3 e = transform.eulerAngles; transform.rotation = Quaternion.Euler(e.x, e.y, value); }
-        }
 
         public void MovePosition(Vector2 position) { this.position = position; }
-        public void MoveRotation(float angle) { rotation = angle; }
 
         public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
         public void AddForce(Vector2 force, ForceMode2D mode)
@@ -113,7 +96,5 @@ namespace UnityEngine
         }
 
         public void Sleep() { sleeping = true; }
-        public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() { return sleeping; }
     }
 }

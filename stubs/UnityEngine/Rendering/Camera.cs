@@ -18,28 +18,21 @@ namespace UnityEngine
         [SerializeField] Rect rectValue = new Rect(0f, 0f, 1f, 1f);
         [SerializeField] Color backgroundColorValue = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0.019607844f);
         [SerializeField] int cullingMaskValue = -1;
-        [SerializeField] float depthValue;
         [SerializeField] TransparencySortMode transparencySortModeValue;
 
         public static Camera main
         {
             get { return Object.FindObjectsOfType(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); }
         }
-        public static Camera[] allCameras { get { return Object.FindObjectsOfType(typeof(Camera)).Cast<Camera>().OrderBy(c => c.depth).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public bool orthographic { get { return orthographicValue; } set { orthographicValue = value; } }
         public float orthographicSize { get { return orthographicSizeValue; } set { orthographicSizeValue = value; } }
-        public float fieldOfView { get { return fieldOfViewValue; } set { fieldOfViewValue = value; } }
         public float nearClipPlane { get { return nearClipPlaneValue; } set { nearClipPlaneValue = value; } }
-        public float farClipPlane { get { return farClipPlaneValue; } set { farClipPlaneValue = value; } }
         public float aspect
         {
             get { return aspectValue >= 0f ? aspectValue : (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight); }
             set { aspectValue = value; }
         }
-        public void ResetAspect() { aspectValue = -1f; }
-        public Rect rect { get { return rectValue; } set { rectValue = value; } }
         public Rect pixelRect
         {
             get
@@ -57,9 +50,6 @@ namespace UnityEngine
         }
         public int pixelWidth { get { return Mathf.RoundToInt(pixelRect.width); } }
         public int pixelHeight { get { return Mathf.RoundToInt(pixelRect.height); } }
-        public Color backgroundColor { get { return backgroundColorValue; } set { backgroundColorValue = value; } }
-        public int cullingMask { get { return cullingMaskValue; } set { cullingMaskValue = value; } }
-        public float depth { get { return depthValue; } set { depthValue = value; } }
         public TransparencySortMode transparencySortMode { get { return transparencySortModeValue; } set { transparencySortModeValue = value; } }
 
         // The screen size: the Screen stand-in's when it exists (another stand-in), else 1280x720.

@@ -29,14 +29,6 @@ namespace UnityEngine
             get { var g = new Gradient(); g.SetKeys(gradient.colorKeys, gradient.alphaKeys); return g; }
             set { var g = new Gradient(); if (value != null) g.SetKeys(value.colorKeys, value.alphaKeys); gradient = g; }
         }
-        internal Color StartColor { get { return gradient.Evaluate(0f); } set { SetColors(value, EndColor); } }
-        internal Color EndColor { get { return gradient.Evaluate(1f); } set { SetColors(StartColor, value); } }
-        void SetColors(Color start, Color end)
-        {
-            var g = new Gradient();
-            g.SetKeys(new[] { new GradientColorKey(start, 0f), new GradientColorKey(end, 1f) }, new[] { new GradientAlphaKey(start.a, 0f), new GradientAlphaKey(end.a, 1f) });
-            gradient = g;
-        }
 
         internal Bounds BoundsOf(IEnumerable<Vector3> points, Vector3 fallback)
         {
@@ -56,44 +48,25 @@ namespace UnityEngine
         [SerializeField] LineStyle style = new LineStyle();
         [SerializeField] Vector3[] positionsValue = { Vector3.zero, new Vector3(0f, 0f, 1f) };
         [SerializeField] bool useWorldSpaceValue = true;
-        [SerializeField] bool loopValue;
 
         internal override string DefaultMaterialName { get { return "Default-Line"; } }
 
         public AnimationCurve widthCurve { get { return style.WidthCurve; } set { style.WidthCurve = value; } }
-        public float widthMultiplier { get { return style.widthMultiplier; } set { style.widthMultiplier = value; } }
-        public float startWidth { get { return style.StartWidth; } set { style.StartWidth = value; } }
-        public float endWidth { get { return style.EndWidth; } set { style.EndWidth = value; } }
         public Gradient colorGradient { get { return style.ColorGradient; } set { style.ColorGradient = value; } }
-        public Color startColor { get { return style.StartColor; } set { style.StartColor = value; } }
-        public Color endColor { get { return style.EndColor; } set { style.EndColor = value; } }
 
         public int positionCount
         {
             get { return positionsValue.Length; }
             set { Vector3[] p = positionsValue; Array.Resize(ref p, Math.Max(0, value)); positionsValue = p; }
         }
-        public bool useWorldSpace { get { return useWorldSpaceValue; } set { useWorldSpaceValue = value; } }
-        public bool loop { get { return loopValue; } set { loopValue = value; } }
 
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= positionsValue.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             positionsValue[index] = position;
         }
-        public Vector3 GetPosition(int index)
-        {
-            if (index < 0 || index >= positionsValue.Length) { Debug.LogError("LineRenderer.GetPosition index out of bounds!"); return Vector3.zero; }
-            return positionsValue[index];
-        }
         // Sets the first positionCount points (the array may be longer or shorter), as Unity does.
         public void SetPositions(Vector3[] positions) { Array.Copy(positions, positionsValue, Math.Min(positions.Length, positionsValue.Length)); }
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, positionsValue.Length);
-            Array.Copy(positionsValue, positions, n);
-            return n;
-        }
 
         IEnumerable<Vector3> WorldPoints()
         {
@@ -107,25 +80,13 @@ namespace UnityEngine
         [SerializeField] LineStyle style = new LineStyle();
         [SerializeField] float timeValue = 5f;
         [SerializeField] float minVertexDistanceValue = 0.1f;
-        [SerializeField] bool autodestructValue;
         [SerializeField] bool emittingValue = true;
 
         internal override string DefaultMaterialName { get { return "Default-Line"; } }
 
-        public AnimationCurve widthCurve { get { return style.WidthCurve; } set { style.WidthCurve = value; } }
-        public float widthMultiplier { get { return style.widthMultiplier; } set { style.widthMultiplier = value; } }
-        public float startWidth { get { return style.StartWidth; } set { style.StartWidth = value; } }
-        public float endWidth { get { return style.EndWidth; } set { style.EndWidth = value; } }
         public Gradient colorGradient { get { return style.ColorGradient; } set { style.ColorGradient = value; } }
-        public Color startColor { get { return style.StartColor; } set { style.StartColor = value; } }
-        public Color endColor { get { return style.EndColor; } set { style.EndColor = value; } }
 
         public float time { get { return timeValue; } set { timeValue = value; } }
-        public float minVertexDistance { get { return minVertexDistanceValue; } set { minVertexDistanceValue = value; } }
-        public bool autodestruct { get { return autodestructValue; } set { autodestructValue = value; } }
-        public bool emitting { get { return emittingValue; } set { emittingValue = value; } }
-        // No trail is simulated, so the trail has no points and Clear has none to remove.
-        public int positionCount { get { return 0; } }
         public void Clear() { }
 
         public override Bounds bounds { get { return style.BoundsOf(new Vector3[0], transform.position); } }

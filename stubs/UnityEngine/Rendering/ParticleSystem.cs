@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's ParticleSystem (UnityEngine): module values kept; play state,
-// playback time, emission (rate over time, bursts, Emit) and particle lifetimes run on the frame
+// playback time, emission (rate over time, bursts) and particle lifetimes run on the frame
 // loop as counts (no particle positions). Plays on awake like Unity. Nothing drawn.
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
     public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
-    public enum ParticleSystemSimulationSpace { Local, World, Custom }
 
     public sealed class ParticleSystem : Component
     {
@@ -22,20 +21,7 @@ namespace UnityEngine
             [SerializeField] AnimationCurve m_CurveMin, m_CurveMax;
 
             public MinMaxCurve(float constant) : this() { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMax = constant; m_CurveMultiplier = 1f; }
-            public MinMaxCurve(float min, float max) : this() { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; m_CurveMultiplier = 1f; }
-            public MinMaxCurve(float multiplier, AnimationCurve curve) : this() { m_Mode = ParticleSystemCurveMode.Curve; m_CurveMultiplier = multiplier; m_CurveMax = curve; }
-            public MinMaxCurve(float multiplier, AnimationCurve min, AnimationCurve max) : this() { m_Mode = ParticleSystemCurveMode.TwoCurves; m_CurveMultiplier = multiplier; m_CurveMin = min; m_CurveMax = max; }
 
-            public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
-            public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
-            public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
-            public AnimationCurve curveMin { get { return m_CurveMin; } set { m_CurveMin = value; } }
-            public AnimationCurve curveMax { get { return m_CurveMax; } set { m_CurveMax = value; } }
-
-            public float Evaluate(float time) { return Evaluate(time, 1f); }
             public float Evaluate(float time, float lerpFactor)
             {
                 switch (m_Mode)
@@ -60,45 +46,14 @@ namespace UnityEngine
             [SerializeField] Gradient m_GradientMin, m_GradientMax;
 
             public MinMaxGradient(Color color) : this() { m_Mode = ParticleSystemGradientMode.Color; m_ColorMax = color; }
-            public MinMaxGradient(Color min, Color max) : this() { m_Mode = ParticleSystemGradientMode.TwoColors; m_ColorMin = min; m_ColorMax = max; }
-            public MinMaxGradient(Gradient gradient) : this() { m_Mode = ParticleSystemGradientMode.Gradient; m_GradientMax = gradient; }
-            public MinMaxGradient(Gradient min, Gradient max) : this() { m_Mode = ParticleSystemGradientMode.TwoGradients; m_GradientMin = min; m_GradientMax = max; }
-
-            public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
-            public Color colorMin { get { return m_ColorMin; } set { m_ColorMin = value; } }
-            public Color colorMax { get { return m_ColorMax; } set { m_ColorMax = value; } }
-            public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
-            public Gradient gradientMin { get { return m_GradientMin; } set { m_GradientMin = value; } }
-            public Gradient gradientMax { get { return m_GradientMax; } set { m_GradientMax = value; } }
-
-            public Color Evaluate(float time) { return Evaluate(time, 1f); }
-            public Color Evaluate(float time, float lerpFactor)
-            {
-                switch (m_Mode)
-                {
-                    case ParticleSystemGradientMode.Color: return m_ColorMax;
-                    case ParticleSystemGradientMode.TwoColors: return Color.Lerp(m_ColorMin, m_ColorMax, lerpFactor);
-                    case ParticleSystemGradientMode.TwoGradients:
-                        return Color.Lerp(m_GradientMin != null ? m_GradientMin.Evaluate(time) : Color.white, m_GradientMax != null ? m_GradientMax.Evaluate(time) : Color.white, lerpFactor);
-                    default: return m_GradientMax != null ? m_GradientMax.Evaluate(time) : Color.white;
-                }
-            }
 
             public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
-            public static implicit operator MinMaxGradient(Gradient gradient) { return new MinMaxGradient(gradient); }
         }
 
         public struct Burst
         {
-            public Burst(float time, short count) : this(time, (MinMaxCurve)count) { }
-            public Burst(float time, short minCount, short maxCount) : this(time, new MinMaxCurve(minCount, maxCount)) { }
-            public Burst(float time, MinMaxCurve count) : this() { this.time = time; this.count = count; cycleCount = 1; repeatInterval = 0.01f; probability = 1f; }
-            public Burst(float time, MinMaxCurve count, int cycleCount, float repeatInterval) : this(time, count) { this.cycleCount = cycleCount; this.repeatInterval = repeatInterval; }
             public float time { get; set; }
             public MinMaxCurve count { get; set; }
-            public short minCount { get { return (short)count.constantMin; } set { var c = count; c.constantMin = value; count = c; } }
-            public short maxCount { get { return (short)count.constantMax; } set { var c = count; c.constantMax = value; count = c; } }
             public int cycleCount { get; set; }          // 0: repeat forever
             public float repeatInterval { get; set; }
             public float probability { get; set; }
@@ -112,11 +67,9 @@ namespace UnityEngine
         [SerializeField] MinMaxGradient startColorValue = Color.white;
         [SerializeField] float simulationSpeedValue = 1f;
         [SerializeField] int maxParticlesValue = 1000;
-        [SerializeField] ParticleSystemSimulationSpace simulationSpaceValue;
         [SerializeField] bool emissionEnabled = true;
         [SerializeField] MinMaxCurve rateOverTimeValue = 10f, rateOverDistanceValue = 0f;
         [SerializeField] Burst[] burstsValue = new Burst[0];
-        [SerializeField] bool collisionEnabled, triggerEnabled;
         [SerializeField] Transform[] collisionPlanes = new Transform[0];
         [SerializeField] Component[] triggerColliders = new Component[0];
 
@@ -151,18 +104,7 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public float duration { get { return ps.durationValue; } set { ps.durationValue = Math.Max(0.05f, value); } }
-            public bool loop { get { return ps.loopValue; } set { ps.loopValue = value; } }
             public bool playOnAwake { get { return ps.playOnAwakeValue; } set { ps.playOnAwakeValue = value; } }
-            public MinMaxCurve startDelay { get { return ps.startDelayValue; } set { ps.startDelayValue = value; } }
-            public MinMaxCurve startLifetime { get { return ps.startLifetimeValue; } set { ps.startLifetimeValue = value; } }
-            public MinMaxCurve startSpeed { get { return ps.startSpeedValue; } set { ps.startSpeedValue = value; } }
-            public MinMaxCurve startSize { get { return ps.startSizeValue; } set { ps.startSizeValue = value; } }
-            public MinMaxCurve startRotation { get { return ps.startRotationValue; } set { ps.startRotationValue = value; } }
-            public MinMaxCurve gravityModifier { get { return ps.gravityModifierValue; } set { ps.gravityModifierValue = value; } }
-            public MinMaxGradient startColor { get { return ps.startColorValue; } set { ps.startColorValue = value; } }
-            public float simulationSpeed { get { return ps.simulationSpeedValue; } set { ps.simulationSpeedValue = value; } }
-            public int maxParticles { get { return ps.maxParticlesValue; } set { ps.maxParticlesValue = Math.Max(0, value); } }
-            public ParticleSystemSimulationSpace simulationSpace { get { return ps.simulationSpaceValue; } set { ps.simulationSpaceValue = value; } }
         }
 
         public struct EmissionModule
@@ -171,34 +113,20 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
             public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return ps.rateOverTimeValue; } set { ps.rateOverTimeValue = value; } }
-            public float rateOverTimeMultiplier { get { return ps.rateOverTimeValue.constant; } set { var c = ps.rateOverTimeValue; c.constant = value; ps.rateOverTimeValue = c; } }
-            public MinMaxCurve rateOverDistance { get { return ps.rateOverDistanceValue; } set { ps.rateOverDistanceValue = value; } }
-            public int burstCount { get { return ps.burstsValue.Length; } set { Burst[] b = ps.burstsValue; Array.Resize(ref b, Math.Max(0, value)); ps.burstsValue = b; } }
-            public void SetBursts(Burst[] bursts) { ps.burstsValue = (Burst[])bursts.Clone(); }
-            public void SetBursts(Burst[] bursts, int size) { ps.burstsValue = bursts.Take(size).ToArray(); }
-            public int GetBursts(Burst[] bursts) { int n = Math.Min(bursts.Length, ps.burstsValue.Length); Array.Copy(ps.burstsValue, bursts, n); return n; }
-            public void SetBurst(int index, Burst burst) { ps.burstsValue[index] = burst; }
-            public Burst GetBurst(int index) { return ps.burstsValue[index]; }
         }
 
         public struct CollisionModule
         {
             readonly ParticleSystem ps;
             internal CollisionModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get { return ps.collisionEnabled; } set { ps.collisionEnabled = value; } }
-            public int maxPlaneCount { get { return 6; } }
             public void SetPlane(int index, Transform transform) { ps.collisionPlanes = Put(ps.collisionPlanes, index, transform, 6); }
-            public Transform GetPlane(int index) { return index >= 0 && index < ps.collisionPlanes.Length ? ps.collisionPlanes[index] : null; }
         }
 
         public struct TriggerModule
         {
             readonly ParticleSystem ps;
             internal TriggerModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get { return ps.triggerEnabled; } set { ps.triggerEnabled = value; } }
-            public int maxColliderCount { get { return 6; } }
             public void SetCollider(int index, Component collider) { ps.triggerColliders = Put(ps.triggerColliders, index, collider, 6); }
-            public Component GetCollider(int index) { return index >= 0 && index < ps.triggerColliders.Length ? ps.triggerColliders[index] : null; }
         }
 
         static T[] Put<T>(T[] array, int index, T value, int max)
@@ -211,25 +139,18 @@ namespace UnityEngine
 
         // ---- state ----
         public bool isPlaying { get { Sync(); return playing && !paused; } }
-        public bool isPaused { get { Sync(); return paused; } }
-        public bool isStopped { get { Sync(); return !playing && !paused; } }
         public bool isEmitting { get { Sync(); return playing && !paused && emitting; } }
         public int particleCount { get { Sync(); return deaths.Count; } }
-        public float time { get { return playbackTime; } set { playbackTime = Mathf.Clamp(value, 0f, durationValue); } }
-        public bool IsAlive() { return IsAlive(true); }
-        public bool IsAlive(bool withChildren) { return Systems(withChildren).Any(p => { p.Sync(); return p.playing || p.deaths.Count > 0; }); }
 
         // ---- control ----
         public void Play() { Play(true); }
         public void Play(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.PlaySelf(); }
         public void Stop() { Stop(true, ParticleSystemStopBehavior.StopEmitting); }
-        public void Stop(bool withChildren) { Stop(withChildren, ParticleSystemStopBehavior.StopEmitting); }
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { foreach (ParticleSystem p in Systems(withChildren)) p.StopSelf(stopBehavior); }
         public void Pause() { Pause(true); }
         public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) if (p.playing) p.paused = true; }
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.deaths.Clear(); }
-        public void Emit(int count) { Spawn(count); }
 
         IEnumerable<ParticleSystem> Systems(bool withChildren)
         {

@@ -11,7 +11,6 @@ namespace UnityEngine
         [SerializeField] bool enabledValue = true;
         [SerializeField] Material[] materialsValue;
         [SerializeField] int sortingLayerIDValue;
-        [SerializeField] int sortingOrderValue;
         readonly HashSet<Material> instances = new HashSet<Material>();   // copies this renderer made for .material
         MaterialPropertyBlock block;
 
@@ -39,7 +38,6 @@ namespace UnityEngine
             get { Material[] s = Shared; return s.Length > 0 ? s[0] : null; }
             set { Material[] s = (Material[])Shared.Clone(); if (s.Length == 0) s = new Material[1]; s[0] = value; materialsValue = s; }
         }
-        public Material[] sharedMaterials { get { return (Material[])Shared.Clone(); } set { materialsValue = value == null ? new Material[0] : (Material[])value.Clone(); } }
 
         public Material material
         {
@@ -52,17 +50,6 @@ namespace UnityEngine
             }
             set { sharedMaterial = value; }
         }
-        public Material[] materials
-        {
-            get
-            {
-                Material[] s = Shared;
-                for (int i = 0; i < s.Length; i++)
-                    if (s[i] != null && !instances.Contains(s[i])) { s[i] = s[i].InstanceCopy(); instances.Add(s[i]); }
-                return (Material[])s.Clone();
-            }
-            set { sharedMaterials = value; }
-        }
 
         public void GetPropertyBlock(MaterialPropertyBlock properties)
         {
@@ -74,11 +61,8 @@ namespace UnityEngine
             block = new MaterialPropertyBlock();
             block.CopyFrom(properties);
         }
-        public bool HasPropertyBlock() { return block != null && !block.isEmpty; }
 
         public int sortingLayerID { get { return sortingLayerIDValue; } set { sortingLayerIDValue = value; } }
-        public string sortingLayerName { get { return SortingLayer.IDToName(sortingLayerIDValue); } set { sortingLayerIDValue = SortingLayer.NameToID(value); } }
-        public int sortingOrder { get { return sortingOrderValue; } set { sortingOrderValue = value; } }
 
         // The local shape a renderer covers before its transform applies (a unit cube by default, as a mesh).
         internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.one); } }
@@ -94,31 +78,6 @@ namespace UnityEngine
                 for (int i = 1; i < 8; i++)
                     world.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
                 return world;
-            }
-        }
-
-        // Visible when enabled on an active object and its bounds fall inside some camera's view.
-        public bool isVisible
-        {
-            get
-            {
-                if (!enabledValue || gameObject == null || !gameObject.activeInHierarchy) return false;
-                Bounds b = bounds;
-                foreach (Camera cam in Camera.allCameras)
-                {
-                    if ((cam.cullingMask & (1 << gameObject.layer)) == 0) continue;
-                    Vector3 vmin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), vmax = -vmin;
-                    for (int i = 0; i < 8; i++)
-                    {
-                        Vector3 p = new Vector3((i & 1) != 0 ? b.max.x : b.min.x, (i & 2) != 0 ? b.max.y : b.min.y, (i & 4) != 0 ? b.max.z : b.min.z);
-                        Vector3 v = cam.WorldToViewportPoint(p);
-                        vmin = Vector3.Min(vmin, v); vmax = Vector3.Max(vmax, v);
-                    }
-                    if (vmax.z < cam.nearClipPlane || vmin.z > cam.farClipPlane) continue;
-                    if (!cam.orthographic && vmin.z <= 0f) return true;   // straddles the camera plane
-                    if (vmax.x >= 0f && vmin.x <= 1f && vmax.y >= 0f && vmin.y <= 1f) return true;
-                }
-                return false;
             }
         }
     }
@@ -137,15 +96,6 @@ namespace UnityEngine
 
         public Sprite sprite { get { return spriteValue; } set { spriteValue = value; if (value != null && drawModeValue == SpriteDrawMode.Simple) sizeValue = value.bounds.size; } }
         public Color color { get { return colorValue; } set { colorValue = value; } }
-        public bool flipX { get { return flipXValue; } set { flipXValue = value; } }
-        public bool flipY { get { return flipYValue; } set { flipYValue = value; } }
-        public SpriteDrawMode drawMode { get { return drawModeValue; } set { drawModeValue = value; } }
-        // In Simple mode the size is the sprite's; Sliced/Tiled draw at the size set.
-        public Vector2 size
-        {
-            get { return drawModeValue == SpriteDrawMode.Simple && spriteValue != null ? (Vector2)spriteValue.bounds.size : sizeValue; }
-            set { sizeValue = value; }
-        }
 
         internal override Bounds LocalBounds
         {

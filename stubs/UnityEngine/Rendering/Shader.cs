@@ -15,16 +15,6 @@ namespace UnityEngine
 
         Shader() { }
 
-        public static int PropertyToID(string name)
-        {
-            lock (ids)
-            {
-                if (!ids.TryGetValue(name, out int id)) { id = names.Count + 1; ids[name] = id; names.Add(name); }
-                return id;
-            }
-        }
-        internal static string IDToName(int id) { lock (ids) return id >= 1 && id <= names.Count ? names[id - 1] : "#" + id; }
-
         // Every shader name is taken as present (the shaders are engine content); one Shader object per name.
         public static Shader Find(string name)
         {
@@ -33,8 +23,6 @@ namespace UnityEngine
             if (!found.TryGetValue(name, out Shader s)) { s = new Shader(); s.name = name; found[name] = s; }
             return s;
         }
-
-        public int renderQueue { get { return 2000; } }
 
         static void Register()
         {
@@ -58,7 +46,6 @@ namespace UnityEngine
         }
 
         internal void Set(string name, object value) { values[name] = value; }
-        internal bool Has(string name) { return values.ContainsKey(name); }
         internal void Clear() { values.Clear(); }
 
         internal T Get<T>(string name, T fallback)

@@ -13,23 +13,8 @@ namespace UnityEngine
         int idValue;
 
         public int id { get { return idValue; } }
-        public string name { get { return IDToName(idValue); } }
-        public int value { get { return GetLayerValueFromID(idValue); } }
 
         public static SortingLayer[] layers { get { Register(); return Enumerable.Range(0, names.Count).Select(i => new SortingLayer { idValue = i }).ToArray(); } }
-
-        public static int NameToID(string name)
-        {
-            Register();
-            if (string.IsNullOrEmpty(name)) return 0;
-            int i = names.IndexOf(name);
-            if (i < 0) { names.Add(name); i = names.Count - 1; }
-            return i;
-        }
-        public static string IDToName(int id) { Register(); return id >= 0 && id < names.Count ? names[id] : "<unknown layer>"; }
-        public static bool IsValid(int id) { Register(); return id >= 0 && id < names.Count; }
-        public static int GetLayerValueFromID(int id) { return IsValid(id) ? id : 0; }
-        public static int GetLayerValueFromName(string name) { return GetLayerValueFromID(NameToID(name)); }
 
         static void Register()
         {

@@ -33,10 +33,8 @@ namespace UnityEngine
 
         public Texture2D texture { get { return textureValue; } }
         public Rect rect { get { return rectValue; } }
-        public Rect textureRect { get { return rectValue; } }
         public Vector2 pivot { get { return pivotValue; } }
         public float pixelsPerUnit { get { return pixelsPerUnitValue; } }
-        public Vector4 border { get { return borderValue; } }
 
         public Bounds bounds
         {

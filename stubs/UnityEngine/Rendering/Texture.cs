@@ -43,8 +43,6 @@ namespace UnityEngine
             return false;
         }
 
-        public void Apply() { }
-
         // The loaded PNG as it was, else a PNG of the texture's size.
         public byte[] EncodeToPNG()
         {
