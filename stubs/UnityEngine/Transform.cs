@@ -128,7 +128,7 @@ namespace UnityEngine
             foreach (Transform c in children.ToList())
                 foreach (Transform t in c.SelfAndDescendants(includeInactive)) yield return t;
         }
-        public new T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             foreach (Transform t in SelfAndDescendants(includeInactive))
             {
