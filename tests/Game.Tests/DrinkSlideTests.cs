@@ -177,9 +177,7 @@ public class DrinkSlideTests
         Assert.Equal(0.3f, CrabInterval());
         DrinkSlideGlass weak = Slide(toWalrus: false);
         Assert.True(DrinkSlideGameController.instance.drinks.IsEmpty);
-        // The table's friction brings it to rest short of the walrus: the engine puts its body to sleep.
-        weak.GetComponent<Rigidbody>().velocity = Vector3.zero;
-        weak.GetComponent<Rigidbody>().Sleep();
+        weak.GetComponent<Rigidbody>().velocity = Vector3.zero; // the table's friction stopped it short of the walrus
         EngineLoop.Step(2);
         Assert.Same(weak, Served());
         Assert.Equal(0, ScoreCounter.GetCount());

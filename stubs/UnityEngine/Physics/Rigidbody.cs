@@ -21,7 +21,6 @@ namespace UnityEngine
         [SerializeField] RigidbodyConstraints constraintsValue;
 
         Vector3 velocityValue, angularVelocityValue;
-        bool sleeping;
 
         public Vector3 velocity { get { return velocityValue; } set { velocityValue = value; } }
         // Radians per second, as the engine's.
@@ -48,11 +47,10 @@ namespace UnityEngine
             if ((constraintsValue & RigidbodyConstraints.FreezePositionY) != 0) dv.y = 0f;
             if ((constraintsValue & RigidbodyConstraints.FreezePositionZ) != 0) dv.z = 0f;
             velocityValue += dv;
-            sleeping = false;
         }
         public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 
-        public void Sleep() { sleeping = true; }
-        public bool IsSleeping() { return sleeping; }
+        // As the engine's, a body at rest sleeps: its kinetic energy per unit mass under the sleep threshold (0.005).
+        public bool IsSleeping() { return 0.5f * (velocityValue.sqrMagnitude + angularVelocityValue.sqrMagnitude) < 0.005f; }
     }
 }
