@@ -23,14 +23,14 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         { return Add(new TweenerCore<Vector3>(getter, setter, endValue, duration, Vector3.LerpUnclamped, Plug.Vector3Add)); }
 
-        // Kills the playing tweens whose target or id is the given object; returns how many.
+        // Kills the playing tweens whose target is the given object; returns how many.
         public static int Kill(object targetOrId, bool complete = false)
         {
             if (targetOrId == null) return 0;
             int n = 0;
             foreach (Tween t in tweens.ToArray())
             {
-                if (!t.active || !(Same(t.target, targetOrId) || Same(t.id, targetOrId))) continue;
+                if (!t.active || !Same(t.target, targetOrId)) continue;
                 t.DoKill(complete);
                 n++;
             }
@@ -61,7 +61,7 @@ namespace DG.Tweening
             foreach (Tween t in tweens.ToArray())
             {
                 if (!t.active || !t.isPlaying || t.isSequenced) continue;
-                if (t.TargetDestroyed) { t.KillInternal(false); continue; }
+                if (t.TargetDestroyed) { t.KillInternal(); continue; }
                 float dt = t.independentUpdate ? Time.unscaledDeltaTime : Time.deltaTime;
                 if (dt <= 0f) continue;
                 t.Advance(dt);

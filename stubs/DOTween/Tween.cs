@@ -12,14 +12,14 @@ namespace DG.Tweening
         internal const double Eps = 1e-5;
 
         // settings
-        internal object target, id;
+        internal object target;
         internal float delay, duration;
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
         internal Ease easeType = Ease.OutQuad;
         internal float easeOvershoot = 1.70158f, easePeriod;
         internal bool autoKill = true, independentUpdate, isRelative, isFrom;
-        internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
+        internal TweenCallback onUpdate, onStepComplete, onComplete;
 
         // state
         internal bool active = true, isPlaying = true, delayComplete = true, startupDone, playedOnce, isComplete;
@@ -50,7 +50,7 @@ namespace DG.Tweening
             {
                 if (!TargetDestroyed) EngineLoop.Report(e);
             }
-            KillInternal(false);
+            KillInternal();
             return false;
         }
 
@@ -70,7 +70,7 @@ namespace DG.Tweening
             catch (Exception e)
             {
                 if (!TargetDestroyed) EngineLoop.Report(e);
-                if (!isSequenced) KillInternal(false);
+                if (!isSequenced) KillInternal();
             }
         }
 
@@ -93,7 +93,7 @@ namespace DG.Tweening
         internal void AfterMove()
         {
             if (!active || !isComplete || isSequenced) return;
-            if (autoKill) KillInternal(true);
+            if (autoKill) KillInternal();
             else isPlaying = false;
         }
 
@@ -101,14 +101,7 @@ namespace DG.Tweening
         internal void GotoFull(double to, UpdateMode mode)
         {
             if (!active || !DoStartup()) return;
-            if (mode == UpdateMode.Update && !playedOnce)
-            {
-                playedOnce = true;
-                Call(onStart);
-                if (!active) return;
-                Call(onPlay);
-                if (!active) return;
-            }
+            if (mode == UpdateMode.Update) playedOnce = true;
             if (to < 0) to = 0;
             int prevLoops = completedLoops;
             double prevPos = position;
@@ -140,14 +133,13 @@ namespace DG.Tweening
             if (isComplete && !wasComplete) Call(onComplete);
         }
 
-        internal void KillInternal(bool callOnKill)
+        internal void KillInternal()
         {
             if (!active) return;
             active = false;
             isPlaying = false;
             DOTween.Remove(this);
             OnKilled();
-            if (callOnKill) Call(onKill);
         }
 
         internal virtual void OnKilled() { }
@@ -158,7 +150,6 @@ namespace DG.Tweening
             if (!active || isPlaying || isSequenced) return;
             if (isComplete) return;
             isPlaying = true;
-            if (playedOnce && delayComplete) Call(onPlay);
         }
 
         internal void DoPause()
@@ -214,7 +205,7 @@ namespace DG.Tweening
             if (!active) return;
             if (isSequenced) { Debug.LogWarning("DOTween: a tween nested in a Sequence can't be killed by itself"); return; }
             if (complete) { DoComplete(); if (!active) return; }
-            KillInternal(true);
+            KillInternal();
         }
 
         // Loop index and position in it that the current state shows.

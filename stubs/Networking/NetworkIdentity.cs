@@ -7,8 +7,6 @@ namespace UnityEngine.Networking
 {
     public sealed class NetworkIdentity : MonoBehaviour
     {
-        [SerializeField] bool m_LocalPlayerAuthority;
-
         NetworkInstanceId m_NetId;
         bool m_IsServer, m_IsClient, m_IsLocalPlayer, m_HasAuthority;
         short m_PlayerId = -1;
@@ -91,10 +89,10 @@ namespace UnityEngine.Networking
         }
 
         // On the server the owner's side has authority: the host's own client, or the server itself when there
-        // is no owner and the object is not driven by a player. A client of a remote host gets it from that host.
+        // is no owner. A client of a remote host gets it from that host.
         internal void UpdateAuthority()
         {
-            bool authority = m_ClientAuthorityOwner != null ? m_ClientAuthorityOwner.isLocal : !m_LocalPlayerAuthority;
+            bool authority = m_ClientAuthorityOwner == null || m_ClientAuthorityOwner.isLocal;
             ForceAuthority(authority);
         }
 

@@ -13,9 +13,6 @@ namespace UnityEngine.Networking
     {
         [SerializeField] int m_MaxConnections = 4;
         [SerializeField] GameObject m_PlayerPrefab;
-        [SerializeField] bool m_AutoCreatePlayer = true;
-        [SerializeField] bool m_DontDestroyOnLoad = true;
-        [SerializeField] bool m_RunInBackground = true;
         [SerializeField] string m_OnlineScene = "";
         [SerializeField] string m_OfflineScene = "";
 
@@ -54,13 +51,9 @@ namespace UnityEngine.Networking
         void InitializeSingleton()
         {
             if (singleton != null && singleton == this) return;
-            if (m_DontDestroyOnLoad)
-            {
-                if (singleton != null) { Destroy(gameObject); return; }
-                singleton = this;
-                DontDestroyOnLoad(gameObject);
-            }
-            else singleton = this;
+            if (singleton != null) { Destroy(gameObject); return; }
+            singleton = this;
+            DontDestroyOnLoad(gameObject);
         }
 
         // ---- starting ----
@@ -83,7 +76,7 @@ namespace UnityEngine.Networking
         {
             if (NetworkServer.active) { Debug.LogError("StartServer: a server is already running in this process."); return false; }
             NetSystem.Guard(OnStartServer);
-            if (m_RunInBackground) Application.runInBackground = true;
+            Application.runInBackground = true;
             NetworkServer.Listen(matchInfo != null ? matchInfo.networkId : NetworkID.Invalid);
             isNetworkActive = true;
             string loaded = SceneManager.GetActiveScene().name;
@@ -116,7 +109,7 @@ namespace UnityEngine.Networking
             if (client != null && client.isConnected) { Debug.LogError("StartClient: this NetworkManager already has a connected client."); return null; }
             s_Current = this;
             if (info != null) matchInfo = info;
-            if (m_RunInBackground) Application.runInBackground = true;
+            Application.runInBackground = true;
             isNetworkActive = true;
             var c = new NetworkClient();
             c.connection = new NetworkConnection { hostId = 0, connectionId = 1, address = info != null ? info.address : "localhost" };
@@ -314,7 +307,7 @@ namespace UnityEngine.Networking
             if (!clientLoadedScene)
             {
                 ClientScene.Ready(conn);
-                if (m_AutoCreatePlayer) ClientScene.AddPlayer(0);
+                ClientScene.AddPlayer(0);
             }
         }
 
@@ -326,7 +319,6 @@ namespace UnityEngine.Networking
         public virtual void OnClientSceneChanged(NetworkConnection conn)
         {
             ClientScene.Ready(conn);
-            if (!m_AutoCreatePlayer) return;
             if (!ClientScene.localPlayers.Any(pc => pc.gameObject != null)) ClientScene.AddPlayer(0);
         }
 

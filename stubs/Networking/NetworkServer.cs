@@ -401,13 +401,12 @@ namespace UnityEngine.Networking
 
     public class NetworkClient
     {
-        static bool s_Active;
         internal bool connectedFlag;
 
         public NetworkConnection connection { get; internal set; }
         public bool isConnected { get { return connectedFlag; } }
 
-        internal NetworkClient() { s_Active = true; }
+        internal NetworkClient() { }
 
         public void Disconnect()
         {
@@ -421,12 +420,7 @@ namespace UnityEngine.Networking
             else if (conn.remoteHost != null) NetworkMatch.LeaveRemote(conn.remoteHost, conn.matchNode);
         }
 
-        public void Shutdown()
-        {
-            s_Active = false;
-        }
-
-        internal static void ResetState() { s_Active = false; }
+        public void Shutdown() { }
     }
 
     // The stand-in's part of the frame loop: posted network events (a client's connection, a remote host's
@@ -469,7 +463,6 @@ namespace UnityEngine.Networking
             pending.Clear();
             NetworkServer.ResetState();
             ClientScene.ResetState();
-            NetworkClient.ResetState();
             NetworkManager.ResetState();
             NetworkMatch.ResetState();
         }

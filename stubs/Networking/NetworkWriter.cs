@@ -1,5 +1,7 @@
 // Stand-in for UNet's NetworkWriter and NetworkReader (UnityEngine.Networking): a growing byte buffer written
 // and read with UNet's encodings (little-endian fixed sizes, packed unsigned ints, UTF-8 strings with a length).
+// The stand-in never deserializes (a host's clients share its objects), so no reader is given bytes; its reads
+// are there for the scripts' OnDeserialize.
 using System;
 using System.Text;
 

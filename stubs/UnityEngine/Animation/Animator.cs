@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's Animator (UnityEngine): parameters kept, played states recorded with a
-// normalized time that advances with game time, StateMachineBehaviour callbacks on state changes; nothing is animated.
+// Stand-in for the Unity engine's Animator (UnityEngine): parameters kept, played states recorded,
+// StateMachineBehaviour callbacks on state changes and each frame; nothing is animated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,15 +9,10 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        [Serializable]
-        class StateConfig { public string state; public float length = 1f; public bool loop; public string tag; }
-
         class LayerState
         {
             public string name;
             public int hash;
-            public float time;
-            public StateConfig config;
         }
 
         enum ParamKind { Float, Int, Bool, Trigger }
@@ -29,7 +24,6 @@ namespace UnityEngine
         [SerializeField] float speedValue = 1f;
         [SerializeField] List<StateMachineBehaviour> behaviourTemplates = new List<StateMachineBehaviour>();
         [SerializeField] List<string> behaviourStates = new List<string>();
-        [SerializeField] List<StateConfig> stateConfigs = new List<StateConfig>();
 
         List<StateMachineBehaviour> behaviours;
         bool initialized;
@@ -106,11 +100,6 @@ namespace UnityEngine
         public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
         public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(stateNameHash, layer, normalizedTime); }
 
-        StateConfig Config(string state)
-        {
-            return stateConfigs.FirstOrDefault(c => c.state == state) ?? new StateConfig { state = state };
-        }
-
         void Enter(int hash, int layer, float normalizedTime)
         {
             if (layer < 0) layer = 0;
@@ -118,9 +107,7 @@ namespace UnityEngine
             PlayedStates.Add(stateName);
             layers.TryGetValue(layer, out LayerState current);
             if (current != null && current.hash == hash && float.IsNegativeInfinity(normalizedTime)) return;
-            StateConfig config = Config(stateName);
-            var next = new LayerState { name = stateName, hash = hash, config = config };
-            next.time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * config.length;
+            var next = new LayerState { name = stateName, hash = hash };
             bool notify = isActiveAndEnabled;
             if (current != null && notify) Notify(current, layer, (b, info) => b.OnStateExit(this, info, layer));
             layers[layer] = next;
@@ -143,15 +130,11 @@ namespace UnityEngine
         AnimatorStateInfo Info(LayerState s, int layer)
         {
             if (s == null) return new AnimatorStateInfo();
-            float length = s.config.length > 0f ? s.config.length : 1f;
             return new AnimatorStateInfo
             {
                 m_Name = s.hash,
                 m_FullPath = StringToHash((layer == 0 ? "Base Layer" : "Layer " + layer) + "." + s.name),
-                m_Tag = StringToHash(s.config.tag ?? ""),
-                m_NormalizedTime = s.time / length,
-                m_Length = length,
-                m_Loop = s.config.loop,
+                m_Tag = StringToHash(""),
             };
         }
 
@@ -161,13 +144,11 @@ namespace UnityEngine
             return Info(s, layerIndex);
         }
 
-        // Advances the states by that many seconds (scaled by speed), as the engine's update does.
-        internal void Update(float deltaTime)
+        // The engine's update of each layer's state.
+        internal void Update()
         {
-            float dt = deltaTime * speedValue;
             foreach (var pair in layers.ToList())
             {
-                pair.Value.time += dt;
                 if (isActiveAndEnabled && layers.TryGetValue(pair.Key, out LayerState s) && s == pair.Value)
                     Notify(s, pair.Key, (b, info) => b.OnStateUpdate(this, info, pair.Key));
             }
@@ -180,7 +161,7 @@ namespace UnityEngine
         {
             live.RemoveAll(a => a.destroyed);
             foreach (Animator a in live.ToList())
-                if (!a.destroyed && a.isActiveAndEnabled) a.Update(Time.deltaTime);
+                if (!a.destroyed && a.isActiveAndEnabled) a.Update();
         }
 
         // ---- behaviours ----

@@ -4,8 +4,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int m_FullPath, m_Name, m_Tag;
-        internal float m_NormalizedTime, m_Length;
-        internal bool m_Loop;
 
         public bool IsName(string name)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's audio mixer assets (UnityEngine.Audio): exposed parameter values kept, groups and snapshots by name, nothing mixed.
+// Stand-in for the Unity engine's audio mixer assets (UnityEngine.Audio): exposed parameter values kept, groups by name, nothing mixed.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,12 +8,6 @@ namespace UnityEngine.Audio
     {
         readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
         readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
-        readonly List<AudioMixerSnapshot> snapshots = new List<AudioMixerSnapshot>();
-        bool groupsDeclared;
-
-        // Stand-in only: the snapshot last transitioned to, and that transition's time in seconds.
-        public AudioMixerSnapshot CurrentSnapshot { get; internal set; }
-        public float LastTransitionTime { get; internal set; }
 
         public bool SetFloat(string name, float value)
         {
@@ -24,13 +18,13 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
 
         // Groups whose path ("Master/SFX/...") holds the asked path as whole segments. The mixer's
-        // content is engine content: a mixer whose groups were never declared makes the
-        // groups that are asked for, as the real asset holds them.
+        // content is engine content: the mixer makes the groups that are asked for, as the real
+        // asset holds them.
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
             string key = "/" + (subPath ?? "").Trim('/') + "/";
             AudioMixerGroup[] found = groups.Where(g => ("/" + g.path + "/").Contains(key)).ToArray();
-            if (found.Length == 0 && !groupsDeclared && !string.IsNullOrEmpty(subPath))
+            if (found.Length == 0 && !string.IsNullOrEmpty(subPath))
             {
                 MakeGroup(subPath.Trim('/'));
                 found = groups.Where(g => ("/" + g.path + "/").Contains(key)).ToArray();
@@ -68,16 +62,9 @@ namespace UnityEngine.Audio
 
     public class AudioMixerSnapshot : Object
     {
-        readonly AudioMixer mixer;
-
         AudioMixerSnapshot() { }
 
-        // Stand-in: records this snapshot as the mixer's current one (the blend itself is not heard).
-        public void TransitionTo(float timeToReach)
-        {
-            if (mixer == null) return;
-            mixer.CurrentSnapshot = this;
-            mixer.LastTransitionTime = timeToReach;
-        }
+        // Stand-in: the blend is not heard.
+        public void TransitionTo(float timeToReach) { }
     }
 }

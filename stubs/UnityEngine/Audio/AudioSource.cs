@@ -10,11 +10,10 @@ namespace UnityEngine
         [SerializeField] float volumeValue = 1f;
         [SerializeField] float pitchValue = 1f;
         [SerializeField] bool loopValue;
-        [SerializeField] bool playOnAwakeValue = true;
         [SerializeField] AudioMixerGroup outputGroup;
 
-        bool playing, paused;
-        float startClock, pausedPosition;
+        bool playing;
+        float startClock;
         readonly List<float> oneShotEnds = new List<float>();
 
         // Stand-in only: the clip of each Play, in order.
@@ -28,7 +27,7 @@ namespace UnityEngine
         public float pitch
         {
             get { return pitchValue; }
-            set { float t = Position(); pitchValue = value; if (playing && !paused) Rebase(t); }
+            set { float t = Position(); pitchValue = value; if (playing) Rebase(t); }
         }
         public bool loop { get { return loopValue; } set { loopValue = value; } }
         public AudioMixerGroup outputAudioMixerGroup { get { return outputGroup; } set { outputGroup = value; } }
@@ -42,7 +41,6 @@ namespace UnityEngine
         float Position()
         {
             if (!playing || clipValue == null) return 0f;
-            if (paused) return pausedPosition;
             float e = Elapsed;
             if (e <= 0f) return 0f;
             float len = clipValue.length;
@@ -56,7 +54,6 @@ namespace UnityEngine
         {
             get
             {
-                if (paused && playing) return false;
                 if (playing && clipValue != null && (loopValue || Rate == 0f || Elapsed < clipValue.length)) return true;
                 float now = Clock;
                 foreach (float end in oneShotEnds) if (end > now) return true;
@@ -76,7 +73,6 @@ namespace UnityEngine
             if (!CanPlay()) return;
             PlayedClips.Add(clipValue);
             playing = true;
-            paused = false;
             startClock = Clock;
         }
 
@@ -94,7 +90,6 @@ namespace UnityEngine
         public void Stop()
         {
             playing = false;
-            paused = false;
             oneShotEnds.Clear();
         }
 
@@ -110,6 +105,6 @@ namespace UnityEngine
             else if (enabledValue) PlayOnEnable();
         }
 
-        void PlayOnEnable() { if (playOnAwakeValue && clipValue != null) Play(); }
+        void PlayOnEnable() { if (clipValue != null) Play(); }   // play on awake, as by default
     }
 }

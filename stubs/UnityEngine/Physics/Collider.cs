@@ -16,14 +16,13 @@ namespace UnityEngine
         [SerializeField] bool enabledValue = true;
         [SerializeField] bool isTriggerValue;
         [SerializeField] PhysicMaterial sharedMaterialValue;
-        PhysicMaterial instanceMaterial;
 
         public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
         public bool isTrigger { get { return isTriggerValue; } set { isTriggerValue = value; } }
         public Rigidbody attachedRigidbody { get { return gameObjectValue == null ? null : GetComponentInParent<Rigidbody>(); } }
         public Bounds bounds { get { return WorldBounds(); } }
 
-        public PhysicMaterial sharedMaterial { get { return sharedMaterialValue; } set { sharedMaterialValue = value; instanceMaterial = null; } }
+        public PhysicMaterial sharedMaterial { get { return sharedMaterialValue; } set { sharedMaterialValue = value; } }
 
         internal bool InWorld { get { return !destroyed && enabledValue && gameObjectValue != null && gameObjectValue.IsLive; } }
 
@@ -39,7 +38,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        [SerializeField] Vector3 centerValue;
         [SerializeField] Vector3 sizeValue = Vector3.one;
 
         public Vector3 size { get { return sizeValue; } set { sizeValue = value; } }
@@ -47,7 +45,7 @@ namespace UnityEngine
         // The oriented box: world centre, rotation and half extents (scaled by lossyScale).
         void Box(out Vector3 c, out Quaternion rot, out Vector3 half)
         {
-            c = transform.TransformPoint(centerValue);
+            c = transform.position;
             rot = transform.rotation;
             Vector3 s = transform.lossyScale;
             half = new Vector3(Mathf.Abs(sizeValue.x * s.x), Mathf.Abs(sizeValue.y * s.y), Mathf.Abs(sizeValue.z * s.z)) * 0.5f;

@@ -7,7 +7,6 @@ namespace UnityEngine
         [SerializeField] Rigidbody2D connectedBodyValue;
         [SerializeField] bool enableCollisionValue;
         [SerializeField] float breakForceValue = float.PositiveInfinity;
-        [SerializeField] float breakTorqueValue = float.PositiveInfinity;
 
         public Rigidbody2D connectedBody { get { return connectedBodyValue; } set { connectedBodyValue = value; } }
         public bool enableCollision { get { return enableCollisionValue; } set { enableCollisionValue = value; } }
@@ -45,8 +44,6 @@ namespace UnityEngine
     public sealed class TargetJoint2D : Joint2D
     {
         [SerializeField] Vector2 targetValue;
-        [SerializeField] bool autoConfigureTargetValue = true;
-        [SerializeField] float maxForceValue = 1000f;
 
         public Vector2 target { get { return targetValue; } set { targetValue = value; } }
     }

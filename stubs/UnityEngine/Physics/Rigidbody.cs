@@ -5,20 +5,12 @@ using System;
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126,
-    }
 
     public class Rigidbody : Component
     {
         [SerializeField] float massValue = 1f;
         [SerializeField] bool useGravityValue = true;
         [SerializeField] bool isKinematicValue;
-        [SerializeField] bool detectCollisionsValue = true;
-        [SerializeField] RigidbodyConstraints constraintsValue;
 
         Vector3 velocityValue, angularVelocityValue;
 
@@ -42,11 +34,7 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematicValue) return;
-            Vector3 dv = Change(force, mode, massValue);
-            if ((constraintsValue & RigidbodyConstraints.FreezePositionX) != 0) dv.x = 0f;
-            if ((constraintsValue & RigidbodyConstraints.FreezePositionY) != 0) dv.y = 0f;
-            if ((constraintsValue & RigidbodyConstraints.FreezePositionZ) != 0) dv.z = 0f;
-            velocityValue += dv;
+            velocityValue += Change(force, mode, massValue);
         }
         public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 

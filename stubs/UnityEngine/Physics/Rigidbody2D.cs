@@ -6,23 +6,17 @@ namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
     public enum ForceMode2D { Force = 0, Impulse = 1 }
-    [Flags]
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
 
     public sealed class Rigidbody2D : Component
     {
         [SerializeField] RigidbodyType2D bodyTypeValue = RigidbodyType2D.Dynamic;
         [SerializeField] float massValue = 1f;
-        [SerializeField] float angularDragValue = 0.05f;
         [SerializeField] float gravityScaleValue = 1f;
         [SerializeField] bool simulatedValue = true;
-        [SerializeField] RigidbodyConstraints2D constraintsValue;
-        [SerializeField] Vector2 centerOfMassValue;
         [SerializeField] float inertiaValue = -1f;
 
         Vector2 velocityValue;
         float angularVelocityValue;
-        bool sleeping;
 
         public Vector2 velocity { get { return velocityValue; } set { velocityValue = value; } }
         public float angularVelocity { get { return angularVelocityValue; } set { angularVelocityValue = value; } }
@@ -34,7 +28,7 @@ namespace UnityEngine
         }
         public float gravityScale { get { return gravityScaleValue; } set { gravityScaleValue = value; } }
         public bool simulated { get { return simulatedValue; } set { simulatedValue = value; } }
-        public Vector2 worldCenterOfMass { get { return transform.TransformPoint(new Vector3(centerOfMassValue.x, centerOfMassValue.y, 0f)); } }
+        public Vector2 worldCenterOfMass { get { return transform.position; } }
 
         // The rotational inertia: set, or from the attached colliders' shapes (a solid disc or box of this mass).
         public float inertia
@@ -68,10 +62,7 @@ namespace UnityEngine
             if (bodyTypeValue != RigidbodyType2D.Dynamic || !simulatedValue) return;
             Vector2 dv = force / massValue;
             if (mode == ForceMode2D.Force) dv *= Time.fixedDeltaTime;
-            if ((constraintsValue & RigidbodyConstraints2D.FreezePositionX) != 0) dv.x = 0f;
-            if ((constraintsValue & RigidbodyConstraints2D.FreezePositionY) != 0) dv.y = 0f;
             velocityValue += dv;
-            sleeping = false;
         }
 
         public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
@@ -86,15 +77,14 @@ namespace UnityEngine
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
         {
             if (bodyTypeValue != RigidbodyType2D.Dynamic || !simulatedValue) return;
-            if ((constraintsValue & RigidbodyConstraints2D.FreezeRotation) != 0) return;
             float i = inertia;
             if (i <= 0f) return;
             float dw = torque / i;
             if (mode == ForceMode2D.Force) dw *= Time.fixedDeltaTime;
             angularVelocityValue += dw * Mathf.Rad2Deg;
-            sleeping = false;
         }
 
-        public void Sleep() { sleeping = true; }
+        // Nothing is simulated, so there is nothing to put to sleep.
+        public void Sleep() { }
     }
 }

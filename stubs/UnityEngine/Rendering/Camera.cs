@@ -13,11 +13,8 @@ namespace UnityEngine
         [SerializeField] float orthographicSizeValue = 5f;
         [SerializeField] float fieldOfViewValue = 60f;
         [SerializeField] float nearClipPlaneValue = 0.3f;
-        [SerializeField] float farClipPlaneValue = 1000f;
         [SerializeField] float aspectValue = -1f;          // < 0: from the pixel size
         [SerializeField] Rect rectValue = new Rect(0f, 0f, 1f, 1f);
-        [SerializeField] Color backgroundColorValue = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0.019607844f);
-        [SerializeField] int cullingMaskValue = -1;
         [SerializeField] TransparencySortMode transparencySortModeValue;
 
         public static Camera main

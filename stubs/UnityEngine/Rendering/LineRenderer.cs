@@ -11,18 +11,8 @@ namespace UnityEngine
     {
         AnimationCurve curve = new AnimationCurve(new Keyframe(0f, 1f));
         Gradient gradient = new Gradient();
-        internal float widthMultiplier = 1f;
 
         internal AnimationCurve WidthCurve { get { return new AnimationCurve(curve.keys); } set { curve = new AnimationCurve((value ?? new AnimationCurve(new Keyframe(0f, 1f))).keys); } }
-        // startWidth/endWidth are the curve's ends times the multiplier, as in Unity.
-        internal float StartWidth { get { return curve.Evaluate(0f) * widthMultiplier; } set { SetWidths(value, EndWidth); } }
-        internal float EndWidth { get { return curve.Evaluate(1f) * widthMultiplier; } set { SetWidths(StartWidth, value); } }
-        void SetWidths(float start, float end)
-        {
-            float m = widthMultiplier == 0f ? 1f : widthMultiplier;
-            float s = start / m, e = end / m;
-            curve = s == e ? new AnimationCurve(new Keyframe(0f, s)) : new AnimationCurve(new Keyframe(0f, s, 0f, e - s), new Keyframe(1f, e, e - s, 0f));
-        }
 
         internal Gradient ColorGradient
         {
@@ -38,7 +28,7 @@ namespace UnityEngine
             {
                 if (!any) { b = new Bounds(p, Vector3.zero); any = true; } else b.Encapsulate(p);
             }
-            if (any) b.size += Vector3.one * Math.Max(StartWidth, EndWidth);
+            if (any) b.size += Vector3.one * Math.Max(curve.Evaluate(0f), curve.Evaluate(1f));   // the widths at both ends
             return b;
         }
     }
@@ -47,7 +37,6 @@ namespace UnityEngine
     {
         [SerializeField] LineStyle style = new LineStyle();
         [SerializeField] Vector3[] positionsValue = { Vector3.zero, new Vector3(0f, 0f, 1f) };
-        [SerializeField] bool useWorldSpaceValue = true;
 
         internal override string DefaultMaterialName { get { return "Default-Line"; } }
 
@@ -68,19 +57,14 @@ namespace UnityEngine
         // Sets the first positionCount points (the array may be longer or shorter), as Unity does.
         public void SetPositions(Vector3[] positions) { Array.Copy(positions, positionsValue, Math.Min(positions.Length, positionsValue.Length)); }
 
-        IEnumerable<Vector3> WorldPoints()
-        {
-            foreach (Vector3 p in positionsValue) yield return useWorldSpaceValue ? p : transform.TransformPoint(p);
-        }
-        public override Bounds bounds { get { return style.BoundsOf(WorldPoints(), transform.position); } }
+        // The points are in world space.
+        public override Bounds bounds { get { return style.BoundsOf(positionsValue, transform.position); } }
     }
 
     public sealed class TrailRenderer : Renderer
     {
         [SerializeField] LineStyle style = new LineStyle();
         [SerializeField] float timeValue = 5f;
-        [SerializeField] float minVertexDistanceValue = 0.1f;
-        [SerializeField] bool emittingValue = true;
 
         internal override string DefaultMaterialName { get { return "Default-Line"; } }
 

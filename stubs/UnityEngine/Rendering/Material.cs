@@ -7,19 +7,15 @@ namespace UnityEngine
     {
         MaterialProperties props = new MaterialProperties();
         object owner;   // Instantiate copies a material member by member: the copy takes its own dictionaries on first use
-        Shader shaderValue;
-        int renderQueueValue = -1;
 
         Material() : this(Shader.Find("Standard")) { }
-        public Material(Shader shader) { shaderValue = shader; owner = this; if (shader != null) name = shader.name; }
+        public Material(Shader shader) { owner = this; if (shader != null) name = shader.name; }
         public Material(Material source)
         {
             owner = this;
             if (source == null) return;
             name = source.name;
-            shaderValue = source.shaderValue;
             props = source.Props.Copy();
-            renderQueueValue = source.renderQueueValue;
         }
 
         MaterialProperties Props

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's ParticleSystem (UnityEngine): module values kept; play state,
-// playback time, emission (rate over time, bursts) and particle lifetimes run on the frame
+// playback time, emission (rate over time) and particle lifetimes run on the frame
 // loop as counts (no particle positions). Plays on awake like Unity. Nothing drawn.
 using System;
 using System.Collections.Generic;
@@ -7,69 +7,30 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
-    public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
     public sealed class ParticleSystem : Component
     {
+        // Only constant curves are made (from a float).
         [Serializable]
         public struct MinMaxCurve
         {
-            [SerializeField] ParticleSystemCurveMode m_Mode;
-            [SerializeField] float m_CurveMultiplier, m_ConstantMin, m_ConstantMax;
-            [SerializeField] AnimationCurve m_CurveMin, m_CurveMax;
+            [SerializeField] float m_Constant;
 
-            public MinMaxCurve(float constant) : this() { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMax = constant; m_CurveMultiplier = 1f; }
+            public MinMaxCurve(float constant) : this() { m_Constant = constant; }
 
-            public float Evaluate(float time, float lerpFactor)
-            {
-                switch (m_Mode)
-                {
-                    case ParticleSystemCurveMode.Constant: return m_ConstantMax;
-                    case ParticleSystemCurveMode.TwoConstants: return Mathf.Lerp(m_ConstantMin, m_ConstantMax, lerpFactor);
-                    case ParticleSystemCurveMode.Curve: return (m_CurveMax != null ? m_CurveMax.Evaluate(time) : 0f) * m_CurveMultiplier;
-                    default:
-                        float a = m_CurveMin != null ? m_CurveMin.Evaluate(time) : 0f, b = m_CurveMax != null ? m_CurveMax.Evaluate(time) : 0f;
-                        return Mathf.Lerp(a, b, lerpFactor) * m_CurveMultiplier;
-                }
-            }
+            public float Evaluate() { return m_Constant; }
 
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
-        [Serializable]
-        public struct MinMaxGradient
-        {
-            [SerializeField] ParticleSystemGradientMode m_Mode;
-            [SerializeField] Color m_ColorMin, m_ColorMax;
-            [SerializeField] Gradient m_GradientMin, m_GradientMax;
-
-            public MinMaxGradient(Color color) : this() { m_Mode = ParticleSystemGradientMode.Color; m_ColorMax = color; }
-
-            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
-        }
-
-        public struct Burst
-        {
-            public float time { get; set; }
-            public MinMaxCurve count { get; set; }
-            public int cycleCount { get; set; }          // 0: repeat forever
-            public float repeatInterval { get; set; }
-            public float probability { get; set; }
-        }
-
         // ---- values (serialized, so Instantiate copies them) ----
         [SerializeField] float durationValue = 5f;
-        [SerializeField] bool loopValue = true;
         [SerializeField] bool playOnAwakeValue = true;
-        [SerializeField] MinMaxCurve startDelayValue = 0f, startLifetimeValue = 5f, startSpeedValue = 5f, startSizeValue = 1f, startRotationValue = 0f, gravityModifierValue = 0f;
-        [SerializeField] MinMaxGradient startColorValue = Color.white;
-        [SerializeField] float simulationSpeedValue = 1f;
+        [SerializeField] MinMaxCurve startDelayValue = 0f, startLifetimeValue = 5f;
         [SerializeField] int maxParticlesValue = 1000;
         [SerializeField] bool emissionEnabled = true;
-        [SerializeField] MinMaxCurve rateOverTimeValue = 10f, rateOverDistanceValue = 0f;
-        [SerializeField] Burst[] burstsValue = new Burst[0];
+        [SerializeField] MinMaxCurve rateOverTimeValue = 10f;
         [SerializeField] Transform[] collisionPlanes = new Transform[0];
         [SerializeField] Component[] triggerColliders = new Component[0];
 
@@ -77,10 +38,8 @@ namespace UnityEngine
         bool playing, paused, emitting, seenLive;
         float playbackTime, clock, emitAccumulator, startAt;
         readonly List<float> deaths = new List<float>();     // each live particle's time of death on `clock`
-        readonly List<int> burstCycles = new List<int>();
 
         static readonly List<ParticleSystem> all = new List<ParticleSystem>();
-        static System.Random random = new System.Random(0);
         static bool registered;
 
         public ParticleSystem()
@@ -88,7 +47,7 @@ namespace UnityEngine
             if (!registered)
             {
                 registered = true;
-                EngineLoop.RegisterSystem("Rendering.ParticleSystem", update: TickAll, reset: () => { all.Clear(); random = new System.Random(0); });
+                EngineLoop.RegisterSystem("Rendering.ParticleSystem", update: TickAll, reset: () => all.Clear());
             }
             all.Add(this);
         }
@@ -161,8 +120,6 @@ namespace UnityEngine
         void Restart()
         {
             playbackTime = 0f; emitAccumulator = 0f; emitting = true;
-            burstCycles.Clear();
-            for (int i = 0; i < burstsValue.Length; i++) burstCycles.Add(0);
         }
 
         void PlaySelf()
@@ -172,7 +129,7 @@ namespace UnityEngine
             if (playing && emitting) return;
             Restart();
             playing = true;
-            startAt = clock + startDelayValue.Evaluate(0f, Rand());
+            startAt = clock + startDelayValue.Evaluate();
         }
 
         void StopSelf(ParticleSystemStopBehavior behavior)
@@ -187,10 +144,8 @@ namespace UnityEngine
         void Spawn(int count)
         {
             for (int i = 0; i < count && deaths.Count < maxParticlesValue; i++)
-                deaths.Add(clock + startLifetimeValue.Evaluate(durationValue <= 0f ? 0f : playbackTime / durationValue, Rand()));
+                deaths.Add(clock + startLifetimeValue.Evaluate());
         }
-
-        static float Rand() { return (float)random.NextDouble(); }
 
         // Follows the object's activity: plays on becoming live (play on awake), stops and clears when it goes.
         void Sync()
@@ -210,7 +165,7 @@ namespace UnityEngine
             {
                 if (p.destroyed) { all.Remove(p); continue; }
                 p.Sync();
-                if (!p.paused && (p.playing || p.deaths.Count > 0)) p.Advance(dt * p.simulationSpeedValue);
+                if (!p.paused && (p.playing || p.deaths.Count > 0)) p.Advance(dt);
             }
         }
 
@@ -223,47 +178,18 @@ namespace UnityEngine
             {
                 float from = Math.Max(start, startAt);
                 float step = clock - from;
-                float t0 = playbackTime;
                 playbackTime += step;
                 if (emissionEnabled)
                 {
-                    emitAccumulator += rateOverTimeValue.Evaluate(durationValue <= 0f ? 0f : Mathf.Clamp01(t0 / durationValue), Rand()) * step;
+                    emitAccumulator += rateOverTimeValue.Evaluate() * step;
                     int n = (int)emitAccumulator;
                     emitAccumulator -= n;
                     Spawn(n);
-                    FireBursts(playbackTime);
                 }
-                if (playbackTime >= durationValue)
-                {
-                    if (loopValue)
-                    {
-                        playbackTime -= durationValue;
-                        for (int i = 0; i < burstCycles.Count; i++) burstCycles[i] = 0;
-                        if (emissionEnabled) FireBursts(playbackTime);
-                    }
-                    else { playbackTime = durationValue; emitting = false; }
-                }
+                if (playbackTime >= durationValue) playbackTime -= durationValue;   // the system loops
             }
             deaths.RemoveAll(d => d <= clock);
             if (playing && !emitting && deaths.Count == 0) { playing = false; playbackTime = 0f; }
-        }
-
-        // Fires each burst cycle whose time has been reached (once per loop of the duration).
-        void FireBursts(float to)
-        {
-            while (burstCycles.Count < burstsValue.Length) burstCycles.Add(0);
-            for (int i = 0; i < burstsValue.Length; i++)
-            {
-                Burst b = burstsValue[i];
-                int cycles = b.repeatInterval > 0f ? b.cycleCount : 1;   // 0: repeats for the whole duration
-                while (cycles == 0 || burstCycles[i] < cycles)
-                {
-                    float at = b.time + burstCycles[i] * b.repeatInterval;
-                    if (at > to || at > durationValue) break;
-                    burstCycles[i]++;
-                    if (Rand() <= b.probability) Spawn(Mathf.RoundToInt(b.count.Evaluate(0f, Rand())));
-                }
-            }
         }
     }
 }

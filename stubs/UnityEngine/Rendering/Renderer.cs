@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Renderer, SpriteRenderer and MeshRenderer (UnityEngine): enabled
-// flag, materials (instanced on first .material access, as Unity does), property blocks, sorting,
-// bounds and visibility computed from the transform and the cameras. Nothing drawn.
+// flag, materials (instanced on first .material access, as Unity does), property blocks, sorting layer,
+// bounds computed from the transform. Nothing drawn.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -82,40 +82,19 @@ namespace UnityEngine
         }
     }
 
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
-
     public sealed class SpriteRenderer : Renderer
     {
         [SerializeField] Sprite spriteValue;
         [SerializeField] Color colorValue = Color.white;
-        [SerializeField] bool flipXValue, flipYValue;
-        [SerializeField] SpriteDrawMode drawModeValue;
-        [SerializeField] Vector2 sizeValue;
 
         internal override string DefaultMaterialName { get { return "Sprites-Default"; } }
 
-        public Sprite sprite { get { return spriteValue; } set { spriteValue = value; if (value != null && drawModeValue == SpriteDrawMode.Simple) sizeValue = value.bounds.size; } }
+        public Sprite sprite { get { return spriteValue; } set { spriteValue = value; } }
         public Color color { get { return colorValue; } set { colorValue = value; } }
 
         internal override Bounds LocalBounds
         {
-            get
-            {
-                if (spriteValue == null) return new Bounds(Vector3.zero, Vector3.zero);
-                Bounds b = spriteValue.bounds;
-                if (drawModeValue != SpriteDrawMode.Simple)
-                {
-                    // sliced/tiled: the rect of the set size around the same pivot
-                    Vector2 s = sizeValue;
-                    Vector3 sb = b.size;
-                    Vector3 pivotFrac = new Vector3(sb.x == 0 ? 0.5f : (-b.min.x) / sb.x, sb.y == 0 ? 0.5f : (-b.min.y) / sb.y, 0f);
-                    b = new Bounds(new Vector3((0.5f - pivotFrac.x) * s.x, (0.5f - pivotFrac.y) * s.y, 0f), new Vector3(s.x, s.y, 0f));
-                }
-                Vector3 c = b.center;
-                if (flipXValue) c.x = -c.x;
-                if (flipYValue) c.y = -c.y;
-                return new Bounds(c, b.size);
-            }
+            get { return spriteValue == null ? new Bounds(Vector3.zero, Vector3.zero) : spriteValue.bounds; }
         }
     }
 

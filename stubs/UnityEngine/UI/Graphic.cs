@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] bool m_Maskable = true;
     }
 
     public class Text : MaskableGraphic

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's InputField (UnityEngine.UI): text with the character limit and the
-// onValidateInput check, focus through selection, onValueChanged and onEndEdit really raised. Stand-in only:
+// Stand-in for the Unity engine's InputField (UnityEngine.UI): text with the onValidateInput check,
+// focus through selection, onValueChanged and onEndEdit really raised. Stand-in only:
 // TypeText types characters as a user would.
 using System;
 using UnityEngine.Events;
@@ -13,9 +13,6 @@ namespace UnityEngine.UI
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
-        [SerializeField] Text m_TextComponent;
-        [SerializeField] Graphic m_Placeholder;
-        [SerializeField] int m_CharacterLimit;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = "";
@@ -26,7 +23,7 @@ namespace UnityEngine.UI
         public OnValidateInput onValidateInput { get; set; }
         public bool isFocused { get { return m_AllowInput; } }
 
-        // As the engine: null becomes empty, the validator (if any) filters each character, the limit cuts.
+        // As the engine: null becomes empty, the validator (if any) filters each character.
         public string text
         {
             get { return m_Text; }
@@ -43,23 +40,10 @@ namespace UnityEngine.UI
                     }
                     v = filtered;
                 }
-                if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
                 if (m_Text == v) return;
                 m_Text = v;
-                SendOnValueChangedAndUpdateLabel();
+                m_OnValueChanged.Invoke(m_Text);
             }
-        }
-
-        void SendOnValueChangedAndUpdateLabel()
-        {
-            m_OnValueChanged.Invoke(m_Text);
-            UpdateLabel();
-        }
-
-        void UpdateLabel()
-        {
-            if (m_TextComponent != null) m_TextComponent.text = m_Text;
-            if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
 
         public void ActivateInputField()
@@ -76,18 +60,17 @@ namespace UnityEngine.UI
             m_OnEndEdit.Invoke(m_Text);
         }
 
-        /// <summary>Stand-in only: types characters into the field as a user would (each through onValidateInput and
-        /// the character limit, onValueChanged per character); a '\n' ends the edit as Enter does.</summary>
+        /// <summary>Stand-in only: types characters into the field as a user would (each through onValidateInput,
+        /// onValueChanged per character); a '\n' ends the edit as Enter does.</summary>
         public void TypeText(string typed)
         {
             foreach (char ch in typed ?? "")
             {
                 if (ch == '\n' || ch == '\r') { DeactivateInputField(); return; }
-                if (m_CharacterLimit > 0 && m_Text.Length >= m_CharacterLimit) continue;
                 char c = onValidateInput != null ? onValidateInput(m_Text, m_Text.Length, ch) : ch;
                 if (c == 0) continue;
                 m_Text += c;
-                SendOnValueChangedAndUpdateLabel();
+                m_OnValueChanged.Invoke(m_Text);
             }
         }
 
