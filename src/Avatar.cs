@@ -51,14 +51,17 @@ public class Avatar : NetworkBehaviour
     public override void OnStartClient()
     {
         // Only in the game selection scene does the avatar find its player by playerId.
-        // FindLocalObject returns null if the player object has not spawned yet, and the
-        // GetComponent call would then throw.
+        // FindLocalObject returns null if the player object has not spawned yet; the player then
+        // initializes this avatar when it starts.
         if (NetworkManager.networkSceneName == Scenes.GameSelection)
         {
             //Avatar instantiated before Player is ready, get reference to player via playerId
             GameObject localPlayerObject = ClientScene.FindLocalObject(this.playerId);
-            Player player = localPlayerObject.GetComponent<Player>();
-            Init(player);
+            if (localPlayerObject != null)
+            {
+                Player player = localPlayerObject.GetComponent<Player>();
+                Init(player);
+            }
         }
 
         base.OnStartClient();
@@ -135,7 +138,7 @@ public class Avatar : NetworkBehaviour
             }
 
             //Moved these two over from AvatarAnimator since they are set when this avatar is created
-            if (GameManager.IsNetworkedGame())
+            if (GameManager.IsNetworkedGame() && player != null)
             {
                 if (player.isLocalPlayer)
                 {

@@ -472,6 +472,8 @@ public class GameManager : NetworkManager
 				break;
 		}
 		_currentServerState = ServerState.NotStarted;
+		_requestedMiniGame = null;
+		_lastGameScores.Clear();
 	}
 
 	private void LeaveMatchAsClient()
@@ -877,7 +879,7 @@ public class GameManager : NetworkManager
 		{
 			if(_players[i] != null && _players[i].netId == playerId)
 			{
-				_players[i].NetworkisReadyToPlay = true; 
+				_players[i].NetworkisReadyToPlay = isReady; 
 				_players[i].CallRpcShowReadyBubble(isReady);
 				break;
 			}

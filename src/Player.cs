@@ -125,6 +125,12 @@ public class Player : NetworkBehaviour {
 
         GameManager.instance.clientSceneChangedEvent.AddListener(OnClientSceneChanged);
 
+        // An avatar that spawned before this player could not find it: initialize it now.
+        GameObject avatarObject = ClientScene.FindLocalObject(avatarNetId);
+        if (avatarObject != null) {
+            avatarObject.GetComponent<Avatar>().Init(this);
+        }
+
         if (SceneManager.GetActiveScene().name == Scenes.GameSelection) {
             OnGameSelectorChanged(gameSelector);
         }

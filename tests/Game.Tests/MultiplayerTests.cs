@@ -180,6 +180,13 @@ public class MultiplayerTests
         PointerEvents.Click(Ui.readyToPlayButton);
         Assert.True(Bubble(ada, 0) && !Bubble(bo, 0));
         Assert.False(Ui.readyToPlayButton.activeSelf);
+        GameManager.instance.SendPlayerIsReady(ada.netId, false);
+        Assert.False(ada.isReadyToPlay || Bubble(ada, 0));
+
+        // An avatar set up with no player is a local one, in a networked game too.
+        Avatar spare = UnityEngine.Object.Instantiate((GameObject)Resources.Load("Avatar")).GetComponent<Avatar>();
+        spare.Init();
+        Assert.True(spare.IsInitialized());
         Assert.Empty(EngineLoop.Errors);
     }
 
@@ -291,6 +298,34 @@ public class MultiplayerTests
         Assert.Equal(new[] { false, false, true }, rows.Take(3).Select(r => r.GetComponentInChildren<PackageWagon>().transform.GetChild(0).gameObject.activeSelf));
         Assert.Equal(new[] { false, true, false }, rows.Take(3).Select(r => r.rankShineParticles.activeSelf));
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    // A host who leaves at the results, or after a pick, starts the next match afresh: no score carried over, a new pick taken.
+    [Fact]
+    public void AHostsNextMatchStartsAfresh()
+    {
+        NewLaunch();
+        Host();
+        PlayRound(50, 10, 120);
+        Assert.True(EngineLoop.RunUntil(() => MiniGameUI.instance.endGameOverlay.activeSelf, 100f));
+        HostAgain();
+        Assert.Equal(0, ada.totalScore);
+        Tap(Basket);
+        Tap(Basket);
+        HostAgain();
+        Tap(Basket);
+        Tap(Basket);
+        Assert.True(Ui.readyToPlayButton.activeSelf);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    void HostAgain()
+    {
+        Application.SendPause(true);
+        EngineLoop.Step(3);
+        GameManager.instance.StartHost();
+        EngineLoop.Step(3);
+        ada = LocalPlayer.PlayerInstance;
     }
 
     // A leaving player's objects go; the selector's turn passes to the next, anyone else's leaving keeps it.
