@@ -53,6 +53,7 @@ public class FirebaseConnection
                 if (dependencyStatus == DependencyStatus.Available)
                 {
                     InitializeFirebase();
+                    ReadLatestGameVersion();
                 }
                 else
                 {
@@ -180,7 +181,7 @@ public class FirebaseConnection
         }
 
         var snapshot = args.Snapshot;
-        if (snapshot.Value != null)
+        if (snapshot.Value != null && (bool)snapshot.Value)
         {
             DatabaseReference userRef = _db.Child("onlinestatus").Child(_userId);
             userRef.OnDisconnect().RemoveValue();

@@ -101,6 +101,12 @@ public class KeyboardText : MonoBehaviour
         {
             StopCoroutine( _typeRoutine );
             _typeRoutine = null;
+
+            if( _keypad != null )
+            {
+                Destroy( _keypad.gameObject );
+            }
+            windowPositionTransform.anchoredPosition = _originalWindowAnchorPosition; // Reset window position when keypad removed
         }
     }
 

@@ -500,7 +500,8 @@ public class Lobby : MonoBehaviour, IAndroidBackButtonHandler
 
 
                 // The listener stays attached until StopQuickPlay or OnDestroy, so each disconnect
-                // runs the rejoin logic.
+                // runs the rejoin logic; it is removed first so that a rejoin does not add it twice.
+                GameManager.instance.clientDisconnectEvent.RemoveListener(QuickPlayDisconnectOnJoin);
                 GameManager.instance.clientDisconnectEvent.AddListener(QuickPlayDisconnectOnJoin);
                 GameManager.instance.matchMaker.JoinMatch(matchNetworkId, "quickplay", "", "", 0, AnimalFunParkVersion.DomainVersion, OnQuickplayMatchJoined);
                 PlayerMemory.Instance.multiplayerGroupName = string.Empty;

@@ -237,6 +237,11 @@ public class GamePackTests
         Gate().DoAgeVerification();
         EngineLoop.Step();
         Assert.False(UnityEngine.Object.FindObjectOfType<ParentalGatePopup>().okButton.gameObject.activeSelf);
+        KeyboardText year = UnityEngine.Object.FindObjectOfType<KeyboardText>();
+        Tap("Year");
+        year.StopTypeRoutine();
+        EngineLoop.Step();
+        Assert.True(GameObject.Find("KeyOK") == null && year.windowPositionTransform.anchoredPosition == Vector2.zero);
         Tap("Year");
         foreach (char c in (DateTime.Today.Year - 30).ToString()) Tap("Key" + c);
         Tap("KeyOK");

@@ -347,6 +347,25 @@ public class LobbyTests
         EngineLoop.Step(3);
         Assert.Equal(Scenes.Start, Scene);
 
+        // Two matches found in turn are lost before their scene comes: each loss tries one rejoin.
+        var rejoins = new List<string>();
+        Action<string> output = Debug.Output;
+        Debug.Output = line => { if (line.StartsWith("Attempting rejoin")) rejoins.Add(line); output(line); };
+        lobby.StartQuickplay();
+        EngineLoop.Step(6);
+        for (int i = 0; i < 2; i++)
+        {
+            NetworkID lost = NetworkMatch.AddRemoteMatch("quickplay", 3, "quickplay", AnimalFunParkVersion.DomainVersion, advertise: false, playersInMatch: 2, hostScene: Scenes.Start);
+            Db.Child(me + "/netid").SetValueAsync((long)lost);
+            EngineLoop.Step(8);
+            NetworkMatch.RemoveRemoteMatch(lost);
+            EngineLoop.Run(1f);
+        }
+        Debug.Output = output;
+        Assert.Equal(2, rejoins.Count);
+        lobby.StopQuickPlay();
+        EngineLoop.Step(3);
+
         foreach (string other in new[] { "a", "b" })
             Db.Child("quickplay/" + other).SetValueAsync(new Dictionary<string, object> { { "claimed", false }, { "netid", 0L } });
         lobby.StartQuickplay();
