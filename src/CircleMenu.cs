@@ -131,6 +131,7 @@ public class CircleMenu : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
             }
             content.Rotate(Vector3.forward, deltaAngle);
             SetContentRotationAndScale();
+            UpdateCurrentRotation(deltaAngle);
         }
     }
 
@@ -306,7 +307,7 @@ public class CircleMenu : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
         float v = GetCurrentVelocity();
         float stoppingDistance = GetStoppingDistance(v);
 
-        if (Mathf.Abs(v) < 45f || Mathf.Approximately(stoppingDistance, 0f)) { // This might be too far off from being zero to compare.
+        if (Mathf.Abs(v) < 45f || Mathf.Approximately(stoppingDistance, 0f) || stoppingDistance * v < 0f) { // This might be too far off from being zero to compare.
             StepToNearest();
         } else if (Mathf.Abs(v) < 200f) {
             StepToNext(v);
@@ -438,6 +439,8 @@ public class CircleMenu : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
     /// Clears the static reference so it does not point at a destroyed menu.
     /// </summary>
     private void OnDestroy() {
-        instance = null;
+        if (instance == this) {
+            instance = null;
+        }
     }
 }

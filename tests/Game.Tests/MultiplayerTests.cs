@@ -354,4 +354,45 @@ public class MultiplayerTests
         Assert.Equal(new[] { "False" }, Told(() => cy.CallCmdLoadScene(Basket, 0)));
         Assert.Empty(EngineLoop.Errors);
     }
+
+    // The avatar circle: four slots; a fast flick ending just past a slot comes to rest on a slot, and a player leaving
+    // while the menu is turned past the smaller range keeps the next drag where the finger moves it.
+    [Fact]
+    public void TheAvatarCircleRestsOnASlotAndFollowsTheDragAfterAPlayerLeaves()
+    {
+        NewLaunch();
+        Camera cam = new GameObject("Main Camera").AddComponent<Camera>();
+        (cam.orthographic, cam.tag) = (true, "MainCamera");
+        cam.transform.position = new Vector3(0, 0, -10);
+        GameObject menu = new GameObject("CircleMenu");
+        menu.SetActive(false);
+        CircleMenu circle = menu.AddComponent<CircleMenu>();
+        circle.content = Child(menu, "Content").transform;
+        for (int i = 0; i < 4; i++) Child(Child(circle.content.gameObject, "Slot" + i), "Holder").transform.parent.localPosition = new Vector3(i % 2 * (2 - i), (i + 1) % 2 * (i - 1), i);
+        menu.SetActive(true);
+        Transform[] items = new Transform[4];
+        for (int i = 0; i < 4; i++) circle.AddItem(items[i] = new GameObject("Avatar" + i).transform, false);
+        EngineLoop.Step();
+        float perDegree = Mathf.Sqrt(3f) / 90f; // slot 0 to slot 1, as the menu turns drags into degrees
+        Vector2 At(float degrees) { return cam.WorldToScreenPoint(new Vector3(degrees * perDegree, 0, 0)); }
+        float Angle() { return Mathf.DeltaAngle(0f, circle.content.eulerAngles.z); }
+
+        PointerEventData drag = PointerEvents.BeginDrag(menu, PointerEvents.NewPointer(At(0)));
+        PointerEvents.Drag(drag, At(-2f));
+        PointerEvents.Drag(drag, At(1.5f));
+        PointerEvents.EndDrag(drag);
+        EngineLoop.Run(1f);
+        Assert.Equal(0f, Angle(), 1);
+
+        circle.RemoveItem(items[3]);
+        PointerEvents.Swipe(menu, At(0), At(120f), 20, null, -1, 1);
+        EngineLoop.Run(1f);
+        Assert.Equal(90f, Angle(), 1);
+        circle.RemoveItem(items[2]);
+        Assert.Equal(0f, Angle(), 1);
+        drag = PointerEvents.BeginDrag(menu, PointerEvents.NewPointer(At(0)));
+        PointerEvents.Drag(drag, At(-10f));
+        Assert.Equal(-10f, Angle(), 1);
+        Assert.Empty(EngineLoop.Errors);
+    }
 }
