@@ -94,6 +94,7 @@ public class EyeTargetManager : MonoBehaviour
 				if (!TargetIsInIgnoreList(targets[i], ignoreList))
 				{
 					diff = camera.WorldToViewportPoint(position) - camera.WorldToViewportPoint(targets[i].position);
+					diff.z = 0f;
 
 					// The null check lets the first valid target set the starting distance.
 					if (closestTarget == null || diff.sqrMagnitude < shortestDistance)

@@ -183,6 +183,13 @@ public class GooglyEyes : MonoBehaviour {
         isReadyToSwitchClosestEyeTarget = true;
     }
 
+    /// <summary>
+    /// A disabled object stops the cooldown coroutine, so the hold is released here.
+    /// </summary>
+    void OnDisable() {
+        isReadyToSwitchClosestEyeTarget = true;
+    }
+
     void SetEyesTargetPosition(Vector3 position) {
         for (int i = 0; i < pupils.Length; i++) {
             pupils[i].LookAt(position);

@@ -144,4 +144,34 @@ public class PopcornTests
         Assert.Equal(3, RunToEnd());
         Assert.Empty(EngineLoop.Errors);
     }
+
+    // The monkey's googly eyes look at the closest target; hidden and shown again within the one-second hold, they
+    // still turn to a target that has come closer.
+    [Fact]
+    public void EyesShownAgainStillTurnToTheClosestTarget()
+    {
+        NewLaunch();
+        Camera cam = new GameObject("Main Camera").AddComponent<Camera>();
+        (cam.orthographic, cam.tag) = (true, "MainCamera");
+        cam.transform.position = new Vector3(0, 0, -10);
+        GameObject eyes = Child(null, "Eyes");
+        GameObject pupil = Child(eyes, "Pupil");
+        ((RectTransform)pupil.transform).anchoredPosition = new Vector2(0, 10);
+        pupil.AddComponent<GooglyEyePupil>().eyeCenter = (RectTransform)eyes.transform;
+        GooglyEyes googly = eyes.AddComponent<GooglyEyes>();
+        googly.pupils = new[] { pupil.GetComponent<GooglyEyePupil>() };
+        GameObject Target(Vector3 at) { GameObject t = new GameObject("Target"); t.transform.position = at; t.AddComponent<GooglyEyeTarget>(); return t; }
+        GameObject left = Target(new Vector3(-2, 0, 0));
+        Target(new Vector3(4, 4, 0));
+        googly.SetEyeBehaviour(EyeBehaviour.LookAtClosestEyeTarget);
+        EngineLoop.Run(0.5f);
+        Assert.True(pupil.transform.localPosition.x < -5f);
+
+        eyes.SetActive(false);
+        eyes.SetActive(true);
+        left.transform.position = new Vector3(-12, 0, 0);
+        EngineLoop.Run(2f);
+        Assert.True(pupil.transform.localPosition.x > 2f, "looks at " + pupil.transform.localPosition);
+        Assert.Empty(EngineLoop.Errors);
+    }
 }
