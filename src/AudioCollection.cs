@@ -55,7 +55,7 @@ public class AudioCollection : MonoBehaviour {
             foundCollection = instance.GetCollection(collectionKey, out collection);
         }
 
-        if (foundCollection == true) {
+        if (foundCollection == true && AudioManager.Instance != null) {
             AudioManager.Instance.PlaySFXWithPitch(collection.GetRandomClip(), pitch);
         }
     }
@@ -68,7 +68,7 @@ public class AudioCollection : MonoBehaviour {
             foundCollection = instance.GetCollection(collectionKey, out collection);
         }
 
-        if (foundCollection == true) {
+        if (foundCollection == true && AudioManager.Instance != null) {
             AudioManager.Instance.PlaySFXWithPitch(collection.GetClipAtIndex(soundIndex), pitch);
         }
     }
@@ -91,6 +91,8 @@ public class AudioCollection : MonoBehaviour {
     }
 
     private void OnDestroy() {
-        instance = null;
+        if (instance == this) {
+            instance = null;
+        }
     }
 }

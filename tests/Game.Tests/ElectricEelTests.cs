@@ -190,4 +190,17 @@ public class ElectricEelTests
         Assert.Contains(steps, s => s < 0.5f);
         Assert.Empty(EngineLoop.Errors);
     }
+
+    // The shock's collection sounds, asked for in a scene where no AudioManager has woken (the scene started on its own),
+    // are skipped.
+    [Fact]
+    public void CollectionSoundsWithoutAnAudioManagerAreSkipped()
+    {
+        NewLaunch();
+        AudioCollectionItem shock = new AudioCollectionItem { key = "ElectricShock", audioClips = new[] { AudioClip.Make("Zap") } };
+        new GameObject("AudioCollection").AddComponent<AudioCollection>().collections = new[] { shock };
+        AudioCollection.PlaySoundFromCollection("ElectricShock", 0, 1f);
+        AudioCollection.PlayRandomSoundFromCollection("ElectricShock", 1f);
+        Assert.Null(AudioManager.Instance);
+    }
 }
