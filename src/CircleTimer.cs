@@ -44,7 +44,7 @@ public class CircleTimer : MonoBehaviour {
 
     public void UpdateCountdown(Countdown countdown) {
         // A new total means a new countdown, so the ring restarts full.
-        if (_total != countdown.totalTime) {
+        if (countdown.totalTime != 0 && _total != countdown.totalTime) {
             circle.fillAmount = 1;
         }
         if (countdownUI != null) {

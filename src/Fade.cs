@@ -71,7 +71,7 @@ public class Fade : MonoBehaviour
         image.raycastTarget = true;
         fading = true;
         float elapsedTime = 0f;
-        // With fadeTime 0 or less the loop is skipped: the colour stays at fromAlpha and the
+        // With fadeTime 0 or less the loop is skipped: the colour goes straight to toAlpha and the
         // callback still runs. For a 0-to-1 fade over 1 s, alpha is about 0.5 at 0.5 s.
         while (elapsedTime < fadeTime)
         {
@@ -80,6 +80,7 @@ public class Fade : MonoBehaviour
             yield return null;
             elapsedTime += Time.smoothDeltaTime;
         }
+        image.color = new Color(fadeColor.r, fadeColor.g, fadeColor.b, fadeToAlpha);
 
         if (Mathf.Approximately(fadeToAlpha, 0f))
             image.raycastTarget = false;

@@ -458,7 +458,7 @@ public class MenuScrollRect : ScrollRect
         for( int i = 0; i < menuItems.Length; i++ )
         {
             // currentX = distance to middle
-            float currentXDistanceFromCenter = Mathf.Abs( menuItems[i].position.x - halfScreenX );
+            float currentXDistanceFromCenter = Mathf.Abs( menuItems[i].position.x - halfScreenX ) / menuCanvasRect.localScale.x;
             // Items within one spacing of centre ease from the original scale down toward
             // minimumScale; the rest get minimumScale.
             if( currentXDistanceFromCenter < contentSpacing )

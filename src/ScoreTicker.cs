@@ -37,8 +37,8 @@ public class ScoreTicker : MonoBehaviour {
 	}
 	
 	private void Update () {
-		// Debug key: pressing T in any build starts a 100-point tick on every ticker.
-		if (Input.GetKeyDown(KeyCode.T)) TickScore(100);
+		// Debug key: pressing T in a debug build starts a 100-point tick on every ticker.
+		if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.T)) TickScore(100);
 
 	}
 
