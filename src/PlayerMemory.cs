@@ -67,13 +67,13 @@ public sealed class PlayerMemory
 	}
 
     /// <summary>
-    /// Replaces the profile with defaults. The save is skipped because the default name is empty,
-    /// so files on disk keep the old data.
+    /// Replaces the profile with defaults and saves them straight away through Save, as Init does,
+    /// since the empty default name would make SavePlayerData skip the write.
     /// </summary>
     public static void ClearUserData()
     {
         PlayerMemory.Instance.playerData = PlayerMemoryData.CreateDefaultPlayerMemoryData();    
-        PlayerMemory.SavePlayerData();
+        PlayerMemory.Instance.playerData.Save();
     }
 
 	public static Appearance Appearance

@@ -219,6 +219,10 @@ public class SinglePlayerTests
         Assert.Equal(100, PlayerMemory.HighScores.GetHighScoreForMiniGame(Basket));
         Assert.Equal(1, PlayerMemory.Exp);
         Assert.Equal(568196639068520450, PlayerMemory.Appearance.hair);
+
+        PlayerMemory.ClearUserData();
+        EngineLoop.Reset();
+        Assert.Equal(("", 0), (PlayerMemory.PlayerName, PlayerMemory.Tickets));
     }
 
     [Fact]
