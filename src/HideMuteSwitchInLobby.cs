@@ -13,6 +13,8 @@ public class HideMuteSwitchInLobby : MonoBehaviour {
 
     void OnEnable() {
         Debug.Log("Hello from OnEnable on " + gameObject + " state: " + lobby.currentSceneState);
-        gameObject.SetActive(false);
+        if (lobby.currentSceneState == StartSceneStates.GameModeMenu) {
+            gameObject.SetActive(false);
+        }
     }
 }

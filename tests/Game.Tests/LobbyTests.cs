@@ -420,4 +420,22 @@ public class LobbyTests
         Assert.True(Application.HasQuit);
         Assert.Empty(EngineLoop.Errors);
     }
+
+    // The mute switch stays shown when enabled on the start screen and hides itself on the game mode menu.
+    [Fact]
+    public void TheMuteSwitchHidesOnlyOnTheGameModeMenu()
+    {
+        Launch();
+        GameObject mute = Go("MuteSwitch");
+        mute.AddComponent<HideMuteSwitchInLobby>().lobby = lobby;
+        mute.SetActive(true);
+        EngineLoop.Step();
+        Assert.True(mute.activeSelf);
+
+        lobby.ShowGameModeMenuState();
+        mute.SetActive(false);
+        mute.SetActive(true);
+        Assert.False(mute.activeSelf);
+        Assert.Empty(EngineLoop.Errors);
+    }
 }
