@@ -46,7 +46,7 @@ public class MenuMusicManager : MonoBehaviour
 
             // These lambdas are never unsubscribed, which is safe only because the surviving
             // instance is never destroyed.
-            SceneManager.sceneUnloaded += (Scene a) => OnSceneUnload();
+            SceneManager.sceneUnloaded += (Scene a) => OnSceneUnload(a);
             SceneManager.sceneLoaded += (Scene a, LoadSceneMode b) => OnSceneLoad();
         }
         else
@@ -63,9 +63,9 @@ public class MenuMusicManager : MonoBehaviour
     /// <summary>
     /// Runs before the next scene loads, so OnSceneLoad can tell which scene it came from.
     /// </summary>
-    void OnSceneUnload ()
+    void OnSceneUnload (Scene unloadedScene)
     {
-        previousScene = SceneManager.GetActiveScene().name;
+        previousScene = unloadedScene.name;
     }
 
     void OnSceneLoad ()
