@@ -82,7 +82,7 @@ public class Store : MonoBehaviour, IAndroidBackButtonHandler
     {
 
         // Waits until the animator is ready on the newly activated object before playing.
-        while (!storeAnim.isInitialized && !storeAnim.isActiveAndEnabled)
+        while (!storeAnim.isInitialized || !storeAnim.isActiveAndEnabled)
         {
             yield return null;
         }
