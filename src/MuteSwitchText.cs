@@ -11,6 +11,7 @@ public class MuteSwitchText : MonoBehaviour {
         // Editor text is kept as a prefix, and the state is appended as "True" or "False".
         initialText = textUI.text;
         textUI.gameObject.SetActive(false);
+        detector.onMuteSwitchChanged.AddListener(OnMuteSwitchChanged);
     }
 
     private void OnMuteSwitchChanged(bool newState) {
