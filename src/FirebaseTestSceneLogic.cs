@@ -30,14 +30,20 @@ public class FirebaseTestSceneLogic : MonoBehaviour {
     
 	public void SetXP()
 	{
-		int amount = int.Parse(xpInput.text);
-		FirebaseConnection.Instance.SetUserXP(amount);
+		int amount;
+		if (int.TryParse(xpInput.text, out amount))
+		{
+			FirebaseConnection.Instance.SetUserXP(amount);
+		}
 	}
 
 	public void SetTickets()
 	{
-		int amount = int.Parse(ticketsInput.text);
-		FirebaseConnection.Instance.SetUserTickets(amount);
+		int amount;
+		if (int.TryParse(ticketsInput.text, out amount))
+		{
+			FirebaseConnection.Instance.SetUserTickets(amount);
+		}
     }
 
     public void SetName()
