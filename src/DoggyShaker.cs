@@ -155,4 +155,11 @@ public class DoggyShaker : MonoBehaviour {
             forceAffectedRigids[i].AddForce(force);
         }
     }
+
+    private void OnDestroy() {
+        // The controller may be gone first when the scene unloads.
+        if (DoggyShakeDownController.Instance != null) {
+            DoggyShakeDownController.SwipeAnalyzer.swipeChangedDirection -= OnSwipeChangedDirection;
+        }
+    }
 }

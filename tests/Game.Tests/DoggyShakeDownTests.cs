@@ -158,6 +158,7 @@ public class DoggyShakeDownTests
     {
         DoggyShakeDownController game = NewRound();
         GoodDoggy first = Dog();
+        Rigidbody2D firstHead = first.DoggyShaker.forceAffectedRigids[0];
         game.OnCompletedShakingDog(3.2f);
         Assert.Equal(4, ScoreCounter.GetCount());
         Assert.Contains("Good boy!", Flashes());
@@ -168,6 +169,7 @@ public class DoggyShakeDownTests
 
         PointerEventData d = Grab();
         MoveTo(d, 900);
+        Assert.Equal(Vector2.zero, firstHead.velocity);
         MoveTo(d, 380);
         Assert.Equal(24, ScoreCounter.GetCount());
         Assert.Empty(EngineLoop.Errors);
