@@ -152,6 +152,7 @@ public class EndlessScoreTicker : MonoBehaviour
 				elapsedTime --; // dont set elapsed time to 0 because sometime we miss a bit of a second
 				currentScore += Mathf.FloorToInt(score);
 				score = 0;
+				lastDiscreteScore = 0;
 			}
 
 			yield return null;

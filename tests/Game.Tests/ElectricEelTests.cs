@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -121,6 +122,21 @@ public class ElectricEelTests
         int shown = MiniGameFrame.RunToEnd();
         Assert.Equal(ScoreCounter.GetCount(), shown);
         Assert.True(shown > 150);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void AtTenFramesASecondTheMainCounterGetsEveryPointTheTickerShows()
+    {
+        NewLaunch();
+        MiniGameFrame.StartRound(Scene, Build);
+        Grab();
+        int before = ScoreCounter.GetCount();
+        EngineLoop.FrameDuration = 0.1f;
+        try { Follow(0.5f); }
+        finally { EngineLoop.FrameDuration = 1f / 60f; }
+        EndlessScoreTicker ticker = UnityEngine.Object.FindObjectOfType<EndlessScoreTicker>();
+        Assert.Equal(ticker.scoreTexts.First(t => t.gameObject.activeSelf).text, (ScoreCounter.GetCount() - before).ToString());
         Assert.Empty(EngineLoop.Errors);
     }
 
