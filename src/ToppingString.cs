@@ -66,9 +66,7 @@ public class ToppingString : MonoBehaviour
             for (int pointIndex = 1; pointIndex < points.Count; pointIndex++)
             {
                 difference = points[pointIndex] - points[pointIndex - 1];
-                // This sums squared segment lengths, so two 0.1 segments give 0.02 rather than
-                // 0.2.
-                length += difference.sqrMagnitude;
+                length += difference.magnitude;
             }
         }
 

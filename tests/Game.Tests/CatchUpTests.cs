@@ -142,9 +142,11 @@ public class CatchUpTests
     public void AnOrderSquirtedAcrossTheHotdogIsPerfectAndRaisesTheMultiplier()
     {
         NewRound();
+        HotdogWagon wagon = Wagon();
         bool[] ordered = Ordered();
         Squirt(ordered, 0.9f, 2.75f);
         Assert.True(EngineLoop.RunUntil(() => Flashes().Contains("Perfect!"), 2));
+        Assert.All(wagon.GetComponentsInChildren<ToppingString>(), s => Assert.True(s.GetLength() >= 1.2f));
         Assert.Equal(ScoreMultiplier.x2, ScoreCounter.GetMultiplier());
         EngineLoop.Run(2);
         int ticks = 20 * ordered.Count(o => o);
