@@ -57,9 +57,9 @@ public class EelBody : MonoBehaviour
                 Vector3 normalY = Vector3.up * (startPointY - bodyPoints[i].y);
                 Vector3 normalDir = bodyPoints[i + 1] - bodyPoints[i];
 
-                // Projects the vertical drop onto the segment direction, giving an interpolated
-                // point on the segment near startPointY.
-                bodyPointInterval.Add(bodyPoints[i] + Vector3.Project(normalY, normalDir.normalized));
+                // Moves along the segment by the part that drops to startPointY, giving the
+                // interpolated point on the segment at startPointY.
+                bodyPointInterval.Add(bodyPoints[i] + normalDir * (normalY.y / normalDir.y));
             }
 
             //If we already have our first interval point, keep adding points until we have maxNrofPoints
@@ -100,8 +100,8 @@ public class EelBody : MonoBehaviour
                     Vector3 normalY = Vector3.up * (0f - bodyPoints[i].y);
                     Vector3 normalDir = bodyPoints[i + 1] - bodyPoints[i];
 
-                    //Neck pos is first body point + this projection
-                    neckPos = bodyPoints[i] + Vector3.Project(normalY, normalDir.normalized);
+                    //Neck pos is first body point + the part of the segment that drops this amount
+                    neckPos = bodyPoints[i] + normalDir * (normalY.y / normalDir.y);
                     foundNeck = true;
 
                     Debug.Log("Found eel neck! "+neckPos);
@@ -114,19 +114,19 @@ public class EelBody : MonoBehaviour
                 {
                     Vector3 neckToBodyPoint = bodyPoints[i] - neckPos;
                     Debug.Log(i + "A " + neckToBodyPoint +" "+ currSqrDist);
-                    // Lengths add as squares here rather than as distances, so sqrDist is compared
-                    // with a sum of squared segment lengths.
-                    if ( (currSqrDist + neckToBodyPoint.sqrMagnitude) >= sqrDist)
+                    // The length walked along the body so far, squared, is compared with sqrDist.
+                    float walkedDist = Mathf.Sqrt(currSqrDist) + neckToBodyPoint.magnitude;
+                    if ( walkedDist * walkedDist >= sqrDist)
                     {
-                        float counterOverShot = Mathf.Sqrt( currSqrDist + neckToBodyPoint.sqrMagnitude - sqrDist);
-                        bodyPointInterval.Add(neckPos + neckToBodyPoint.normalized * counterOverShot );
+                        float counterOverShot = walkedDist - Mathf.Sqrt(sqrDist);
+                        bodyPointInterval.Add(bodyPoints[i] - neckToBodyPoint.normalized * counterOverShot );
                     }
                     else
                     {
                         // The walk moves forward one point, and later segments are measured from
                         // this point.
                         neckPos = bodyPoints[i];
-                        currSqrDist = currSqrDist + neckToBodyPoint.sqrMagnitude;
+                        currSqrDist = walkedDist * walkedDist;
                     }
                 }
                 else

@@ -219,4 +219,13 @@ public class ElectricEelTests
         AudioCollection.PlayRandomSoundFromCollection("ElectricShock", 1f);
         Assert.Null(AudioManager.Instance);
     }
+
+    [Fact]
+    public void TheBodyPointsPastTheNeckStartAtTheGivenLengthAlongTheBody()
+    {
+        NewLaunch();
+        EelBody body = new GameObject("Body").AddComponent<EelBody>();
+        body.Init();
+        Assert.Equal(-0.3f, body.GetBodyPointsAtDistFromNeck(0.3f * 0.3f, 3)[0].y, 4);
+    }
 }
