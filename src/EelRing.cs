@@ -86,7 +86,10 @@ public class EelRing : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDragH
     public void OnEndDrag(PointerEventData eventData)
     {
         if(isDragging && eventData.pointerId == fingerId)
+        {
             isDragging = false;
+            crab.Walk(false);
+        }
     }
 
     public bool IsDragging { get { return isDragging; } }

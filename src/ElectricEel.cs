@@ -251,7 +251,7 @@ public class ElectricEel : MonoBehaviour
         // point is never used as the top of a segment, and lists of 3 or fewer points never match.
         if(bodyPoints != null && bodyPoints.Length > 3)
         {
-            for (int i = 0; i < bodyPoints.Length - 2; i++)
+            for (int i = 0; i < bodyPoints.Length - 1; i++)
             {
                 if(point.y <= bodyPoints[i].y && point.y >= bodyPoints[i+1].y)
                 {

@@ -143,7 +143,7 @@ public class SeaBottomScroller : MonoBehaviour
                     if(randomPool.IsEmpty())
                         randomPool.Refill();
                     var randomIndex = randomPool.GetRandomNumber() / 3;
-                    var distFromSpawnPoint = Random.Range(0, 1.0f);
+                    var distFromSpawnPoint = Random.Range(0, maxDistFromSpawnPoint);
                     CreateObjectAtDistanceFromPoint(spawnPoint, distFromSpawnPoint, spawns[randomIndex]);
                     timer = Random.Range(waitTime.x,waitTime.y);
                 }
