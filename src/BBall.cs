@@ -256,9 +256,9 @@ public class BBall : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
 	public void OnEndDrag(PointerEventData eventData){
         if (dragged && MiniGameController.Current.GameIsRunning()) {
 			Drop ();
-			// A quick flick with fewer than two drag events is charged on release so it can still
-			// be thrown.
-			if (dragCount < dragsNeededForReset) {
+			// A quick flick with fewer than two drag events adds its release to the running charge;
+			// a charge that already ran out is not restarted, so the ball is only dropped.
+			if (dragCount < dragsNeededForReset && charging) {
 				Charge(eventData);
 			}
 			if( charging ) {
@@ -340,8 +340,8 @@ public class BBall : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
 	}
 
 	private void Miss() {
-		// Reports only once per throw; ResetThrowValues clears missed.
-		if( !missed ) {
+		// Reports only once per throw, and never for a scored one; ResetThrowValues clears both.
+		if( !missed && !scored ) {
 			missed = true;
 			thrown = false;
 			board.Miss();
@@ -372,7 +372,7 @@ public class BBall : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
 		//X
 		var sideForce = diffPos.x * (Screen.width / Screen.dpi);
 		sideForce *= powerOffsetX;
-		sideForce = Mathf.Min (sideForce, powerCapX);
+		sideForce = Mathf.Clamp (sideForce, -powerCapX, powerCapX);
 
 		// A higher swipe sends more of the force upward and less toward the hoop along z.
 		return new Vector3(sideForce, percentageHeight * upwardForce, (1-percentageHeight) * upwardForce);

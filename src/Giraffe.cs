@@ -57,7 +57,7 @@ public class Giraffe : MonoBehaviour {
 		if (cheerTimer > 0) {
 			cheerTimer -= Time.deltaTime;
 			if(cheerTimer <= 0 ) {
-				animator.SetTrigger("Cher");
+				animator.SetTrigger("Cheer");
 			}
 		}
 	}

@@ -108,6 +108,15 @@ public class BasketBallTests
         Goal(balls[0], "Ring", "Backboard");
         Assert.Equal(2, ScoreCounter.GetCount());
         Assert.True(board.netAnimator.GetTriggerSet("Goal"));
+        balls[0].transform.position = new Vector3(1, -6, -7.5f); // the scored ball rolls out of bounds
+        EngineLoop.Step(1);
+        Assert.False(board.animator.GetTriggerSet("ComboBreak"));
+
+        // Held still past the charge time, then let go without another drag: the ball is dropped, not thrown.
+        PointerEventData held = PointerEvents.BeginDrag(balls[1].gameObject, PointerEvents.PointerDown(balls[1].gameObject, PointerEvents.NewPointer(new Vector2(640, 100))));
+        EngineLoop.Run(0.5f);
+        PointerEvents.EndDrag(held);
+        Assert.False(balls[1].thrown);
 
         Assert.Equal(2, RunToEnd());
         Assert.Empty(EngineLoop.Errors);
@@ -130,6 +139,8 @@ public class BasketBallTests
         }
         Assert.Equal(ScoreMultiplier.x2, ScoreCounter.GetMultiplier());
         Assert.True(board.giraffes.TrueForAll(g => g.activeSelf));
+        EngineLoop.Run(1f);
+        Assert.Contains("Cheer", board.giraffes[0].GetComponent<Giraffe>().animator.TriggersSet);
 
         Miss(balls[0]);
         Assert.Equal(ScoreMultiplier.x1, ScoreCounter.GetMultiplier());
