@@ -54,7 +54,7 @@ public class CheeseChaserGameController : MiniGameController
 
 	public override void EndGame (bool earlyExit = false)
 	{
-		base.EndGame (false);
+		base.EndGame (earlyExit);
 
 		gameIsRunning = false;
 		// Every coroutine here checks this flag after each wait, so a walk or countdown still

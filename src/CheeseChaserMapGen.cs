@@ -308,7 +308,7 @@ public class CheeseChaserMapGen : MonoBehaviour
         int holeCount = holes;
         // Runs until every hole is placed; it never ends if holes is more than the free tiles left
         // once start and goal are excluded.
-        do
+        while (holeCount > 0)
         {
             int randomX = UnityEngine.Random.Range(0, width);
             int randomY = UnityEngine.Random.Range(0, height);
@@ -321,7 +321,7 @@ public class CheeseChaserMapGen : MonoBehaviour
                 tilemap[randomX, randomY] = false;
                 holeCount -= 1;
             }
-        } while (holeCount > 0);
+        }
 
         // Generate stars
         int starCount = stars;
@@ -465,9 +465,9 @@ public class CheeseChaserMapGen : MonoBehaviour
             return false;
         }
 
-        // The start point is added by hand because the search result does not include the point it
-        // starts from.
-        partialPath.Insert(0, new Point(start.x, start.y));
+        // The point the search starts from (start, or goal when reversed) is added by hand because
+        // the search result does not include it.
+        partialPath.Insert(0, from);
         path.AddRange(partialPath);
 
         // Update temp variable

@@ -180,4 +180,15 @@ public class CheeseChaserTests
         Cleared(125);
         Assert.Empty(EngineLoop.Errors);
     }
+
+    [Fact]
+    public void QuittingMidRoundEndsItWithoutTheAfterGameMusic()
+    {
+        NewRound();
+        MenuMusicManager music = new GameObject("MenuMusic").AddComponent<MenuMusicManager>();
+        music.musicSource = music.gameObject.AddComponent<AudioSource>();
+        music.afterGameLoop = AudioClip.Make("AfterGame", 1f);
+        PointerEvents.Click(MiniGameUI.instance.backButton);
+        Assert.DoesNotContain(music.afterGameLoop, music.musicSource.PlayedClips);
+    }
 }
