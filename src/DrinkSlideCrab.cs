@@ -33,7 +33,8 @@ public class DrinkSlideCrab : MonoBehaviour
         mPosition = transform.position;
 
         // These copies are taken in Start, after the controller's Awake has set the interval and
-        // time, so InitialMode restores the difficulty values.
+        // time, so InitialMode restores the difficulty values; SetMoveInterval keeps the interval's
+        // copy current.
         initialMoveInterval = moveInterval;
         initialMoveTime = moveTime;
         initialEaseType = easeType;
@@ -140,9 +141,8 @@ public class DrinkSlideCrab : MonoBehaviour
             explosion = Instantiate(freezeExplosion, transform.position, Quaternion.identity);
             explosion.transform.localScale = Vector3.one;
             explosion.gameObject.SetActive(true);
-            // Only the ParticleSystem component is destroyed after 2 seconds; its GameObject is
-            // left.
-            Destroy(explosion, 2f);
+            // The explosion's GameObject is destroyed after 2 seconds.
+            Destroy(explosion.gameObject, 2f);
 
             freezeLayer.gameObject.SetActive(false);
 
@@ -203,7 +203,7 @@ public class DrinkSlideCrab : MonoBehaviour
 
     public void SetMoveInterval(float t)
     {
-        moveInterval = t;
+        moveInterval = initialMoveInterval = t;
     }
 
     public void SetMoveTime(float t)

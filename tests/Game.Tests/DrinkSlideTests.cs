@@ -193,6 +193,7 @@ public class DrinkSlideTests
         NewLaunch();
         MiniGameFrame.StartRound(Scene, Build(type));
         Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<DrinkSlidePowerUp>() != null, 6f));
+        Slide(); // a glass drunk: the crabs move faster, and still do once the power-up is over
         DrinkSlideGlass glass = Slide(toWalrus: false);
         Physics.SendTriggerEnter(UnityEngine.Object.FindObjectOfType<DrinkSlidePowerUp>().GetComponent<Collider>(), glass.GetComponent<Collider>());
         EngineLoop.Step(1);
@@ -206,6 +207,7 @@ public class DrinkSlideTests
         EngineLoop.Run(2f);
         Assert.Equal(0.4f, table.dynamicFriction);
         Assert.False(crab.freezeLayer.gameObject.activeSelf);
+        Assert.Equal(0.6f, CrabInterval());
         Assert.Empty(EngineLoop.Errors);
     }
 }
