@@ -46,7 +46,8 @@ public class Target : MonoBehaviour
 		}
 
 		mAnimator.SetTrigger("Hit");
-		// The collider is turned off so one target scores only once.
+		// The collider is turned off and the timeout held back so one target scores only once.
 		ToggleCollider();
+		timer = -999;
 	}
 }

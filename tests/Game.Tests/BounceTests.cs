@@ -173,6 +173,8 @@ public class BounceTests
         Physics2D.SendTriggerEnter(Body(e), target.mCollider);
         Assert.Equal(score + 25, ScoreCounter.GetCount());
         Assert.False(target.mCollider.enabled);
+        EngineLoop.Run(BounceValues.targetLifeDuration); // the hit animation has not removed it yet
+        Assert.False(target.mCollider.enabled);
         Assert.Empty(EngineLoop.Errors);
     }
 
