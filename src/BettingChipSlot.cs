@@ -59,7 +59,8 @@ public class BettingChipSlot : MonoBehaviour
         slotIsEmpty = false;
         bettingBoard.ReportPlayerBet();
         //Make sure the symbols on the wheel match what you are betting on the board
-        FortuneWheel.Instance.OnPlayerSelectedSymbol(chip.Symbol);
+        if (bettingBoard.IsPlayersBettingBoard())
+            FortuneWheel.Instance.OnPlayerSelectedSymbol(chip.Symbol);
 
         AudioCollection.PlayRandomSoundFromCollection("PokerChips", 1f);
     }

@@ -36,7 +36,7 @@ public class SnakeWheelCameraManager : MonoBehaviour
 
     private void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Z))
+        if (Input.GetKeyDown(KeyCode.Z) && mCamera.orthographicSize < normalCamSize)
         {
             ZoomOut();
         }

@@ -206,6 +206,7 @@ public class SnakeWheelTests
         EngineLoop.Step(1);
         Assert.NotNull(GameObject.Find("ChipPanel/SlotD/Chip"));
         Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<BettingChip>(), c => c.transform.parent.GetComponent<BettingChipSlot>() == null);
+        Assert.False(GameObject.Find("Wheel/SliceD/Content/Symbol").transform.GetChild(0).gameObject.activeSelf); // not marked on the wheel
         PointerEvents.Swipe(GameObject.Find("ChipPanel/SlotB/Chip"), screen("ChipPanel/SlotB"), screen("PlayerBoard/SlotC"));
         Assert.Equal("B", GameObject.Find("PlayerBoard/SlotC/Chip").GetComponent<BettingChip>().Symbol);
         Assert.True(GameObject.Find("ChipPanel/SlotB/Chip") == null);
