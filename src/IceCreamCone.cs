@@ -233,6 +233,7 @@ public class IceCreamCone : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 					{
 						start += Vector3.up * radius * 2;
 						height += 1;
+						break;
 					}
 				}
 			}

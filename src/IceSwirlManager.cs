@@ -146,6 +146,9 @@ public class IceSwirlManager : MiniGameController
             StartCoroutine(_scoreCountRoutine);
         }
         squirtLoop.Stop();
+        malfunctionLoop.Stop();
+        printerAnimator.SetBool("Blocking", false);
+        blocked = false;
 
     }
 

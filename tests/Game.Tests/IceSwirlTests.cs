@@ -12,7 +12,7 @@ public class IceSwirlTests
     static IceCreamCone cone;
     static Collider2D leaving, penalty;
     static readonly HashSet<IceSwirlNode> landed = new HashSet<IceSwirlNode>();
-    // Where the k-th swirl to land comes to rest, from the cone's height probe: side by side pairs by default.
+    // Where the k-th swirl to land comes to rest, from the cone's height probe: a column by default.
     static Func<int, Vector2> layout;
 
     static void Start(params int[] levels)
@@ -22,7 +22,7 @@ public class IceSwirlTests
         PlayerMemory.PlayerName = "Player";
         PlayerMemory.SetIAPPackageOwned(IAPPackage.Package1);
         landed.Clear();
-        layout = k => new Vector2(k % 2 == 0 ? -0.1f : 0.1f, 0.8f * (k / 2));
+        layout = k => new Vector2(0, 0.4f * k);
         EngineLoop.RegisterSystem("IceSwirlTests", update: Animate, fixedUpdate: Fall, reset: () => EngineLoop.RegisterSystem("IceSwirlTests"));
         GameObject node = EngineLoop.NewPrefab("IceSwirlNode");
         node.tag = IceSwirlManager.iceSwirlTag;
@@ -155,11 +155,17 @@ public class IceSwirlTests
     }
 
     [Fact]
-    public void HeightProbeCountsOnlyItsOwnHits()
+    public void HeightProbeClimbsOnceAProbeAndCountsOnlyItsOwnHits()
     {
-        Start(7, 5, 5);
-        layout = k => k < 2 ? new Vector2(k == 0 ? -0.1f : 0.1f, 0) : new Vector2(0, 0.4f * k);
-        Assert.Equal(7 + 20, Level());
+        // A column with a side by side pair at 1.6 and a swirl still falling fast at 2.0: the probe climbs five and stops under it.
+        Start(9, 5, 5);
+        layout = k => k < 4 ? new Vector2(0, 0.4f * k) : k < 6 ? new Vector2(k == 4 ? -0.1f : 0.1f, 1.6f) : new Vector2(0, 0.4f * (k - 1));
+        Assert.Equal(9 + 10, Level(() =>
+        {
+            Assert.True(EngineLoop.RunUntil(() => landed.Count == 9, 3f));
+            foreach (IceSwirlNode n in UnityEngine.Object.FindObjectsOfType<IceSwirlNode>())
+                if (Mathf.Abs(n.m_transform.position.y - cone.heightCheckStartPoint.position.y - 2f) < 0.01f) n.m_rigidbody2D.velocity = Vector2.down * 5;
+        }));
         Assert.Empty(EngineLoop.Errors);
     }
 
