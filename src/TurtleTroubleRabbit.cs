@@ -136,9 +136,9 @@ public class TurtleTroubleRabbit : MonoBehaviour
             if (distanceTraveled >= flyingDistanceMax / 2 && goingUp)
             {
                 goingUp = false;
-                mSprite.DOScale(mSpriteScale, flyingDistanceMax / 2);
-                mShadowSprite.DOLocalMoveX(0, flyingDistanceMax / 2, false);
-                mShadowSprite.DOLocalMoveY(0, flyingDistanceMax / 2, false);
+                mSprite.DOScale(mSpriteScale, flyingDistanceMax / 2 / 3f);
+                mShadowSprite.DOLocalMoveX(0, flyingDistanceMax / 2 / 3f, false);
+                mShadowSprite.DOLocalMoveY(0, flyingDistanceMax / 2 / 3f, false);
             }
             if (flyingFuel <= 0)
             {
@@ -177,7 +177,7 @@ public class TurtleTroubleRabbit : MonoBehaviour
         turtleCollider = null;
         RaycastHit2D[] hits = new RaycastHit2D[5];
         // The hit buffer holds only 5 results, so extra overlaps are dropped.
-        Physics2D.CircleCastNonAlloc(((Vector2)transform.position - mCollider.offset), mCollider.radius, Vector2.zero, hits);
+        Physics2D.CircleCastNonAlloc(((Vector2)transform.position + mCollider.offset), mCollider.radius, Vector2.zero, hits);
         foreach (RaycastHit2D hit in hits)
         {
             if (hit.collider != null && hit.collider.tag.Equals("TurtleTroubleTurtle"))
@@ -221,9 +221,9 @@ public class TurtleTroubleRabbit : MonoBehaviour
         // full amount only because EndFlying refills it.
         flyingDistanceMax = flyingFuel;
         goingUp = true;
-        mSprite.DOScale(mSpriteScale * 1.5f, flyingDistanceMax / 2);
-        mShadowSprite.DOLocalMoveX(shadowZenithPosition, flyingDistanceMax / 2, false);
-        mShadowSprite.DOLocalMoveY(shadowZenithPosition / 2 * -1, flyingDistanceMax / 2, false);
+        mSprite.DOScale(mSpriteScale * 1.5f, flyingDistanceMax / 2 / 3f);
+        mShadowSprite.DOLocalMoveX(shadowZenithPosition, flyingDistanceMax / 2 / 3f, false);
+        mShadowSprite.DOLocalMoveY(shadowZenithPosition / 2 * -1, flyingDistanceMax / 2 / 3f, false);
         aliveTimerOn = true;
         TurtleTroubleAudioManager.PlayJumpSound();
         TurtleTroubleAudioManager.StartFlySound();

@@ -135,6 +135,18 @@ public class TurtleTroubleTests
         Assert.Empty(EngineLoop.Errors);
     }
 
+    [Fact]
+    public void AFullFlightGrowsToItsPeakHalfway()
+    {
+        NewLaunch();
+        StartRound(Scene, Build);
+        float peak = 0;
+        Down();
+        Assert.True(EngineLoop.RunUntil(() => (peak = Mathf.Max(peak, Rabbit.mSprite.localScale.x)) > 0 && Rabbit.state != TurtleTroubleRabbit.State.JUMPING, 5f));
+        Assert.InRange(peak, 1.45f, 1.5f);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
     // Flights until the rabbit lands on a wanted floatie; the points that landing paid.
     static int Land(Func<Floatie, bool> want, out Floatie f)
     {
