@@ -82,7 +82,7 @@ public class FrogHammerPowerMeter : MonoBehaviour
             outColor = Vector3ToColor(Vector3.Lerp(ColorToVector(colors[1]), ColorToVector(colors[2]), interVal));
             colorKeys = new GradientColorKey[] {
                 new GradientColorKey(colors[0], 0f),
-                new GradientColorKey(colors[1], 0.5f + (1f - interVal)),
+                new GradientColorKey(colors[1], 0.5f / force),
                 new GradientColorKey(outColor, 1f) };
         }
         GradientAlphaKey[] alphaKeys = new GradientAlphaKey[] { new GradientAlphaKey(0.75f, 0f) };

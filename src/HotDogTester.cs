@@ -46,7 +46,7 @@ public class HotDogTester : MonoBehaviour {
             {
                 Destroy(part);
             }
-            Destroy(hotDog);
+            Destroy(hotDog.gameObject);
         }
         float sum = 0;
         foreach(float time in digestTimes)

@@ -74,7 +74,7 @@ public class Popcorn : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
     void Update()
     {
-        if (initPerformed && checkforSpill)
+        if (initPerformed && ShouldCheckForSpill)
         {
             if (isWasted == false)
             {

@@ -228,7 +228,7 @@ public class TargetShootingBall : MonoBehaviour, IPoolable
 
 	public void OnCollisionStay(Collision collision)
 	{
-		if (collision.gameObject.GetComponent<TargetShootingTarget>() == null)	// If collided with anything else than target
+		if (collision.transform.root.GetComponent<TargetShootingTarget>() == null)	// If collided with anything else than target
 		{
 			collisionStayCount++;
 
