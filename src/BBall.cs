@@ -123,7 +123,7 @@ public class BBall : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHan
 			}
 		}
 
-		if (Input.GetKeyDown(KeyCode.A)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.A)) {
 			ResetThrowValues();
 			mRigidbody.velocity = Vector3.zero;
 			mRigidbody.angularVelocity = Vector3.zero;

@@ -70,8 +70,7 @@ public class DrinkSlideGameController : MiniGameController {
 
     public override void EndGame(bool earlyExit = false)
     {
-        // The earlyExit argument is ignored; false is always passed to the base class.
-        base.EndGame(false);
+        base.EndGame(earlyExit);
         isGameStarted = false;
     }
 

@@ -23,8 +23,7 @@ public class IceScraperGameController : MiniGameController
 
     public override void EndGame(bool earlyExit = false)
     {
-        // Always passes false, so an early exit is ended like a normal game end.
-        base.EndGame(false);
+        base.EndGame(earlyExit);
 
         IceScraperAudioManager.StopBackgroundLoop();
     }

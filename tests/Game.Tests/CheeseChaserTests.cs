@@ -185,10 +185,6 @@ public class CheeseChaserTests
     public void QuittingMidRoundEndsItWithoutTheAfterGameMusic()
     {
         NewRound();
-        MenuMusicManager music = new GameObject("MenuMusic").AddComponent<MenuMusicManager>();
-        music.musicSource = music.gameObject.AddComponent<AudioSource>();
-        music.afterGameLoop = AudioClip.Make("AfterGame", 1f);
-        PointerEvents.Click(MiniGameUI.instance.backButton);
-        Assert.DoesNotContain(music.afterGameLoop, music.musicSource.PlayedClips);
+        Assert.False(QuitPlaysAfterGameMusic());
     }
 }

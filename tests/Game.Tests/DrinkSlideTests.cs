@@ -141,6 +141,14 @@ public class DrinkSlideTests
     }
 
     [Fact]
+    public void QuittingMidRoundEndsItWithoutTheAfterGameMusic()
+    {
+        NewLaunch();
+        MiniGameFrame.StartRound(Scene, Build());
+        Assert.False(MiniGameFrame.QuitPlaysAfterGameMusic());
+    }
+
+    [Fact]
     public void GlassesQueueAtTheWalrusOnlyDrunkOnesScoreAndAllAreServedAgain()
     {
         NewLaunch();

@@ -111,6 +111,13 @@ public class IceScraperTests
     }
 
     [Fact]
+    public void QuittingMidRoundEndsItWithoutTheAfterGameMusic()
+    {
+        Start();
+        Assert.False(QuitPlaysAfterGameMusic());
+    }
+
+    [Fact]
     public void FivePerfectDropsGrowTheNextBlock()
     {
         Start();

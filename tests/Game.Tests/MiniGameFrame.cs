@@ -74,6 +74,16 @@ public static class MiniGameFrame
         return int.Parse(ui.singlePlayerHighScore.activeSelf ? ui.singlePlayerHighScoreText.text : ui.singlePlayerScoreText.text);
     }
 
+    /// <summary>Quits the running round with its back button; whether the after-game music was played.</summary>
+    public static bool QuitPlaysAfterGameMusic()
+    {
+        MenuMusicManager music = new GameObject("MenuMusic").AddComponent<MenuMusicManager>();
+        music.musicSource = music.gameObject.AddComponent<AudioSource>();
+        music.afterGameLoop = AudioClip.Make("AfterGame", 1f);
+        UnityEngine.EventSystems.PointerEvents.Click(MiniGameUI.instance.backButton);
+        return music.musicSource.PlayedClips.Contains(music.afterGameLoop);
+    }
+
     static void BuildGui()
     {
         GameObject root = new GameObject("MiniGameGUI", typeof(RectTransform));
