@@ -99,6 +99,7 @@ namespace UnityEngine
             Resources.ClearCache();
             foreach (EngineSystem s in systems.Values.ToList()) s.reset?.Invoke();
             Time.Reset();
+            FrameDuration = 1f / 60f;
             fixedAccumulator = 0f;
             Random.InitState(0);
             SceneManager.Reset();

@@ -133,8 +133,7 @@ public class ElectricEelTests
         Grab();
         int before = ScoreCounter.GetCount();
         EngineLoop.FrameDuration = 0.1f;
-        try { Follow(0.5f); }
-        finally { EngineLoop.FrameDuration = 1f / 60f; }
+        Follow(0.5f);
         EndlessScoreTicker ticker = UnityEngine.Object.FindObjectOfType<EndlessScoreTicker>();
         Assert.Equal(ticker.scoreTexts.First(t => t.gameObject.activeSelf).text, (ScoreCounter.GetCount() - before).ToString());
         Assert.Empty(EngineLoop.Errors);
