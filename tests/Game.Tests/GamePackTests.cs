@@ -134,7 +134,7 @@ public class GamePackTests
     string Label => window.GetComponentInChildren<Text>().text;
     bool Locked => games.All(g => g.lockedGraphics.activeSelf);
 
-    // J8: the gate opens the buy window with the price; the store answers unpaid (all stays locked) until a test approves.
+    // The gate opens the buy window with the price; the store answers unpaid (all stays locked) until a test approves.
     [Fact]
     public void BuyingThePackBehindTheGateFailsUnpaidAndUnlocksOnlyWhenApproved()
     {
@@ -166,7 +166,7 @@ public class GamePackTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J8 in multiplayer: the host's player is told of the bought pack.
+    // In multiplayer: the host's player is told of the bought pack.
     [Fact]
     public void APackBoughtInAMultiplayerGameIsToldToTheServer()
     {
@@ -208,7 +208,7 @@ public class GamePackTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J9: before the store answers, restore shows the no-connection popup; after, it does as IAPManager decides (nothing).
+    // Before the store answers, restore shows the no-connection popup; after, it does as IAPManager decides (nothing).
     [Fact]
     public void RestoreShowsNoConnectionBeforeTheStoreAndOtherwiseRestoresNothing()
     {
@@ -229,7 +229,7 @@ public class GamePackTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J10: an adult's year on the keypad unlocks the gate (and every gate after); popup and keypad are gone.
+    // An adult's year on the keypad unlocks the gate (and every gate after); popup and keypad are gone.
     [Fact]
     public void AnAdultsYearOnTheKeypadUnlocksTheGate()
     {
@@ -257,7 +257,7 @@ public class GamePackTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J10: a child's year (12), an empty entry (OK on the keypad) or closing the popup raise the closed event.
+    // A child's year (12), an empty entry (OK on the keypad) or closing the popup raise the closed event.
     [Theory]
     [InlineData(12)]
     [InlineData(-1)]
@@ -277,7 +277,7 @@ public class GamePackTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J11: stored levels shown; sliders set the mixer in dB and are saved on close (back key); pages opened and reported.
+    // Stored levels shown; sliders set the mixer in dB and are saved on close (back key); pages opened and reported.
     [Fact]
     public void SettingsShowStoredLevelsSetTheMixerSaveOnCloseAndOpenPages()
     {
@@ -342,7 +342,7 @@ public class GamePackTests
 
     bool Notified => button.GetComponent<Animator>().GetBool("NotificationActive");
 
-    // J12: a new campaign shows the button notifying until opened (in the browser, with the campaign); the same
+    // A new campaign shows the button notifying until opened (in the browser, with the campaign); the same
     // campaign or none (empty ID) is not new; no campaign (204) shows it, an error answer or no connection don't.
     [Fact]
     public void ACampaignShowsTheButtonNotifiesUntilOpenedAndOpensTheMoreAppsPage()
@@ -378,7 +378,7 @@ public class GamePackTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J12: an override icon (303) is downloaded, cached (WonderIO) and shown; then shown from the cache; a new one is downloaded.
+    // An override icon (303) is downloaded, cached (WonderIO) and shown; then shown from the cache; a new one is downloaded.
     [Fact]
     public void AnOverrideIconIsDownloadedCachedAndReplacedByANewOne()
     {

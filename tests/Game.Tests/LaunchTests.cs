@@ -6,7 +6,7 @@ using Xunit;
 
 public class LaunchTests
 {
-    // J1: the first scene's LoadLogo leads through the Logo scene to the start menu.
+    // The first scene's LoadLogo leads through the Logo scene to the start menu.
     [Fact]
     public void LaunchReachesTheStartMenuThroughTheLogo()
     {

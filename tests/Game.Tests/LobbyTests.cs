@@ -147,7 +147,7 @@ public class LobbyTests
         return On("Multi") || On("Update") || On("Offline");
     }
 
-    // J2: an empty name is refused and the field keeps focus; a name is saved and signed in.
+    // An empty name is refused and the field keeps focus; a name is saved and signed in.
     [Fact]
     public void PlayAsksForANameThatIsSavedAndSignedIn()
     {
@@ -172,7 +172,7 @@ public class LobbyTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J15: offline popup; back in the app the check is retried and passes; the version opens the menu or asks to update.
+    // Offline popup; back in the app the check is retried and passes; the version opens the menu or asks to update.
     [Fact]
     public void MultiplayerNeedsTheInternetAndTheLatestVersion()
     {
@@ -240,7 +240,7 @@ public class LobbyTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J16, then leaving as the host, which frees the group's name.
+    // Creating a group, then leaving as the host, which frees the group's name.
     [Fact]
     public void CreatingAGroupChecksItsNameThenHostsItsMatch()
     {
@@ -277,7 +277,7 @@ public class LobbyTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J17: "@" names are listed only on an exact search; a closed match fails to join; a join, then leaving as a client.
+    // "@" names are listed only on an exact search; a closed match fails to join; a join, then leaving as a client.
     [Fact]
     public void FindingAGroupListsItThenJoinsItsMatch()
     {
@@ -321,7 +321,7 @@ public class LobbyTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J18: quickplay queues (and leaves the queue), joins the match found for it, or claims two waiting players and hosts.
+    // Quickplay queues (and leaves the queue), joins the match found for it, or claims two waiting players and hosts.
     [Fact]
     public void QuickplayQueuesJoinsTheMatchFoundOrHostsTheClaimedPlayers()
     {
@@ -380,7 +380,7 @@ public class LobbyTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J23: Android back reaches the top handler; the Lobby steps back or asks to quit; single player's back returns to the menu.
+    // Android back reaches the top handler; the Lobby steps back or asks to quit; single player's back returns to the menu.
     [Fact]
     public void BackButtonsStepBackAndQuitQuits()
     {

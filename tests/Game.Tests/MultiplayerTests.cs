@@ -161,7 +161,7 @@ public class MultiplayerTests
         return shown.Where(i => i >= 0).Distinct().ToList();
     }
 
-    // J19: sign-in, the first player selects; the pick tells the others and shows everyone the ready button.
+    // Sign-in, the first player selects; the pick tells the others and shows everyone the ready button.
     [Fact]
     public void TheFirstPlayerSelectsAndThePickReadiesEveryone()
     {
@@ -190,7 +190,7 @@ public class MultiplayerTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J20: a round: results by rank, rewards, tickets, totals; back to selection with the next selector, whose pick tells the others.
+    // A round: results by rank, rewards, tickets, totals; back to selection with the next selector, whose pick tells the others.
     [Fact]
     public void ARoundRanksRewardsAndReturnsToSelectionWithTheNextSelector()
     {
@@ -232,7 +232,7 @@ public class MultiplayerTests
         EngineLoop.Step(3);
     }
 
-    // J19: from the second round, no pick within the countdown picks a free game.
+    // From the second round, no pick within the countdown picks a free game.
     [Fact]
     public void WithoutAPickInTimeAFreeGameIsPicked()
     {
@@ -253,7 +253,7 @@ public class MultiplayerTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J21: experience reaching the next level raises it, with its effect; single player saves it at once.
+    // Experience reaching the next level raises it, with its effect; single player saves it at once.
     [Fact]
     public void ExperienceReachingTheNextLevelRaisesIt()
     {
@@ -282,7 +282,7 @@ public class MultiplayerTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J22: the scoreboard lists every player by total score with their packs.
+    // The scoreboard lists every player by total score with their packs.
     [Fact]
     public void ScoreboardListsEveryPlayerWithTotalAndPacks()
     {

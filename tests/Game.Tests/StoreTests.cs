@@ -112,7 +112,7 @@ public class StoreTests
         return keeper.avatarMapper;
     }
 
-    // J3: avatar creation lists free and owned items only; the picks dress the avatar and are saved on completion.
+    // Avatar creation lists free and owned items only; the picks dress the avatar and are saved on completion.
     [Fact]
     public void AvatarCreationPicksFreeItemsAndSavesThem()
     {
@@ -143,7 +143,7 @@ public class StoreTests
         Assert.Equal(new[] { HairShort, HatCap, Skin }, new[] { saved.hair, saved.hat, saved.skin });
     }
 
-    // J6: enough tickets buy a priced item or taunt (owned, saved, equipped, in the database); too few buy nothing.
+    // Enough tickets buy a priced item or taunt (owned, saved, equipped, in the database); too few buy nothing.
     [Fact]
     public void BuyingWithTicketsTakesThePriceAndTooFewBuysNothing()
     {
@@ -229,7 +229,7 @@ public class StoreTests
         return LocalPlayer.PlayerInstance;
     }
 
-    // J4: the own avatar opens the store (clearing the click hint, the avatars' colliders off until it closes); others' don't.
+    // The own avatar opens the store (clearing the click hint, the avatars' colliders off until it closes); others' don't.
     [Fact]
     public void OwnAvatarOrTauntButtonOpensTheStore()
     {
@@ -257,7 +257,7 @@ public class StoreTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J5: equip and unequip in the store reach the player's SyncVars, the avatars, the database and the save.
+    // Equip and unequip in the store reach the player's SyncVars, the avatars, the database and the save.
     [Fact]
     public void EquipAndUnequipReachTheAvatarInMultiplayer()
     {
@@ -292,7 +292,7 @@ public class StoreTests
         Assert.Equal(new[] { HairShort, 0L }, new[] { PlayerMemory.Appearance.hair, PlayerMemory.Appearance.hat });
     }
 
-    // J7: a taunt pressed in the store plays on the own avatar; its speech bubble shows the text for two seconds.
+    // A taunt pressed in the store plays on the own avatar; its speech bubble shows the text for two seconds.
     [Fact]
     public void TauntShowsItsTextInTheSpeechBubble()
     {
