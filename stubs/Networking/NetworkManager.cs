@@ -290,7 +290,7 @@ namespace UnityEngine.Networking
                 Debug.LogError("There is already a player at that playerControllerId for this connections.");
                 return;
             }
-            var player = (GameObject)Instantiate(m_PlayerPrefab, Vector3.zero, Quaternion.identity);
+            var player = Instantiate(m_PlayerPrefab, Vector3.zero, Quaternion.identity);
             NetworkServer.AddPlayerForConnection(conn, player, playerControllerId);
         }
 

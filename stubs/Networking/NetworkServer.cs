@@ -360,7 +360,7 @@ namespace UnityEngine.Networking
             if (prefab == null && Manager != null) prefab = Manager.playerPrefab;
             if (prefab == null) prefab = prefabs.FirstOrDefault(p => p != null);
             if (prefab == null) { Debug.LogError("The remote host has no player prefab to spawn (register one with ClientScene.RegisterPrefab)."); return; }
-            var go = (GameObject)Object.Instantiate(prefab);
+            var go = Object.Instantiate(prefab);
             NetworkIdentity id = go.GetComponent<NetworkIdentity>() ?? go.AddComponent<NetworkIdentity>();
             id.ResetState();
             id.SetConnectionToClient(null, playerControllerId);

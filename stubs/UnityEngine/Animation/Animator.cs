@@ -174,7 +174,7 @@ namespace UnityEngine
                 foreach (StateMachineBehaviour t in behaviourTemplates)
                 {
                     if (t == null) { behaviours.Add(null); continue; }
-                    var copy = (StateMachineBehaviour)Instantiate(t);
+                    var copy = Instantiate(t);
                     copy.name = t.name;
                     behaviours.Add(copy);
                 }
