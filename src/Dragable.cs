@@ -49,14 +49,12 @@ public class Dragable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 		dragged = false;
 	}
 
-	Vector3 GetWorldThrowPos(Vector3 vector)
+	Vector3 GetWorldThrowPos(Vector3 position)
 	{
 		// Keeps the object's current camera depth, so the screen point maps onto its own depth
 		// plane.
-		vector.z = Camera.main.WorldToScreenPoint(gameObject.transform.position).z;
+		position.z = Camera.main.WorldToScreenPoint(gameObject.transform.position).z;
 
-		vector = Camera.main.ScreenToWorldPoint(vector);
-		
-		return vector;
+		return Camera.main.ScreenToWorldPoint(position);
 	}
 }

@@ -123,19 +123,16 @@ public class GooglyEyes : MonoBehaviour {
                         if(touches[i].phase == TouchPhase.Ended || touches[i].phase == TouchPhase.Canceled) {
                             isFollowingFinger = false;
                         } else {
-                            // This is a world point despite the variable name. The touch's z is 0,
-                            // so the result lies on the camera's near plane for a perspective
-                            // camera.
-                            Vector3 touchAsViewportPosition = Camera.main.ScreenToWorldPoint(touches[i].position);
-                            SetEyesTargetPosition(touchAsViewportPosition);
+                            // The touch's z is 0, so the result lies on the camera's near plane
+                            // for a perspective camera.
+                            SetEyesTargetPosition(Camera.main.ScreenToWorldPoint(touches[i].position));
                         }
                         break;
                     }
                 }
             }
         } else {
-            Vector3 eyeTargetViewportPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            SetEyesTargetPosition(eyeTargetViewportPosition);
+            SetEyesTargetPosition(Camera.main.ScreenToWorldPoint(Input.mousePosition));
         }
     }
 
