@@ -371,16 +371,16 @@ public class AvatarFace : NetworkBehaviour
             siblingIndex = (int)reader.ReadPackedUInt32();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             OnPlayerChanged(reader.ReadNetworkId());
         }
-        if ((num & 2) != 0)
+        if ((dirtyBits & 2) != 0)
         {
             OnGameScoreChanged((int)reader.ReadPackedUInt32());
         }
-        if ((num & 4) != 0)
+        if ((dirtyBits & 4) != 0)
         {
             OnSiblingIndexChanged((int)reader.ReadPackedUInt32());
         }
