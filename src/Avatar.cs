@@ -328,7 +328,6 @@ public class Avatar : NetworkBehaviour
         [param: In]
         set
         {
-            ref NetworkInstanceId playerIdRef = ref playerId;
             // On a host, the hook must run locally because the server does not deserialize its own
             // changes. The guard prevents recursion when the hook calls this setter.
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
@@ -337,7 +336,7 @@ public class Avatar : NetworkBehaviour
                 OnPlayerChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref playerIdRef, 1u);
+            base.SetSyncVar(value, ref playerId, 1u);
         }
     }
 
@@ -347,14 +346,13 @@ public class Avatar : NetworkBehaviour
         [param: In]
         set
         {
-            ref int totalScoreRef = ref totalScore;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
             {
                 base.syncVarHookGuard = true;
                 OnTotalScoreChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref totalScoreRef, 2u);
+            base.SetSyncVar(value, ref totalScore, 2u);
         }
     }
 
@@ -364,14 +362,13 @@ public class Avatar : NetworkBehaviour
         [param: In]
         set
         {
-            ref string playerNameRef = ref playerName;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
             {
                 base.syncVarHookGuard = true;
                 OnPlayerNameChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref playerNameRef, 4u);
+            base.SetSyncVar(value, ref playerName, 4u);
         }
     }
 
@@ -381,14 +378,13 @@ public class Avatar : NetworkBehaviour
         [param: In]
         set
         {
-            ref int playerLevelRef = ref playerLevel;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
             {
                 base.syncVarHookGuard = true;
                 OnPlayerLevelChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref playerLevelRef, 8u);
+            base.SetSyncVar(value, ref playerLevel, 8u);
         }
     }
 

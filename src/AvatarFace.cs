@@ -262,7 +262,6 @@ public class AvatarFace : NetworkBehaviour
         [param: In]
         set
         {
-            ref NetworkInstanceId playerIdRef = ref playerId;
             // On a host, the hook runs locally here because the server does not deserialize its
             // own changes.
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
@@ -271,7 +270,7 @@ public class AvatarFace : NetworkBehaviour
                 OnPlayerChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref playerIdRef, 1u);
+            base.SetSyncVar(value, ref playerId, 1u);
         }
     }
 
@@ -281,14 +280,13 @@ public class AvatarFace : NetworkBehaviour
         [param: In]
         set
         {
-            ref  int gameScoreRef = ref gameScore;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
             {
                 base.syncVarHookGuard = true;
                 OnGameScoreChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref gameScoreRef, 2u);
+            base.SetSyncVar(value, ref gameScore, 2u);
         }
     }
 
@@ -298,14 +296,13 @@ public class AvatarFace : NetworkBehaviour
         [param: In]
         set
         {
-            ref int siblingIndexRef = ref siblingIndex;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
             {
                 base.syncVarHookGuard = true;
                 OnSiblingIndexChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref siblingIndexRef, 4u);
+            base.SetSyncVar(value, ref siblingIndex, 4u);
         }
     }
 
