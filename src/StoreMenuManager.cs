@@ -297,8 +297,7 @@ public class StoreMenuManager : MonoBehaviour
 
     public StoreIcon CreateIcon(StoreEntry entry, Transform parent)
     {
-        var icon = CreateIcon(entry, parent, sortingLayer);
-        return icon;
+        return CreateIcon(entry, parent, sortingLayer);
     }
 
     public StoreIcon CreateIcon(StoreEntry entry, Transform parent, SortingLayer transformSortingLayer)

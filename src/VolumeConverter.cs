@@ -19,8 +19,6 @@ public class VolumeConverter : MonoBehaviour
 
     public static float DecibelToLinear(float dB)
     {
-        float linear = Mathf.Pow(10.0f, dB / 20.0f);
-
-        return linear;
+        return Mathf.Pow(10.0f, dB / 20.0f);
     }
 } 
