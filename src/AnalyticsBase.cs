@@ -79,7 +79,6 @@ public static class AnalyticsBase
     public static int UnixTimeStampNow()
     {
         System.DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-        int cur_time = (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
-        return cur_time;
+        return (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
     }
 }

@@ -892,8 +892,7 @@ public class GameManager : NetworkManager
 		
 		if(player != null)
 		{
-			int newAmount = player.playerXP + expAmount;
-			player.NetworkplayerXP = newAmount;
+			player.NetworkplayerXP = player.playerXP + expAmount;
 		}
 	}
 	
