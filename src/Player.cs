@@ -804,284 +804,261 @@ public class Player : NetworkBehaviour {
     public NetworkInstanceId NetworkavatarNetId {
         get { return avatarNetId; }
         set {
-            ref NetworkInstanceId avatarNetIdRef = ref avatarNetId;
-            base.SetSyncVar(value, ref avatarNetIdRef, 0x1u);
+            base.SetSyncVar(value, ref avatarNetId, 0x1u);
         }
     }
 
     public NetworkInstanceId NetworkavatarFaceNetId {
         get { return avatarFaceNetId; }
         set {
-            ref NetworkInstanceId avatarFaceNetIdRef = ref avatarFaceNetId;
-            base.SetSyncVar(value, ref avatarFaceNetIdRef, 0x2u);
+            base.SetSyncVar(value, ref avatarFaceNetId, 0x2u);
         }
     }
 
     public int NetworktotalScore {
         get { return totalScore; }
         set {
-            ref int totalScoreRef = ref totalScore;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnTotalScoreChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref totalScoreRef, 0x4u);
+            base.SetSyncVar(value, ref totalScore, 0x4u);
         }
     }
 
     public int NetworkgameScore {
         get { return gameScore; }
         set {
-            ref int gameScoreRef = ref gameScore;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnGameScoreChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref gameScoreRef, 0x8u);
+            base.SetSyncVar(value, ref gameScore, 0x8u);
         }
     }
 
     public string NetworkplayerName {
         get { return playerName; }
         set {
-            ref string playerNameRef = ref playerName;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnPlayerNameChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref playerNameRef, 0x10u);
+            base.SetSyncVar(value, ref playerName, 0x10u);
         }
     }
 
     public int NetworkplayerLevel {
         get { return playerLevel; }
         set {
-            ref int playerLevelRef = ref playerLevel;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnPlayerLevelChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref playerLevelRef, 0x20u);
+            base.SetSyncVar(value, ref playerLevel, 0x20u);
         }
     }
 
     public int NetworkplayerXP {
         get { return playerXP; }
         set {
-            ref int playerXPRef = ref playerXP;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnPlayerExperienceChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref playerXPRef, 0x40u);
+            base.SetSyncVar(value, ref playerXP, 0x40u);
         }
     }
 
     public long NetworktauntStoreEntryId {
         get { return tauntStoreEntryId; }
         set {
-            ref long tauntStoreEntryIdRef = ref tauntStoreEntryId;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnInitiatedTaunt(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref tauntStoreEntryIdRef, 0x80u);
+            base.SetSyncVar(value, ref tauntStoreEntryId, 0x80u);
         }
     }
 
     public bool NetworkisReadyToPlay {
         get { return isReadyToPlay; }
         set {
-            ref bool isReadyToPlayRef = ref isReadyToPlay;
-            base.SetSyncVar(value, ref isReadyToPlayRef, 0x100u);
+            base.SetSyncVar(value, ref isReadyToPlay, 0x100u);
         }
     }
 
     public long NetworkfaceItemLower {
         get { return faceItemLower; }
         set {
-            ref long faceItemLowerRef = ref faceItemLower;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnFaceItemLowerChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref faceItemLowerRef, 0x200u);
+            base.SetSyncVar(value, ref faceItemLower, 0x200u);
         }
     }
 
     public long NetworkfaceItemUpper {
         get { return faceItemUpper; }
         set {
-            ref long faceItemUpperRef = ref faceItemUpper;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnFaceItemUpperChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref faceItemUpperRef, 0x400u);
+            base.SetSyncVar(value, ref faceItemUpper, 0x400u);
         }
     }
 
     public long NetworkfacePaint {
         get { return facePaint; }
         set {
-            ref long facePaintRef = ref facePaint;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnFacePaintChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref facePaintRef, 0x800u);
+            base.SetSyncVar(value, ref facePaint, 0x800u);
         }
     }
 
     public long Networkhair {
         get { return hair; }
         set {
-            ref long hairRef = ref hair;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnHairChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref hairRef, 0x1000u);
+            base.SetSyncVar(value, ref hair, 0x1000u);
         }
     }
 
     public long NetworkhandItem {
         get { return handItem; }
         set {
-            ref long handItemRef = ref handItem;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnHandItemChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref handItemRef, 0x2000u);
+            base.SetSyncVar(value, ref handItem, 0x2000u);
         }
     }
 
     public long Networkhat {
         get { return hat; }
         set {
-            ref long hatRef = ref hat;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnHatChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref hatRef, 0x4000u);
+            base.SetSyncVar(value, ref hat, 0x4000u);
         }
     }
 
     public long Networklegs {
         get { return legs; }
         set {
-            ref long legsRef = ref legs;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnLegsChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref legsRef, 0x8000u);
+            base.SetSyncVar(value, ref legs, 0x8000u);
         }
     }
 
     public long NetworkneckItem {
         get { return neckItem; }
         set {
-            ref long neckItemRef = ref neckItem;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnNeckItemChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref neckItemRef, 0x10000u);
+            base.SetSyncVar(value, ref neckItem, 0x10000u);
         }
     }
 
     public long Networkshoes {
         get { return shoes; }
         set {
-            ref long shoesRef = ref shoes;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnShoesChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref shoesRef, 0x20000u);
+            base.SetSyncVar(value, ref shoes, 0x20000u);
         }
     }
 
     public long Networkskin {
         get { return skin; }
         set {
-            ref long skinRef = ref skin;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnSkinChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref skinRef, 0x40000u);
+            base.SetSyncVar(value, ref skin, 0x40000u);
         }
     }
 
     public long NetworkupperBody {
         get { return upperBody; }
         set {
-            ref long upperBodyRef = ref upperBody;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnUpperBodyChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref upperBodyRef, 0x80000u);
+            base.SetSyncVar(value, ref upperBody, 0x80000u);
         }
     }
 
     public Countdown Networkcountdown {
         get { return countdown; }
         set {
-            ref Countdown countdownRef = ref countdown;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnCountdownChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref countdownRef, 0x100000u);
+            base.SetSyncVar(value, ref countdown, 0x100000u);
         }
     }
 
     public IAPPackage NetworkownedIAPPackages {
         get { return ownedIAPPackages; }
         set {
-            ref IAPPackage ownedIAPPackagesRef = ref ownedIAPPackages;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnOwnedIAPPackagesChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref ownedIAPPackagesRef, 0x200000u);
+            base.SetSyncVar(value, ref ownedIAPPackages, 0x200000u);
         }
     }
 
     public GameSelector NetworkgameSelector {
         get { return gameSelector; }
         set {
-            ref GameSelector gameSelectorRef = ref gameSelector;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard) {
                 base.syncVarHookGuard = true;
                 OnGameSelectorChanged(value);
                 base.syncVarHookGuard = false;
             }
-            base.SetSyncVar(value, ref gameSelectorRef, 0x400000u);
+            base.SetSyncVar(value, ref gameSelector, 0x400000u);
         }
     }
 
