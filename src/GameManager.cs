@@ -124,7 +124,7 @@ public class GameManager : NetworkManager
 	
 	public override void OnServerAddPlayer (NetworkConnection conn, short playerControllerId)
 	{	
-		GameObject newPlayerGO = GameObject.Instantiate (Resources.Load("Player") as GameObject, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject newPlayerGO = GameObject.Instantiate (Resources.Load("Player") as GameObject, Vector3.zero, Quaternion.identity);
 		Player player = newPlayerGO.GetComponent<Player> ();
 		
 		_players.Add (player);
