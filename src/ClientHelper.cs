@@ -85,8 +85,8 @@ public class ClientHelper
     {
         int count = 0;
         string msg = "requiredPackage: " + PlayerMemory.PackageToString(requiredPackage);
-        string msg2 = "\nwithPackage: ";
-        string msg3 = "\nwithoutPackage: ";
+        string withPackageMsg = "\nwithPackage: ";
+        string withoutPackageMsg = "\nwithoutPackage: ";
         for (int i = 0; i < _players.Count; i++)
         {
             if (_players[i] != null)
@@ -94,16 +94,16 @@ public class ClientHelper
                 if (_players[i].HasIAPPackage(requiredPackage))
                 {
                     count++;
-                    msg2 += _players[i].playerName + "(" + PlayerMemory.PackageToString(_players[i].ownedIAPPackages) + "),";
+                    withPackageMsg += _players[i].playerName + "(" + PlayerMemory.PackageToString(_players[i].ownedIAPPackages) + "),";
                 }
                 else
                 {
-                    msg3 += _players[i].playerName + "(" + PlayerMemory.PackageToString(_players[i].ownedIAPPackages) + "),";
+                    withoutPackageMsg += _players[i].playerName + "(" + PlayerMemory.PackageToString(_players[i].ownedIAPPackages) + "),";
                 }
             }
         }
 
-        Debug.Log(msg + msg2 + msg3);
+        Debug.Log(msg + withPackageMsg + withoutPackageMsg);
 
         return count;
     }

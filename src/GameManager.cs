@@ -143,26 +143,26 @@ public class GameManager : NetworkManager
 		Debug.Log ("Server remove player");
 		base.OnServerRemovePlayer(conn, player);
 		
-		Player go = GetPlayerForConnection (conn);
-		if (go != null) 
+		Player leavingPlayer = GetPlayerForConnection (conn);
+		if (leavingPlayer != null) 
 		{
-			int index = _gameSelectors.IndexOf (go);
+			int index = _gameSelectors.IndexOf (leavingPlayer);
 			// UpdateGameSelector below moves the turn on by one: step back so the selector keeps it,
 			// or the next player takes it when the selector left.
 			indexOfCurrentGameSelector -= index < indexOfCurrentGameSelector ? 2 : 1;
-			Destroy (go);
+			Destroy (leavingPlayer);
 			
-			_players.Remove (go);
-			_gameSelectors.Remove (go);
+			_players.Remove (leavingPlayer);
+			_gameSelectors.Remove (leavingPlayer);
 			
-			GameObject tempInstance = NetworkServer.FindLocalObject (go.avatarNetId);
+			GameObject tempInstance = NetworkServer.FindLocalObject (leavingPlayer.avatarNetId);
 			
 			if (tempInstance != null) {
 				Destroy (tempInstance);
 			}
 			tempInstance = null;
 			
-			GameObject tempFaceInstance = NetworkServer.FindLocalObject (go.avatarFaceNetId);
+			GameObject tempFaceInstance = NetworkServer.FindLocalObject (leavingPlayer.avatarFaceNetId);
 			
 			if (tempFaceInstance != null) {
 				Destroy (tempFaceInstance);
@@ -674,13 +674,13 @@ public class GameManager : NetworkManager
 		_lastGameScores.Sort(sortScoreEntryByScore);
 
 		byte rank = 1;
-		byte msbReward = (byte)_lastGameScores.Count;
+		byte baseReward = (byte)_lastGameScores.Count;
 		for(int i = 0; i < _lastGameScores.Count; i++)
 		{
 			_lastGameScores[i].rank = rank;
-			_lastGameScores[i].reward = (byte) (msbReward + (rank < 4 ? (4 - rank) : 0));
+			_lastGameScores[i].reward = (byte) (baseReward + (rank < 4 ? (4 - rank) : 0));
 			rank++;
-			msbReward--;
+			baseReward--;
 		}
 
 		//show mini game score windows

@@ -46,8 +46,8 @@ public class MenuMusicManager : MonoBehaviour
 
             // These lambdas are never unsubscribed, which is safe only because the surviving
             // instance is never destroyed.
-            SceneManager.sceneUnloaded += (Scene a) => OnSceneUnload(a);
-            SceneManager.sceneLoaded += (Scene a, LoadSceneMode b) => OnSceneLoad();
+            SceneManager.sceneUnloaded += (Scene unloadedScene) => OnSceneUnload(unloadedScene);
+            SceneManager.sceneLoaded += (Scene loadedScene, LoadSceneMode mode) => OnSceneLoad();
         }
         else
         {
