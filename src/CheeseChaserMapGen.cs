@@ -197,7 +197,7 @@ public class CheeseChaserMapGen : MonoBehaviour
 
         generatedUIRects.Clear();
 
-        tileMapGroundPanel = Instantiate(tileMapGroundPanelPrefab, gameAreaRect.transform) as RectTransform;
+        tileMapGroundPanel = Instantiate(tileMapGroundPanelPrefab, gameAreaRect.transform);
         tileMapGroundPanel.transform.localScale = Vector3.one;
         tileMapGroundPanel.anchoredPosition = Vector3.zero;
         tileMapGroundPanel.transform.localPosition = new Vector3(tileMapGroundPanel.transform.localPosition.x, tileMapGroundPanel.transform.localPosition.y, 0);
@@ -205,7 +205,7 @@ public class CheeseChaserMapGen : MonoBehaviour
         // Make ground tiles
         for (int j = 0; j < tilemap.GetLength(1); j++)
         {
-            RectTransform row = Instantiate(rowPrefab, tileMapGroundPanel) as RectTransform;
+            RectTransform row = Instantiate(rowPrefab, tileMapGroundPanel);
             row.transform.localScale = Vector3.one;
             row.transform.localPosition = new Vector3(row.transform.localPosition.x, row.transform.localPosition.y, 0);
 
@@ -213,7 +213,7 @@ public class CheeseChaserMapGen : MonoBehaviour
 
             for (int i = 0; i < tilemap.GetLength(0); i++)
             {
-                RectTransform generatedTileGround = Instantiate(tileGroundPrefab, row) as RectTransform;
+                RectTransform generatedTileGround = Instantiate(tileGroundPrefab, row);
                 generatedTileGround.transform.localScale = Vector3.one;
                 generatedTileGround.transform.localPosition = new Vector3(generatedTileGround.transform.localPosition.x, generatedTileGround.transform.localPosition.y, 0);
 
@@ -228,7 +228,7 @@ public class CheeseChaserMapGen : MonoBehaviour
         // Make stars
         for (int i = 0; i < starsCount; i++)
         {
-            RectTransform starRect = Instantiate(tileStarPrefab, generatedMap[new Vector2i(starPositions[i].x, starPositions[i].y)].transform) as RectTransform;
+            RectTransform starRect = Instantiate(tileStarPrefab, generatedMap[new Vector2i(starPositions[i].x, starPositions[i].y)].transform);
             starRect.transform.localScale = Vector3.one;
             starRect.anchoredPosition = Vector3.zero;
             starRect.transform.localPosition = new Vector3(starRect.transform.localPosition.x, starRect.transform.localPosition.y, -1f);
@@ -241,7 +241,7 @@ public class CheeseChaserMapGen : MonoBehaviour
         }
 
         // Make start
-        RectTransform startTileRect = Instantiate(tileStartPrefab, generatedMap[new Vector2i(start.x, start.y)].transform) as RectTransform;
+        RectTransform startTileRect = Instantiate(tileStartPrefab, generatedMap[new Vector2i(start.x, start.y)].transform);
         startTileRect.transform.localScale = Vector3.one;
         startTileRect.anchoredPosition = Vector3.zero;
 
@@ -256,7 +256,7 @@ public class CheeseChaserMapGen : MonoBehaviour
         startTileRect.gameObject.SetActive(false);
 
         // Make goal
-        RectTransform goalTileRect = Instantiate(tileGoalPrefab, generatedMap[new Vector2i(goal.x, goal.y)].transform) as RectTransform;
+        RectTransform goalTileRect = Instantiate(tileGoalPrefab, generatedMap[new Vector2i(goal.x, goal.y)].transform);
         goalTileRect.transform.localScale = Vector3.one;
         goalTileRect.anchoredPosition = Vector3.zero;
 
