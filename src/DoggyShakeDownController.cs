@@ -144,8 +144,7 @@ public class DoggyShakeDownController : MiniGameController, IBeginDragHandler, I
 
     public void OnCompletedShakingDog(float timeTaken) {
         // Rounds the time up, so 3.2 s scores 4.
-        float intScore = Mathf.CeilToInt(timeTaken);
-        StartCoroutine(RewardRoutine((int)intScore));
+        StartCoroutine(RewardRoutine(Mathf.CeilToInt(timeTaken)));
     }
 
     /// <summary>

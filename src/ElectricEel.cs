@@ -235,8 +235,7 @@ public class ElectricEel : MonoBehaviour
         if(GetBodyPointsBelowAndAbove(point, out pointBelow, out pointAbove))
         {
             var dir = (pointAbove - pointBelow);
-            var targetRot = Quaternion.LookRotation(Vector3.forward, dir);
-            return targetRot;
+            return Quaternion.LookRotation(Vector3.forward, dir);
         }
         else
             return Quaternion.identity;

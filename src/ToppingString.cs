@@ -78,8 +78,7 @@ public class ToppingString : MonoBehaviour
         if (points.Count >= 2)
         {
             // Only the endpoints' x positions are compared with the marker points.
-            bool stretches = (points[0].x >= start.x) && (points[points.Count-1].x <= end.x);
-            return stretches;
+            return (points[0].x >= start.x) && (points[points.Count-1].x <= end.x);
         }
         return false;
     }
