@@ -96,20 +96,20 @@ public class HotdogWagon : MonoBehaviour, IPoolable
             // Milestones are checked in this order: entry at -4, scoring at 3, spawning the next
             // wagon at 4, and return to the pool at 5. Each frame handles at most one of them.
             mTransform.Translate(Vector3.right * CatchUpGameController.GetHotdogSpeed() * Time.deltaTime);
-            float zPosition = mTransform.position.x;
+            float xPosition = mTransform.position.x;
 
-            if (zPosition >= -4.0f && timeOfEntry == 0.0f)
+            if (xPosition >= -4.0f && timeOfEntry == 0.0f)
             {
                 timeOfEntry = Time.time;
             }
-            else if (zPosition >= 3.0f && !hasScoredHotdog)
+            else if (xPosition >= 3.0f && !hasScoredHotdog)
             {
                 hasScoredHotdog = true;
                 HandleTimeOutEvent();
                 EvaluateHotDog();
                 order.MoveOut();
             }
-            else if (zPosition >= 4.0f && !hasSpawnedNewHotDog)
+            else if (xPosition >= 4.0f && !hasSpawnedNewHotDog)
             {
                 hasSpawnedNewHotDog = true;
                 CatchUpGameController.SpawnNewHotDogWagon();
@@ -228,9 +228,9 @@ public class HotdogWagon : MonoBehaviour, IPoolable
     {
         if (completedToppingStrings.Count > 0)
         {
-            for (int toppingIndex = completedToppingStrings.Count - 1; toppingIndex >= 0; toppingIndex--)
+            for (int completedStringIndex = completedToppingStrings.Count - 1; completedStringIndex >= 0; completedStringIndex--)
             {
-                Destroy(completedToppingStrings[toppingIndex].gameObject);
+                Destroy(completedToppingStrings[completedStringIndex].gameObject);
             }
             completedToppingStrings.Clear();
         }
