@@ -42,7 +42,7 @@ public class EelFin : MonoBehaviour
         List<Vector3> bodyPointInterval = new List<Vector3>();
 
         Vector3 normal = Vector3.zero;
-        float normalSqrMagnitude = 0f;
+        float walkedDist = 0f;
         for (int i = 0; i < eelSpine.Length; i++)
         {
             //If bodyPointInterval has no points, find the first
@@ -51,16 +51,16 @@ public class EelFin : MonoBehaviour
                 //Found normal
                 normal = eelSpine[i+1] - eelSpine[i];
                 //If first normal is longer than distFromHead, find point at distance
-                if (normalSqrMagnitude + normal.magnitude >= distFromHead)
+                if (walkedDist + normal.magnitude >= distFromHead)
                 {
                     // Fraction of this segment still to cover; for example 0.3 left on a 0.5
                     // segment gives 0.6.
-                    float normalizedDist = (distFromHead - normalSqrMagnitude) / normal.magnitude;
+                    float normalizedDist = (distFromHead - walkedDist) / normal.magnitude;
                     bodyPointInterval.Add(eelSpine[i] + normal * normalizedDist);
                 }
                 else
                 {
-                    normalSqrMagnitude += normal.magnitude;
+                    walkedDist += normal.magnitude;
                 }
             }
 
@@ -176,14 +176,14 @@ public class EelFin : MonoBehaviour
         float keyFrameTimeVal = tKeyval - Mathf.Lerp(0, tKeyval, firstKeyTVal);
         // Keys after the first alternate widths, starting opposite to where the first key is
         // heading.
-        bool useMaxWidth = moveFromMinToMaxWidth ? false : true;
+        bool useMinWidth = moveFromMinToMaxWidth ? false : true;
         // With 0.09 spacing there are about 11 or 12 interior keys, up to t = 1.
         while (keyFrameTimeVal <= 1f)
         {
-            intendedWidth = useMaxWidth ? minWidth : maxWidth;
+            intendedWidth = useMinWidth ? minWidth : maxWidth;
             frames.Add(new Keyframe(keyFrameTimeVal, intendedWidth));
             keyFrameTimeVal += tKeyval;
-            useMaxWidth = !useMaxWidth;
+            useMinWidth = !useMinWidth;
         }
 
         line.widthCurve = new AnimationCurve(frames.ToArray());

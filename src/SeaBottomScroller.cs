@@ -77,14 +77,14 @@ public class SeaBottomScroller : MonoBehaviour
 
     void CalculateSpawnPointsAndMaxDistance()
     {
-        var tl = Camera.main.ViewportToWorldPoint(Vector3.zero).ZeroZValue();
-        var tr = Camera.main.ViewportToWorldPoint(Vector3.right).ZeroZValue();
-        var distW = tr.x - tl.x;
+        var bottomLeft = Camera.main.ViewportToWorldPoint(Vector3.zero).ZeroZValue();
+        var bottomRight = Camera.main.ViewportToWorldPoint(Vector3.right).ZeroZValue();
+        var distW = bottomRight.x - bottomLeft.x;
         // Spawn points sit 10% of the view width in from each side. For example, a view 10 units
         // wide puts them 1 unit inside, with up to 1 unit of random jitter.
         maxDistFromSpawnPoint = distW * 0.1f;
-        leftSpawnPoint = tl + Vector3.right * maxDistFromSpawnPoint;
-        rightSpawnPoint = tr - Vector3.right * maxDistFromSpawnPoint;
+        leftSpawnPoint = bottomLeft + Vector3.right * maxDistFromSpawnPoint;
+        rightSpawnPoint = bottomRight - Vector3.right * maxDistFromSpawnPoint;
         // Both spawn points are set to y 6.
         rightSpawnPoint.y = leftSpawnPoint.y = 6;
     }
