@@ -25,8 +25,8 @@ public class DoggyShaker : MonoBehaviour {
 
     GoodDoggy goodDoggy;
 
-    float posY1 = 0.2f;
-    float posY2 = 0.2f;
+    float leftScorePosY = 0.2f;
+    float rightScorePosY = 0.2f;
 
     private void Awake() {
         goodDoggy = GetComponent<GoodDoggy>();
@@ -120,12 +120,12 @@ public class DoggyShaker : MonoBehaviour {
         Vector3 pos = (headIsAngledLeft)? Vector3.right * -2.5f : Vector3.right * 2.5f;
 
         if (headIsAngledLeft) {
-            pos.y = posY1;
-            posY1 *= -1;
+            pos.y = leftScorePosY;
+            leftScorePosY *= -1;
         }
         else {
-            pos.y = posY2;
-            posY2 *= -1;
+            pos.y = rightScorePosY;
+            rightScorePosY *= -1;
         }
 
         return pos;
