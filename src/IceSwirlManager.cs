@@ -87,13 +87,13 @@ public class IceSwirlManager : MiniGameController
         {
             // Small random x offset so pooled nodes do not start stacked exactly on top of each
             // other.
-            IceSwirlNode node = GameObject.Instantiate(Resources.Load<IceSwirlNode>("IceSwirlNode"), IceSwirlPrinter.instance.swirlNodeSpawnPoint.position + Vector3.right * UnityEngine.Random.Range(-0.1f, 0.1f), Quaternion.Euler(0f, 0f, 90f)) as IceSwirlNode;
+            IceSwirlNode node = GameObject.Instantiate(Resources.Load<IceSwirlNode>("IceSwirlNode"), IceSwirlPrinter.instance.swirlNodeSpawnPoint.position + Vector3.right * UnityEngine.Random.Range(-0.1f, 0.1f), Quaternion.Euler(0f, 0f, 90f));
             m_swirlNodePool.AddObjectToPool(node);
         }
         m_swirlLinePool = new ObjectPool();
         for (int i = 0; i < _swirlLinePoolSize; i++)
         {
-            IceSwirlLine line = GameObject.Instantiate(Resources.Load<IceSwirlLine>("IceSwirlLine")) as IceSwirlLine;
+            IceSwirlLine line = GameObject.Instantiate(Resources.Load<IceSwirlLine>("IceSwirlLine"));
             line.name = "IceSwirlLine" + i;
             m_swirlLinePool.AddObjectToPool(line);
         }
