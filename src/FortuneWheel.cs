@@ -77,8 +77,8 @@ public class FortuneWheel : MonoBehaviour
 
         // eulerAngles.z is always 0 to 360, so this is the step count from zero, e.g. 357 degrees
         // / -3 gives 119, and 119 % 6 = 5.
-        float a = Mathf.Abs(mTransform.rotation.eulerAngles.z / angleStep);
-        int outerColor = Mathf.RoundToInt(a) % 6;
+        float absSteps = Mathf.Abs(mTransform.rotation.eulerAngles.z / angleStep);
+        int outerColor = Mathf.RoundToInt(absSteps) % 6;
         Debug.Log(outerColor);
 
     }

@@ -182,10 +182,10 @@ public class FrogHammer : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
     {
         Vector3 distanceToPointer = pointerWorldPos - lastPointerWorldPos;
 
-        float distSplit = defaltHammerHeadPosition.x - mTransform.position.x;
+        float leverArm = defaltHammerHeadPosition.x - mTransform.position.x;
         // Vertical pointer movement becomes a rotation about the pivot, using the horizontal
         // head-to-pivot distance as the lever arm.
-        float angle = Mathf.Atan(distanceToPointer.y / distSplit) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan(distanceToPointer.y / leverArm) * Mathf.Rad2Deg;
 
         // Clamps the total angle to the range minAngle to 0.
         float angleCheck = totalAngle + angle;
