@@ -131,9 +131,9 @@ public class HotDog : MonoBehaviour {
         {
             return;
         }
-        foreach (GameObject dog in mHotDogParts)
+        foreach (GameObject part in mHotDogParts)
         {
-            dog.GetComponent<HotDogPart>().Chew();
+            part.GetComponent<HotDogPart>().Chew();
         }
         // Parts add themselves to the remove and new lists during the loop above; changing
         // mHotDogParts inside the foreach would throw, so the lists are merged only afterwards.
@@ -172,11 +172,11 @@ public class HotDog : MonoBehaviour {
     {
         eater.particleAnimationEvents.PlayParticleSystem("SpittingParticles");
         eater.eaterAnimator.SetTrigger("Cough");
-        foreach(GameObject dog in mHotDogParts)
+        foreach(GameObject part in mHotDogParts)
         {
-            if (dog.GetComponent<HotDogPart>() != null)
+            if (part.GetComponent<HotDogPart>() != null)
             {
-                dog.GetComponent<HotDogPart>().Spit();
+                part.GetComponent<HotDogPart>().Spit();
             }
         }
         mHotDogParts.Clear();

@@ -14,8 +14,8 @@ public class PopcornMonkey : MonoBehaviour
     void Awake()
     {
         animator = GetComponent<Animator>();
-        MonkeyNoseBehaviour monkeyMouthBehvaiour = animator.GetBehaviour<MonkeyNoseBehaviour>();
-        monkeyMouthBehvaiour.monkey = this;
+        MonkeyNoseBehaviour noseBehaviour = animator.GetBehaviour<MonkeyNoseBehaviour>();
+        noseBehaviour.monkey = this;
         EnableNose(false);
     }
 

@@ -125,10 +125,10 @@ public class TurtleTroubleRowManager : MonoBehaviour
     {
         for (int i = 0; i < rowYPositions.Length; i++)
         {
-            GameObject obj = Instantiate(Resources.Load("TurtleTrouble/TurtleRow"), new Vector3(0, rowYPositions[i], 0), Quaternion.identity) as GameObject;
-            obj.GetComponent<TurtleLandingPlatformRow>().Init(turtleMoveTime, spawnTimeInterval, preWarmRows);
-            rows[i] = obj;
-            rowsList.Add(obj);
+            GameObject row = Instantiate(Resources.Load("TurtleTrouble/TurtleRow"), new Vector3(0, rowYPositions[i], 0), Quaternion.identity) as GameObject;
+            row.GetComponent<TurtleLandingPlatformRow>().Init(turtleMoveTime, spawnTimeInterval, preWarmRows);
+            rows[i] = row;
+            rowsList.Add(row);
         }
         // Rows are walked from last to first, advancing the counters once per row, so the starting
         // rows get the same yard numbers and flags that recycling would give them.
