@@ -220,10 +220,10 @@ public class FirebaseConnection
     {
         if (_userId.Length != 0 && _auth.CurrentUser != null)
         {
-            Dictionary<string, object> dummy = new Dictionary<string, object>();
-            dummy["authid"] = _auth.CurrentUser.UserId;
+            Dictionary<string, object> updates = new Dictionary<string, object>();
+            updates["authid"] = _auth.CurrentUser.UserId;
             Debug.Log("AUTH USERID: " + _auth.CurrentUser.UserId + " for userid: " + _userId);
-            _db.Child("users").Child(_userId).UpdateChildrenAsync(dummy);
+            _db.Child("users").Child(_userId).UpdateChildrenAsync(updates);
         }
         else
         {
@@ -475,10 +475,10 @@ public class FirebaseConnection
         DatabaseReference quickplayIdRef = _quickplayRef.Child(_userId);
         quickplayIdRef.OnDisconnect().RemoveValue();
 
-        Dictionary<string, object> dummy = new Dictionary<string, object>();
-        dummy[_userId + "/claimed"] = false;
-        dummy[_userId + "/netid"] = 0L;
-        _quickplayRef.UpdateChildrenAsync(dummy).ContinueWith(task =>
+        Dictionary<string, object> updates = new Dictionary<string, object>();
+        updates[_userId + "/claimed"] = false;
+        updates[_userId + "/netid"] = 0L;
+        _quickplayRef.UpdateChildrenAsync(updates).ContinueWith(task =>
         {
             if (task.IsFaulted)
             {
@@ -520,12 +520,12 @@ public class FirebaseConnection
     {
         if(_validQuickplayEntries.Count == 2)
         {
-            Dictionary<string, object> dummy = new Dictionary<string, object>();
+            Dictionary<string, object> updates = new Dictionary<string, object>();
             for (int i = 0; i < _validQuickplayEntries.Count; i++)
             {
-                dummy[_validQuickplayEntries[i] + "/netid"] = (long)netId;
+                updates[_validQuickplayEntries[i] + "/netid"] = (long)netId;
             }
-            _quickplayRef.UpdateChildrenAsync(dummy).ContinueWith(task =>
+            _quickplayRef.UpdateChildrenAsync(updates).ContinueWith(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -570,10 +570,10 @@ public class FirebaseConnection
             DatabaseReference quickplayUserRef = _quickplayRef.Child(_userId);
             quickplayUserRef.Child("netid").ValueChanged -= OnQuickplayChanged;
 
-            Dictionary<string, object> dummy = new Dictionary<string, object>();
-            dummy[_userId + "/claimed"] = false;
-            dummy[_userId + "/netid"] = 0L;
-            _quickplayRef.UpdateChildrenAsync(dummy).ContinueWith(task =>
+            Dictionary<string, object> updates = new Dictionary<string, object>();
+            updates[_userId + "/claimed"] = false;
+            updates[_userId + "/netid"] = 0L;
+            _quickplayRef.UpdateChildrenAsync(updates).ContinueWith(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -690,11 +690,11 @@ public class FirebaseConnection
         PlayerPrefs.SetString(FirebaseConnection.USER_ID_KEY, _userId);
         PlayerPrefs.Save();
 
-        Dictionary<string, object> dummy = new Dictionary<string, object>();
-		dummy["xp"] = PlayerMemory.Exp;
-		dummy["tickets"] = PlayerMemory.Tickets;
-		dummy["name"] = avatarName;
-		_db.Child("users").Child(_userId).UpdateChildrenAsync(dummy);
+        Dictionary<string, object> updates = new Dictionary<string, object>();
+		updates["xp"] = PlayerMemory.Exp;
+		updates["tickets"] = PlayerMemory.Tickets;
+		updates["name"] = avatarName;
+		_db.Child("users").Child(_userId).UpdateChildrenAsync(updates);
         EquippedAvatarItem(568196639068520448);
     }
 
@@ -706,11 +706,11 @@ public class FirebaseConnection
         PlayerPrefs.SetString(FirebaseConnection.USER_ID_KEY, _userId);
         PlayerPrefs.Save();
 
-        Dictionary<string, object> dummy = new Dictionary<string, object>();
-        dummy["xp"] = PlayerMemory.Exp;
-        dummy["tickets"] = PlayerMemory.Tickets;
-        dummy["name"] = PlayerMemory.PlayerName;
-        _db.Child("users").Child(_userId).UpdateChildrenAsync(dummy);
+        Dictionary<string, object> updates = new Dictionary<string, object>();
+        updates["xp"] = PlayerMemory.Exp;
+        updates["tickets"] = PlayerMemory.Tickets;
+        updates["name"] = PlayerMemory.PlayerName;
+        _db.Child("users").Child(_userId).UpdateChildrenAsync(updates);
     }
 
     public void SignInAnonymously()
