@@ -163,7 +163,7 @@ public class TurtleTroubleRabbit : MonoBehaviour
 
     public void Unparent()
     {
-        if (!!gameObject.transform.parent)
+        if (gameObject.transform.parent)
         {
             lastParent = gameObject.transform.parent;
         }
@@ -270,7 +270,7 @@ public class TurtleTroubleRabbit : MonoBehaviour
             Unparent();
             if (state.Equals(State.JUMPING))
             {
-                if (!!lastParent)
+                if (lastParent)
                     gameObject.transform.SetParent(lastParent);
             }
             state = State.RECOVERING;
